@@ -1,0 +1,17 @@
+using de.BrileTia.Infoman.Helper;
+using de.BrileTia.Metro.Dialogs;
+using de.BrileTia.PIM.Editor.AuswahlBearbeitenInfos;
+using de.BrileTia.PIM.Objects.Anreicherung;
+using System.Windows;
+
+namespace de.BrileTia.PIM.Editor
+{
+    class AnreicherungAuswahl : AuswahlDialog<AnreicherungResult>
+    {
+        public AnreicherungAuswahl() :
+        base("Anreicherung", showLoeschen: false, WindowStartupLocation.CenterOwner, useMetroDesign: true)
+        { }
+
+        public override AuswahlInfos AuswahlInfos => new AnreicherungAuswahlInfos();
+    }
+}

@@ -1,0 +1,8 @@
+namespace de.BrileTia.PIM.Tools.Password
+{
+    public enum PasswordType
+    {
+        Text,
+        Secret
+    }
+}
