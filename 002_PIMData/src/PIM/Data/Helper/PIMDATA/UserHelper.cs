@@ -1,7 +1,6 @@
 using de.BrileTia.Core;
 using de.BrileTia.Data;
 using de.BrileTia.Data.SQL.Builder;
-using de.BrileTia.Data.SQL.Builder.Join;
 using de.BrileTia.PIM.Objects;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,141 @@
+-- MariaDB tables of the PIM object model (002_PIMData/src/PIM/Objects).
+-- Table and column names are those of the [TableName]/[Mappable] mapping (case-sensitive).
+
+CREATE TABLE `User` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Username` VARCHAR(255),
+    `Passwort` VARCHAR(255),
+    `PasswordSalt` VARCHAR(255),
+    `UserRole` INT NOT NULL DEFAULT 0,
+    `EditorAccessFlags` INT NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 1,
+    `LimitSupplierAccess` INT NOT NULL DEFAULT 0,
+    `EMail` VARCHAR(255),
+    `Verband` VARCHAR(255),
+    `Platform` VARCHAR(255),
+    `CompanyName` VARCHAR(255),
+    `CEOName` VARCHAR(255),
+    `Address` VARCHAR(255),
+    `PostCode` VARCHAR(255),
+    `MaxAnfragen` INT,
+    `Info` TEXT,
+    `MaxImageSize` INT NOT NULL DEFAULT 0,
+    `ImageWatermark` TINYINT(1) NOT NULL DEFAULT 0,
+    `DisableAnreicherung` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedAt` DATETIME,
+    `AddedBy` BIGINT,
+    `ChangedAt` DATETIME,
+    `ChangedBy` BIGINT,
+    UNIQUE KEY `UX_User_Username` (`Username`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `Lieferant` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Description` VARCHAR(255),
+    `ShortCutIM32` VARCHAR(255),
+    `ShortCutIM64` VARCHAR(255),
+    `Freigegeben` TINYINT(1) NOT NULL DEFAULT 0,
+    `AktivGepflegt` TINYINT(1) NOT NULL DEFAULT 0,
+    `LastProductUpdate` DATETIME,
+    `AddedAt` DATETIME,
+    `AddedBy` BIGINT,
+    `ChangedAt` DATETIME,
+    `ChangedBy` BIGINT
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `UserLieferantenEinschraenkung` (
+    `IDUser` BIGINT NOT NULL DEFAULT 0,
+    `IDLieferant` BIGINT NOT NULL DEFAULT 0,
+    PRIMARY KEY (`IDUser`, `IDLieferant`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `StringSet` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `PIMString` (
+    `IDStringSet` BIGINT NOT NULL DEFAULT 0,
+    `IDLand` BIGINT NOT NULL DEFAULT 0,
+    `Value` TEXT,
+    PRIMARY KEY (`IDStringSet`, `IDLand`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `MerkmalType` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `StringSetID` BIGINT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `Artikel` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `LieferantID` BIGINT NOT NULL DEFAULT 0,
+    `Name` VARCHAR(255),
+    `Zusatztext` VARCHAR(255),
+    `Artikelkennung` VARCHAR(255),
+    `AlternativName` VARCHAR(255),
+    `EK` INT NOT NULL DEFAULT 0,
+    `VK` INT NOT NULL DEFAULT 0,
+    `Hoehe` INT,
+    `Breite` INT,
+    `Tiefe` INT,
+    `Tiefe2` INT,
+    `Gewicht` DOUBLE,
+    `Volumen` DOUBLE,
+    `Volumen2` DOUBLE,
+    `Abmessungen` VARCHAR(255),
+    `GroesseLaptopFach` VARCHAR(255),
+    `Garantie` INT,
+    `Gender` INT NOT NULL DEFAULT 0,
+    `Herstellungsland` VARCHAR(255),
+    `Zolltarifnummer` VARCHAR(255),
+    `Materialien` TEXT,
+    `Gesperrt` TINYINT(1) NOT NULL DEFAULT 0,
+    `BeschreibungStringID` BIGINT NOT NULL DEFAULT 0,
+    `PflegeStringID` BIGINT,
+    `Rating` INT,
+    `MaxRating` INT,
+    `AddedAt` DATETIME,
+    `AddedBy` BIGINT,
+    `ChangedAt` DATETIME,
+    `ChangedBy` BIGINT,
+    KEY `IX_Artikel_LieferantID` (`LieferantID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `ArtikelVariation` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `IDArtikel` BIGINT NOT NULL DEFAULT 0,
+    `GTIN` BIGINT,
+    `SKU` VARCHAR(255),
+    `SKU2` VARCHAR(255),
+    `Lieferantfarbe` VARCHAR(255),
+    `Variationstext1` VARCHAR(255),
+    `Variationstext2` VARCHAR(255),
+    `Variationskennung` VARCHAR(255),
+    `Gesperrt` TINYINT(1) NOT NULL DEFAULT 0,
+    `Auslaufdatum` DATETIME,
+    `Rating` INT,
+    `MaxRating` INT,
+    `AddedAt` DATETIME,
+    `AddedBy` BIGINT,
+    `ChangedAt` DATETIME,
+    `ChangedBy` BIGINT,
+    KEY `IX_ArtikelVariation_IDArtikel` (`IDArtikel`),
+    KEY `IX_ArtikelVariation_GTIN` (`GTIN`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `VariationPicture` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `ForeignKey` BIGINT NOT NULL DEFAULT 0,
+    `Name` VARCHAR(255),
+    `Index` INT NOT NULL DEFAULT 0,
+    `IstHauptbild` TINYINT(1) NOT NULL DEFAULT 0,
+    `Type` INT,
+    `DataSteam` LONGBLOB,
+    `IsEnabled` TINYINT(1) NOT NULL DEFAULT 1,
+    `GTINBildGTIN` BIGINT,
+    `AddedAt` DATETIME,
+    `AddedBy` BIGINT,
+    `ChangedAt` DATETIME,
+    `ChangedBy` BIGINT,
+    KEY `IX_VariationPicture_ForeignKey` (`ForeignKey`),
+    KEY `IX_VariationPicture_GTINBildGTIN` (`GTINBildGTIN`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

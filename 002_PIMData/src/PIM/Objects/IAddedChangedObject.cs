@@ -1,0 +1,6 @@
+namespace de.BrileTia.PIM.Objects
+{
+    public interface IAddedChangedObject : IAddedInfo, IChangedInfo
+    {
+    }
+}

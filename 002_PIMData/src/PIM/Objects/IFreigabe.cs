@@ -1,0 +1,7 @@
+namespace de.BrileTia.PIM.Objects
+{
+    public interface IFreigabe
+    {
+        bool Freigegeben { get; set; }
+    }
+}

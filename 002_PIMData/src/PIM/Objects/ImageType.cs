@@ -1,0 +1,7 @@
+namespace de.BrileTia.PIM.Objects
+{
+    public enum ImageType
+    {
+        JPEG = 0,
+    }
+}

@@ -1,0 +1,45 @@
+// Stand-in for de.BrileTia.Infoman.DBA.MERKMALTYPE (the maker's framework, not available):
+// the feature kinds of the Infoman system. Spellings from different versions are aliases of one value.
+namespace de.BrileTia.Infoman.DBA
+{
+    public enum MERKMALTYPE
+    {
+        None = 0,
+        HAUPTGRUPPE = 1, Hauptgruppe = HAUPTGRUPPE, Hauptgruppen = HAUPTGRUPPE, HG = HAUPTGRUPPE, Artikelgruppen = HAUPTGRUPPE, Produktgruppe = HAUPTGRUPPE,
+        WARENGRUPPE = 2, Warengruppe = WARENGRUPPE, WG = WARENGRUPPE, WARENGRUPPENSCHLUESSEL = WARENGRUPPE,
+        SERIE = 3, Serie = SERIE, SERIEN = SERIE, SerienNr = SERIE, MERKMALTYPE_SERIENMERKMAL = SERIE,
+        LABEL = 4, Label = LABEL, LB = LABEL, LL = LABEL, MERKMALTYPE_LABEL = LABEL,
+        MATERIAL = 5, MT = MATERIAL,
+        FARBE = 6, Farbe = FARBE, FA = FARBE, COLOR = FARBE,
+        GROESSE = 7, Groesse = GROESSE, GR = GROESSE, GROESSENSCHLUESSEL = GROESSE,
+        SAISON = 8, Saison = SAISON,
+        LIEFERANTFARBE = 9,
+        AUSPRAEGUNG = 10, VARIATIONSMERKMAL = AUSPRAEGUNG, VARIATIONSMERKMALE = AUSPRAEGUNG,
+        BESONDERHEIT = 11,
+        MERKMAL1 = 21, Merkmal1 = MERKMAL1,
+        MERKMAL2 = 22, Merkmal2 = MERKMAL2,
+        MERKMAL3 = 23, Merkmal3 = MERKMAL3,
+        MERKMAL4 = 24, Merkmal4 = MERKMAL4,
+        MERKMAL5 = 25, Merkmal5 = MERKMAL5,
+        MERKMAL6 = 26, Merkmal6 = MERKMAL6,
+        MERKMAL7 = 27, Merkmal7 = MERKMAL7,
+        MERKMAL8 = 28, Merkmal8 = MERKMAL8,
+        MERKMAL9 = 29, Merkmal9 = MERKMAL9,
+        Merkmal10 = 30,
+        Merkmal11 = 31,
+        ARTIKELHAUPTGRUPPE = 41,
+        ARTIKELWARENGRUPPE = 42,
+        ARTIKELSERIE = 43,
+        ARTIKELLABEL = 44,
+        ARTIKELMATERIAL = 45,
+        ARTIKELFARBE = 46,
+        ARTIKELGROESSE = 47,
+        Alphanummerisch = 101,
+        Strings = 102,
+        Zahl = 103,
+        Ja_Nein = 104,
+        _3_wertiger_Schalter = 105,
+        Liste = 106,
+        LongNummerisch = 107,
+    }
+}

@@ -1,0 +1,244 @@
+// Stand-in for de.BrileTia.Core.Mapper.MappableObject (the maker's framework, not available):
+// maps result rows to the [Mappable] properties of an object and the object back to insert/update/delete commands.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using de.BrileTia.Data.SQL.Builder;
+
+namespace de.BrileTia.Core.Mapper
+{
+    public interface IMappable
+    {
+        string GetTableName();
+        Dictionary<string, object> GetValues(bool includePrimaryKeys);
+    }
+
+    /// <summary>The columns of one result row, by name.</summary>
+    public class ColumnValueSource
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        public ColumnValueSource(IDataRecord record)
+        {
+            for (int i = 0; i < record.FieldCount; i++)
+            {
+                var name = record.GetName(i);
+                if (!values.ContainsKey(name))
+                {
+                    values[name] = record.GetValue(i);
+                }
+            }
+        }
+
+        public ColumnValueSource(IDictionary<string, object> dictionary)
+        {
+            foreach (var item in dictionary)
+            {
+                values[item.Key] = item.Value;
+            }
+        }
+
+        public static implicit operator ColumnValueSource(Dictionary<string, object> dictionary) => new ColumnValueSource(dictionary);
+
+        public bool TryGetValue(string name, out object value) => values.TryGetValue(name, out value);
+    }
+
+    [Serializable]
+    public abstract class MappableObject : IMappable
+    {
+        public static TypeMap GetMap<T>() => TypeMap.Get(typeof(T));
+        public static TypeMap GetMap(Type type) => TypeMap.Get(type);
+        public TypeMap GetMap() => TypeMap.Get(GetType());
+        public static string GetTableName(Type type) => TypeMap.Get(type).TableName;
+        public string GetTableName() => GetMap().TableName;
+
+        /// <summary>The column of a property, with its table as `table`.`column` when asked.</summary>
+        public static string GetFieldByPropertyName<T>(string propertyName, bool withTableName = false)
+        {
+            var map = GetMap<T>();
+            var field = map.GetField(propertyName);
+            return withTableName ? $"`{map.TableName}`.`{field.Name}`" : field.Name;
+        }
+
+        public static object ConvertValue(object value, Type type)
+        {
+            if (value == null || value is DBNull)
+            {
+                return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
+            }
+            var target = Nullable.GetUnderlyingType(type) ?? type;
+            if (target.IsInstanceOfType(value))
+            {
+                return value;
+            }
+            if (target.IsEnum)
+            {
+                return value is string s ? Enum.Parse(target, s, true) : Enum.ToObject(target, Convert.ToInt64(value, CultureInfo.InvariantCulture));
+            }
+            if (target == typeof(string))
+            {
+                return value is byte[] bytes ? System.Text.Encoding.UTF8.GetString(bytes) : Convert.ToString(value, CultureInfo.InvariantCulture);
+            }
+            if (target == typeof(bool) && value is string b)
+            {
+                return b == "1" || bool.Parse(b);
+            }
+            return Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
+        }
+
+        public void Map(ColumnValueSource source) => Map(source, MapConversionFlags.Convert);
+        public void Map(IDataRecord record) => Map(new ColumnValueSource(record), MapConversionFlags.Convert);
+        public void Map(Dictionary<string, object> values) => Map(new ColumnValueSource(values), MapConversionFlags.Convert);
+
+        /// <summary>Sets every readable mapped property whose column is in the row; `table.column` aliases come first.</summary>
+        public virtual void Map(ColumnValueSource source, MapConversionFlags flags)
+        {
+            var map = GetMap();
+            foreach (var field in map.Fields)
+            {
+                if (!field.DirectionIsValid(MapDirection.Select, flags) || !field.Property.CanWrite)
+                {
+                    continue;
+                }
+                if (source.TryGetValue(map.TableName + "." + field.Name, out var value) || source.TryGetValue(field.Name, out value))
+                {
+                    field.Property.SetValue(this, ConvertValue(value, field.Property.PropertyType));
+                }
+            }
+        }
+
+        public Dictionary<string, object> GetValues(bool includePrimaryKeys) => GetValues(MapConversionFlags.Convert, includePrimaryKeys);
+
+        /// <summary>The column values to write (enums as numbers).</summary>
+        public virtual Dictionary<string, object> GetValues(MapConversionFlags flags, bool includePrimaryKeys = false)
+        {
+            var values = new Dictionary<string, object>();
+            foreach (var field in GetMap().Fields)
+            {
+                if ((field.IsPrimaryKey && !includePrimaryKeys) || (!field.IsPrimaryKey && (field.Direction & MapDirection.Write) == 0))
+                {
+                    continue;
+                }
+                var value = field.Property.GetValue(this);
+                if (value is Enum e)
+                {
+                    value = Convert.ToInt64(e, CultureInfo.InvariantCulture);
+                }
+                values[field.Name] = value;
+            }
+            return values;
+        }
+
+        private KeyValuePairCollection ToKeyValuePairs(bool includePrimaryKeys)
+        {
+            var list = new KeyValuePairCollection();
+            foreach (var item in GetValues(MapConversionFlags.Convert, includePrimaryKeys))
+            {
+                list.Add(new KeyValuePair { Key = new Field(item.Key), Value = item.Value });
+            }
+            return list;
+        }
+
+        public InsertIntoBuilder ToInsertBuilder() => ToInsertBuilder(false);
+
+        public InsertIntoBuilder ToInsertBuilder(bool includePrimaryKeys)
+        {
+            return new InsertIntoBuilder { TableName = new TableName(GetTableName()), Values = ToKeyValuePairs(includePrimaryKeys) };
+        }
+
+        public InsertIntoBuilder ToInsertIgnoreBuilder(bool includePrimaryKeys = false)
+        {
+            var b = ToInsertBuilder(includePrimaryKeys);
+            b.Mode = InsertMode.Ignore;
+            return b;
+        }
+
+        public InsertIntoBuilder ToReplaceInsertBuilder(bool includePrimaryKeys = true)
+        {
+            var b = ToInsertBuilder(includePrimaryKeys);
+            b.Mode = InsertMode.Replace;
+            return b;
+        }
+
+        public InsertIntoBuilder ToInsertIntoOnDuplicateKeyUpdateBuilder(bool includePrimaryKeys = true)
+        {
+            var b = ToInsertBuilder(includePrimaryKeys);
+            b.Mode = InsertMode.OnDuplicateKeyUpdate;
+            return b;
+        }
+
+        /// <summary>Insert that fails on string values longer than their MaxStringLength.</summary>
+        public InsertIntoBuilder ToVerifiedInsertBuilder(bool includePrimaryKeys = false)
+        {
+            foreach (var field in GetMap().Fields)
+            {
+                if (field.MaxStringLength > 0 && field.Property.GetValue(this) is string s && s.Length > field.MaxStringLength)
+                {
+                    throw new ValidateStringLengthException(field, s);
+                }
+            }
+            return ToInsertBuilder(includePrimaryKeys);
+        }
+
+        private IWhereBuilder PrimaryKeyWhere()
+        {
+            var map = GetMap();
+            var where = new AndWhere();
+            foreach (var key in map.PrimaryKeys)
+            {
+                where.Add(new FieldValueComparer(new Field(map.TableName, key.Name), Operator.Equal, GetValues(true)[key.Name]));
+            }
+            return where;
+        }
+
+        public UpdateBuilder ToUpdateBuilder()
+        {
+            return new UpdateBuilder { TableName = new TableName(GetTableName()), SetList = ToKeyValuePairs(false), Where = PrimaryKeyWhere() };
+        }
+
+        public DeleteBuilder ToDeleteBuilder()
+        {
+            return new DeleteBuilder { TableName = new TableName(GetTableName()), Where = PrimaryKeyWhere() };
+        }
+
+        /// <summary>A new object of the same type with the same mapped values.</summary>
+        public MappableObject CloneProperties()
+        {
+            var copy = (MappableObject)Activator.CreateInstance(GetType());
+            foreach (var field in GetMap().Fields.Where(f => f.Property.CanRead && f.Property.CanWrite))
+            {
+                field.Property.SetValue(copy, field.Property.GetValue(this));
+            }
+            return copy;
+        }
+    }
+
+    [Serializable]
+    public abstract class MappableNotifyBase : MappableObject, INotifyPropertyChanged
+    {
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+
+    public class ValidateStringLengthException : Exception
+    {
+        public ValidateStringLengthException(MappableFieldInfo field, string value)
+            : base($"'{value}' is longer than {field.MaxStringLength} characters ({field.Name})")
+        {
+            Field = field;
+            String = value;
+        }
+
+        public MappableFieldInfo Field { get; }
+        public string String { get; }
+    }
+}
