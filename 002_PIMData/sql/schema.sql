@@ -139,3 +139,10 @@ CREATE TABLE `VariationPicture` (
     KEY `IX_VariationPicture_ForeignKey` (`ForeignKey`),
     KEY `IX_VariationPicture_GTINBildGTIN` (`GTINBildGTIN`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `Land` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Alpha2Code` VARCHAR(2),
+    `Alpha3Code` VARCHAR(3),
+    `Bezeichnung` VARCHAR(255)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

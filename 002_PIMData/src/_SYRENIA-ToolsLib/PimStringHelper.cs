@@ -6,7 +6,7 @@ namespace de.BrileTia.PIM.Data;
 
 public static class PimStringHelper
 {
-    public static SelectBuilder AddPimStringSelect<TSetIDAlias>(this SelectBuilder sb, string nameofTSetIDProperty, string nameofTAliasProperty, long? langID) where TSetIDAlias : MappableObject
+    public static SelectBuilder AddPimStringSelect<TSetIDAlias>(this SelectBuilder sb, string nameofTSetIDProperty, string nameofTAliasProperty, long? langID = null) where TSetIDAlias : MappableObject
     {
         return AddPimStringSelect<TSetIDAlias, TSetIDAlias>(sb, nameofTSetIDProperty, nameofTAliasProperty, langID);
     }

@@ -18,6 +18,7 @@ using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.Metro.Dialogs;
 using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Objects;
+using UserHelper = de.BrileTia.PIM.Data.UserHelper;
 using de.BrileTia.Registrierung;
 using Newtonsoft.Json;
 
@@ -109,7 +110,7 @@ namespace de.BrileTia.PIM.Tools
                     CommandLineHelper.WriteSeperator("Web-Fehler beheben");
                     Console.WriteLine("Bei diesem Fehler handelt es sich um einen Web-Fehler. Diese Fehler treten auf, wenn es ein Problem mit dem Webserver gibt.");
                     Console.WriteLine(" - Bitte stellen Sie sicher, dass Sie eine Verbindung zu unserem Server herstellen können.");
-                    if(CurrentSettings?.ConnectionPoint is ConnectionPoint cp)
+                    if(CurrentSettings?.ConnectionPoint is PimServerConnectionpoints cp)
                     {
                         Console.WriteLine($"     - Endpunkt  : {cp.Name}");
                         Console.WriteLine($"     - PIM-Server: {cp.PimServerAddress}");

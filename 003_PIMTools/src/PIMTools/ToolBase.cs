@@ -4,6 +4,7 @@ using de.BrileTia.Data;
 using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Objects;
+using UserHelper = de.BrileTia.PIM.Data.UserHelper;
 
 namespace de.BrileTia.PIM.Tools
 {

@@ -19,6 +19,18 @@ namespace de.BrileTia.Core
             return default;
         }
 
+        public static bool Contains<T>(this IEnumerable<T> items, Func<T, bool> predicate)
+        {
+            foreach (var item in items)
+            {
+                if (predicate(item))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public static bool IsEmpty(this IEnumerable items)
         {
             if (items is ICollection c)

@@ -172,5 +172,14 @@ namespace de.BrileTia.Data.MySqlConnector
         public static MySqlHandler Current => ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.Current as MySqlHandler;
 
         public static bool CurrentIsValid => Current != null;
+
+        public static long SqlExecuteNonQuery(Command command) => Current.ExecuteNonQuery(command);
+        public static T SqlExecuteScalar<T>(Command command) => Current.ExecuteScalar<T>(command);
+        public static T SqlExecuteMapSingle<T>(Command command) where T : MappableObject, new() => Current.ExecuteMapSingle<T>(command);
+
+        public static TList SqlExecuteMapAll<TList, T>(Command command)
+            where TList : ICollection<T>, new()
+            where T : MappableObject, new()
+            => Current.ExecuteMapAll<TList, T>(command);
     }
 }

@@ -3,6 +3,7 @@ namespace de.BrileTia.PIM.Tools.Password
     public enum PasswordType
     {
         Text,
-        Secret
+        Secret,
+        PIM
     }
 }

@@ -231,3 +231,16 @@ namespace de.BrileTia.Data.SQL.Builder
         }
     }
 }
+
+namespace de.BrileTia.Data.SQL.Builder
+{
+    /// <summary>field LIKE '%search%': the search text, trimmed, may stand anywhere; inner whitespace matches anything.</summary>
+    public static class LikeWhereFrontBackWhitespaceBuilder
+    {
+        public static FieldValueComparer FromMappableObject<T>(string propertyName, string search, bool withTableName = true) where T : MappableObject
+        {
+            var pattern = "%" + string.Join("%", (search ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries)) + "%";
+            return new FieldValueComparer(Field.FromMappableObject<T>(propertyName, withTableName), Operator.Like, pattern.Replace("%%", "%"));
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Reflection;
+
+namespace de.BrileTia.PIM.Tests
+{
+    /// <summary>mono PimToolsRunner.exe command=NAME key=value ...: PimTools.ExecuteCommandLineTool with the tools of GetTools(true); exit 0 on success.</summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var pimTools = typeof(de.BrileTia.PIM.Tools.PimTools);
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            var tools = pimTools.GetMethod("GetTools", flags, null, new[] { typeof(bool) }, null).Invoke(null, new object[] { true });
+            var call = new object[] { args, tools, false };
+            try
+            {
+                var result = (bool?)pimTools.GetMethod("ExecuteCommandLineTool", flags).Invoke(null, call);
+                return result == true ? 0 : 1;
+            }
+            catch (TargetInvocationException ex)
+            {
+                Console.WriteLine(ex.InnerException);
+                return 2;
+            }
+        }
+    }
+}
