@@ -146,3 +146,48 @@ CREATE TABLE `Land` (
     `Alpha3Code` VARCHAR(3),
     `Bezeichnung` VARCHAR(255)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `Merkmal` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `MerkmalTypeID` BIGINT NOT NULL DEFAULT 0,
+    `StringSetID` BIGINT NOT NULL DEFAULT 0,
+    `ShortCutIM32` VARCHAR(32),
+    `ShortCutIM64` VARCHAR(64),
+    `NonLocalizedName` VARCHAR(255),
+    `BTECode` VARCHAR(255),
+    `ModeCode` VARCHAR(255),
+    `EASCode` VARCHAR(255),
+    `DTBCode` VARCHAR(255),
+    `FEDASCode` VARCHAR(255),
+    `Colors` VARCHAR(255),
+    `DataType` INT,
+    `Data` BLOB,
+    `AddedAt` DATETIME,
+    `AddedBy` BIGINT,
+    `ChangedAt` DATETIME,
+    `ChangedBy` BIGINT,
+    KEY `IX_Merkmal_MerkmalTypeID` (`MerkmalTypeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `Verkaufer` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Bezeichnung` VARCHAR(255)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `GLN` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `GLNNummer` BIGINT NOT NULL DEFAULT 0,
+    `LabelName` VARCHAR(255),
+    `LieferantID` BIGINT,
+    `VerkauferID` BIGINT,
+    UNIQUE KEY `UX_GLN_GLNNummer` (`GLNNummer`),
+    KEY `IX_GLN_LieferantID` (`LieferantID`),
+    KEY `IX_GLN_VerkauferID` (`VerkauferID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `Lieferantenkontakt` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `LieferantID` BIGINT NOT NULL DEFAULT 0,
+    `Kategorie` INT NOT NULL DEFAULT 0,
+    KEY `IX_Lieferantenkontakt_LieferantID` (`LieferantID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -55,6 +55,11 @@ namespace de.BrileTia.PIM.Data
       XORKey = GenerateXORKey();
     }
 
+    public static System.Drawing.Imaging.ImageFormat GetImageFormat(ImageType type)
+    {
+      return type == ImageType.JPEG ? System.Drawing.Imaging.ImageFormat.Jpeg : throw new System.ArgumentOutOfRangeException(nameof(type), type, null);
+    }
+
     public static string GetPath(string id)
     {
       return GetPath(IDToSQLID(id));

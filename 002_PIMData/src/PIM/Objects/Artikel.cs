@@ -28,7 +28,7 @@ namespace de.BrileTia.PIM.Objects
         private double? _Volumen2;
         private string _Zolltarifnummer;
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Abmessungen
         {
             get { return _Abmessungen; }
@@ -39,7 +39,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string AlternativName
         {
             get { return _AlternativName; }
@@ -50,7 +50,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Artikelkennung
         {
             get { return _Artikelkennung; }
@@ -62,6 +62,7 @@ namespace de.BrileTia.PIM.Objects
         }
 
         [Mappable(Direction = MapDirection.FromSQL)]
+        [CArrayLength(4096)]
         public string BeschreibungString
         {
             get { return _BeschreibungString; }
@@ -150,7 +151,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string GroesseLaptopFach
         {
             get { return _GroesseLaptopFach; }
@@ -161,7 +162,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Herstellungsland
         {
             get { return _Herstellungsland; }
@@ -184,6 +185,7 @@ namespace de.BrileTia.PIM.Objects
         }
 
         [Mappable]
+        [CArrayLength(4096)]
         public string Materialien
         {
             get { return _Materialien; }
@@ -261,7 +263,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Zolltarifnummer
         {
             get { return _Zolltarifnummer; }

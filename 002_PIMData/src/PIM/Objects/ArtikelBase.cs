@@ -9,7 +9,7 @@ namespace de.BrileTia.PIM.Objects
         private string _Zusatztext;
         private long _LieferantID;
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Name
         {
             get { return _Name; }
@@ -20,7 +20,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Zusatztext
         {
             get { return _Zusatztext; }

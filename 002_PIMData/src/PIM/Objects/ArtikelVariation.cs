@@ -12,7 +12,7 @@ namespace de.BrileTia.PIM.Objects
         private DateTime? _Auslaufdatum;
         private int? _AnzahlMerkmale;
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Variationstext1
         {
             get { return _Variationstext1; }
@@ -23,7 +23,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Variationstext2
         {
             get { return _Variationstext2; }
@@ -34,7 +34,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Variationskennung
         {
             get { return _Variationskennung; }

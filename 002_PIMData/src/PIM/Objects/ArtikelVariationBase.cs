@@ -22,7 +22,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string SKU
         {
             get { return _SKU; }
@@ -33,7 +33,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string SKU2
         {
             get { return _SKU2; }
@@ -44,7 +44,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Lieferantfarbe
         {
             get { return _Lieferantfarbe; }

@@ -9,7 +9,7 @@ namespace de.BrileTia.PIM.Objects
         private string _Alpha3Code;
         private string _Bezeichnung;
 
-        [Mappable]
+        [Mappable(MaxStringLength = 2)]
         public string Alpha2Code
         {
             get { return _Alpha2Code; }
@@ -20,7 +20,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 3)]
         public string Alpha3Code
         {
             get { return _Alpha3Code; }
@@ -31,7 +31,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Bezeichnung
         {
             get { return _Bezeichnung; }

@@ -127,7 +127,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string ShortCutIM64
         {
             get { return _ShortCutIM64; }

@@ -8,7 +8,7 @@ namespace de.BrileTia.PIM.Objects
         private string _Description;
         private string _ShortCutIM32;
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Description
         {
             get { return _Description; }
@@ -19,7 +19,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string ShortCutIM32
         {
             get { return _ShortCutIM32; }

@@ -37,7 +37,7 @@ namespace de.BrileTia.PIM.Objects
             EditorAccessFlags = UserAccessFlags.EditorSupplierSerieProduct | UserAccessFlags.CanViewSecuredImages,
         };
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Address
         {
             get { return _Address; }
@@ -48,7 +48,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string CEOName
         {
             get { return _CEOName; }
@@ -59,7 +59,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string CompanyName
         {
             get { return _CompanyName; }
@@ -92,7 +92,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string EMail
         {
             get { return _EMail; }
@@ -115,6 +115,7 @@ namespace de.BrileTia.PIM.Objects
         }
 
         [Mappable]
+        [CArrayLength(4096)]
         public string Info
         {
             get { return _Info; }
@@ -169,7 +170,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string PasswordSalt
         {
             get { return _PasswordSalt; }
@@ -180,7 +181,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Passwort
         {
             get { return _Passwort; }
@@ -191,7 +192,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Platform
         {
             get { return _Platform; }
@@ -202,7 +203,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string PostCode
         {
             get { return _PostCode; }
@@ -213,7 +214,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Username
         {
             get { return _Username; }
@@ -235,7 +236,7 @@ namespace de.BrileTia.PIM.Objects
             }
         }
 
-        [Mappable]
+        [Mappable(MaxStringLength = 255)]
         public string Verband
         {
             get { return _Verband; }

@@ -7,6 +7,9 @@ namespace de.BrileTia.PIM.Tools.Import
         LS_ARTIKEL_DATEN_EXPORT,
         Workertool,
         MerkmalImportUI,
-        BeschreibungenImportUi
+        BeschreibungenImportUi,
+        None = Invalid,
+        Unknown = Invalid,
+        Default = ImportUI
     }
 }
