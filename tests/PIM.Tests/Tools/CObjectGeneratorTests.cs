@@ -33,7 +33,9 @@ namespace de.BrileTia.PIM.Tests.Tools
         {
             var dir = PimToolsRun.NewFolder();
 
-            var run = PimToolsRun.Run("command=CObjectGenerator", "user=" + user.Username, "password=geheim", "out=" + dir);
+            // logged in as the Editor launches tools: the password encrypted, passwordtype=PIM
+            var run = PimToolsRun.Run("command=CObjectGenerator", "user=" + user.Username,
+                "password=" + de.BrileTia.PIM.Tools.Password.PasswortTool.Encrypt("geheim"), "passwordtype=PIM", "out=" + dir);
 
             Assert.True(run.ExitCode == 0, run.Output);
             var structs = File.ReadAllText(Path.Combine(dir, "PIMStructs.h"));
