@@ -65,7 +65,7 @@ namespace de.BrileTia.PIM.Tests.Tools
             File.WriteAllText(Path.Combine(dir, "c.jpg"), "xyz");
 
             // The J/N question is read with Console.ReadKey, which Mono answers only from a terminal: run it in one (script).
-            var run = RunInTerminal("J", "command=DuplicateImageFinder", "path=" + dir);
+            var run = RunInTerminal("[J/N]", "J", "command=DuplicateImageFinder", "path=" + dir);
 
             Assert.True(run.ExitCode == 0, run.Output);
             Assert.Contains("2   900150983CD24FB0D6963F7D28E17F72", run.Output);
@@ -129,8 +129,11 @@ namespace de.BrileTia.PIM.Tests.Tools
                 .ToArray();
         }
 
-        /// <summary>Like PimToolsRun.RunWithInput, but in a terminal (script): at most 60 s and 100000 characters.</summary>
-        private static (int ExitCode, string Output) RunInTerminal(string input, params string[] args)
+        /// <summary>
+        /// Like PimToolsRun.RunWithInput, but in a terminal (script), answered as a terminal and a user would:
+        /// Mono's cursor query (ESC[6n) gets a position, the answer is typed once the prompt shows. At most 60 s.
+        /// </summary>
+        private static (int ExitCode, string Output) RunInTerminal(string prompt, string answer, params string[] args)
         {
             var command = "stty cols 120 rows 40; TERM=xterm timeout 60 mono PimToolsRunner.exe " + string.Join(" ", args.Select(a => "'" + a + "'"));
             var info = new ProcessStartInfo("script", "-qec \"" + command + "\" /dev/null")
@@ -142,14 +145,24 @@ namespace de.BrileTia.PIM.Tests.Tools
             };
             using (var p = Process.Start(info))
             {
-                p.StandardInput.Write(input);
-                p.StandardInput.Close();
                 var output = new StringBuilder();
                 var buffer = new char[4096];
-                int n;
+                int n, queriesAnswered = 0;
+                var answered = false;
                 while (output.Length < 100000 && (n = p.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     output.Append(buffer, 0, n);
+                    var text = output.ToString();
+                    for (var queries = Regex.Matches(text, @"\x1b\[6n").Count; queriesAnswered < queries; queriesAnswered++)
+                    {
+                        p.StandardInput.Write("\x1b[1;1R");
+                    }
+                    if (!answered && text.Contains(prompt))
+                    {
+                        p.StandardInput.Write(answer);
+                        answered = true;
+                    }
+                    p.StandardInput.Flush();
                 }
                 if (!p.WaitForExit(90000))
                 {
