@@ -191,3 +191,157 @@ CREATE TABLE `Lieferantenkontakt` (
     `Kategorie` INT NOT NULL DEFAULT 0,
     KEY `IX_Lieferantenkontakt_LieferantID` (`LieferantID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `ArtikelMerkmal` (
+    `ForeignKey` BIGINT NOT NULL,
+    `MerkmalID` BIGINT NOT NULL,
+    PRIMARY KEY (`ForeignKey`, `MerkmalID`),
+    KEY `IX_ArtikelMerkmal_MerkmalID` (`MerkmalID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `VariationsMerkmal` (
+    `ForeignKey` BIGINT NOT NULL,
+    `MerkmalID` BIGINT NOT NULL,
+    PRIMARY KEY (`ForeignKey`, `MerkmalID`),
+    KEY `IX_VariationsMerkmal_MerkmalID` (`MerkmalID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `DocumentType` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `BezeichnungStringID` BIGINT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `LieferantenLogoPic` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `ForeignKey` BIGINT NOT NULL DEFAULT 0,
+    `Name` VARCHAR(255),
+    `Index` INT NOT NULL DEFAULT 0,
+    `IstHauptbild` TINYINT(1) NOT NULL DEFAULT 0,
+    `Type` INT,
+    `DataSteam` LONGBLOB,
+    `AddedAt` DATETIME,
+    `AddedBy` BIGINT,
+    `ChangedAt` DATETIME,
+    `ChangedBy` BIGINT,
+    KEY `IX_LieferantenLogoPic_ForeignKey` (`ForeignKey`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `Lieferantenserien` (
+    `LieferantID` BIGINT NOT NULL,
+    `MerkmalID` BIGINT NOT NULL,
+    PRIMARY KEY (`LieferantID`, `MerkmalID`),
+    KEY `IX_Lieferantenserien_MerkmalID` (`MerkmalID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `Document` (
+    `ID` INT AUTO_INCREMENT PRIMARY KEY,
+    `Bezeichnung` VARCHAR(255),
+    `DataSteam` LONGBLOB,
+    `DokumentType` BIGINT,
+    `FileExtension` VARCHAR(32),
+    `FileSize` INT NOT NULL DEFAULT 0,
+    `Lieferant` BIGINT NOT NULL DEFAULT 0,
+    KEY `IX_Document_Lieferant` (`Lieferant`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `FTPImageTracker` (
+    `VariationPictureID` BIGINT NOT NULL PRIMARY KEY,
+    `UserID` BIGINT,
+    `DateTimeUploaded` DATETIME,
+    `DateTimeLastCheck` DATETIME,
+    `LastErrorMessage` TEXT
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `CalcTransfer` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Count` INT NOT NULL DEFAULT 0,
+    `Date` DATETIME NOT NULL,
+    `UserID` BIGINT NOT NULL,
+    KEY `IX_CalcTransfer_UserID` (`UserID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `VerkauferFile` (
+    `idVerkauferFile` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Filename` VARCHAR(255) NOT NULL,
+    `NumberOfRows` BIGINT,
+    UNIQUE KEY `UX_VerkauferFile_Filename` (`Filename`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `VerkauferFileRow` (
+    `idVerkauferFile` BIGINT NOT NULL,
+    `GTIN` BIGINT NOT NULL,
+    `LineNumber` INT NOT NULL,
+    `ArtikelName` VARCHAR(64),
+    `Zusatztext` VARCHAR(64),
+    `Lieferantenfarbe` VARCHAR(45),
+    `MM1KT` VARCHAR(8), `MM1LT` VARCHAR(32),
+    `MM2KT` VARCHAR(8), `MM2LT` VARCHAR(32),
+    `MM3KT` VARCHAR(8), `MM3LT` VARCHAR(32),
+    `MM4KT` VARCHAR(8), `MM4LT` VARCHAR(32),
+    `MM5KT` VARCHAR(8), `MM5LT` VARCHAR(32),
+    `MM6KT` VARCHAR(8), `MM6LT` VARCHAR(32),
+    `MM7KT` VARCHAR(8), `MM7LT` VARCHAR(32),
+    `MM8KT` VARCHAR(8), `MM8LT` VARCHAR(32),
+    `MM9KT` VARCHAR(8), `MM9LT` VARCHAR(32),
+    PRIMARY KEY (`idVerkauferFile`, `GTIN`, `LineNumber`),
+    KEY `IX_VerkauferFileRow_GTIN` (`GTIN`),
+    CONSTRAINT `FK_VerkauferFileRow_VerkauferFile` FOREIGN KEY (`idVerkauferFile`) REFERENCES `VerkauferFile` (`idVerkauferFile`) ON DELETE CASCADE
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `AnreicherungResult` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Date` DATETIME NOT NULL,
+    `FormatName` VARCHAR(255),
+    `UserID` BIGINT NOT NULL,
+    KEY `IX_AnreicherungResult_UserID` (`UserID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `AnreicherungVariationsResult` (
+    `AnreicherungID` BIGINT NOT NULL,
+    `ArtikelVariationID` BIGINT NOT NULL,
+    `ResultFlags` INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (`AnreicherungID`, `ArtikelVariationID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `AnreicherungFehlendeGTINDaten` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Daten` TEXT
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `AnreicherungFehlendeGTIN` (
+    `AnreicherungID` BIGINT NOT NULL,
+    `GTIN` BIGINT NOT NULL,
+    `Daten` TEXT,
+    `AnreicherungFehlendeGTINData` BIGINT,
+    PRIMARY KEY (`AnreicherungID`, `GTIN`),
+    KEY `IX_AnreicherungFehlendeGTIN_GTIN` (`GTIN`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `AnreicherungEndpoint` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `Designation` VARCHAR(255),
+    `Type` INT NOT NULL DEFAULT 0,
+    `Server` VARCHAR(255),
+    `Path` VARCHAR(255),
+    `User` VARCHAR(255),
+    `Password` VARCHAR(255)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `AnreicherungConfig` (
+    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
+    `UserID` BIGINT NOT NULL,
+    `Token` VARCHAR(255) NOT NULL,
+    `Beschreibung` VARCHAR(255),
+    `FileName` VARCHAR(1024),
+    `InputFormat` VARCHAR(255),
+    `InputHasHeader` TINYINT(1) NOT NULL DEFAULT 0,
+    `InputIsEnriched` TINYINT(1) NOT NULL DEFAULT 0,
+    `ImageFileNameFormat` VARCHAR(255),
+    `OutputFormat` INT NOT NULL DEFAULT 0,
+    `OutputRemoveDuplicates` TINYINT(1) NOT NULL DEFAULT 0,
+    `OutputRemoveWithoutPicture` TINYINT(1) NOT NULL DEFAULT 0,
+    `ImageEndpointID` BIGINT,
+    `OutputEndpointID` BIGINT,
+    UNIQUE KEY `UX_AnreicherungConfig_Token` (`Token`),
+    KEY `IX_AnreicherungConfig_UserID` (`UserID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

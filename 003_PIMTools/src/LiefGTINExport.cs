@@ -25,9 +25,9 @@ namespace de.BrileTia.PIM.Tools.LiefGTINExport
             var lief = CommandLineHelper.SelectLieferant();
             if (lief is null) return false;
 
-            var count = CommandLineHelper.EnterNumber("Anzahl", "Ohne Eingabe -> Alle");
+            int? count = CommandLineHelper.EnterNumber("Anzahl", "Ohne Eingabe -> Alle");
             int? offset = null;
-            if (count.HasValue) offset = CommandLineHelper.EnterNumber("Offset", defaultValue: 0);
+            if (count.HasValue) offset = CommandLineHelper.EnterNumber("Offset", defaultNumber: 0);
 
 
             var file = TaskHelper.ExecuteInSTAThread(() =>

@@ -2,7 +2,7 @@
 // where window states are kept.
 namespace de.BrileTia.UI.SaveWindowState
 {
-    public class SaveWindowStates
+    public partial class SaveWindowStates
     {
         /// <summary>The folder that window states are saved to, instead of the default one.</summary>
         public static string ForceDirectory { get; set; }

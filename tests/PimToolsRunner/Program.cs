@@ -8,6 +8,12 @@ namespace de.BrileTia.PIM.Tests
     {
         public static int Main(string[] args)
         {
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationFramework,") ? typeof(Program).Assembly : null;
+            return Run(args);
+        }
+
+        private static int Run(string[] args)
+        {
             var pimTools = typeof(de.BrileTia.PIM.Tools.PimTools);
             const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
             var tools = pimTools.GetMethod("GetTools", flags, null, new[] { typeof(bool) }, null).Invoke(null, new object[] { true });

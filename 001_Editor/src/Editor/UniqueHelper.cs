@@ -19,6 +19,10 @@ namespace de.BrileTia.PIM.Editor {
                 throw new InvalidOperationException("Die Felder '" + string.Join(", ", uniqueFields) + "' sind bereits mindestens " + (elementsAllowed + 1) + "x in dieser kombination vorhanden!");
         }
 
+        /// <summary>Insert: no other row may have the values yet; Update: only the item's own row.</summary>
+        public static void CheckIsUnique(IMappable item, ProcessMode mode, ITransactionCommandExecutor<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction> ctpair, params string[] uniqueFields) =>
+            CheckIsUnique(item, mode == ProcessMode.Insert ? 0 : 1, ctpair, uniqueFields);
+
         /// <summary>
         /// Checks if in the table, where the table of <paramref name="item"/> refers to, the fields have the given values elsewhere in the table.
         /// </summary>

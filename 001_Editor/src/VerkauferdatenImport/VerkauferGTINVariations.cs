@@ -55,7 +55,6 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
         {
             yield return ArtikelName;
             yield return Lieferantenfarbe;
-            yield return ArtikelName;
             yield return Zusatztext;
             yield return MM1KT;
             yield return MM2KT;

@@ -38,6 +38,7 @@ namespace de.BrileTia.PIM.Data
         {
           FieldCollection.FromMappableObject<VariationPicture>("ID", "Name", "Type", "IstHauptbild"),
           FieldCollection.FromMappableObject<ArtikelVariation>("GTIN", "SKU", "ID"),
+          FieldCollection.FromMappableObject<LieferantBase>("ShortCutIM32", "Description"),
         };
         q.From = new JoinBuilder
         {
@@ -116,6 +117,8 @@ namespace de.BrileTia.PIM.Data
       {
         Directory.CreateDirectory(sourceDir);
 
+        try
+        {
         if (CreateHardLink(targetFilePath, source, IntPtr.Zero) &&
           File.Exists(targetFilePath))
         {
@@ -128,6 +131,13 @@ namespace de.BrileTia.PIM.Data
         }
         else
         {
+          File.Copy(source, targetFilePath);
+          return Result.Copy;
+        }
+        }
+        catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+        {
+          // no Kernel32 links (Mono on Linux): copy as when linking fails
           File.Copy(source, targetFilePath);
           return Result.Copy;
         }

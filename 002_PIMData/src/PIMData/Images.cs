@@ -114,7 +114,7 @@ namespace de.BrileTia.PIM.Data
     /// </summary>
     /// <param name="id">new-format sql id</param>
     /// <returns>old-format id, a-z A-Z 0-9</returns>
-    public static string SQLIDToID(long id)
+    public static string SQLIDToID(this long id)
     {
       id ^= XORKey;
       return Converter.ToString(id);

@@ -51,7 +51,7 @@ public static class RatableIDAddedChangedObjectHelper
         }
 
         if(filters.Count == 0) return null;
-        else if(filters.Count == 1) return (IWhereBuilder)filters[0];
+        else if(filters.Count == 1 && !filters.IsNot) return (IWhereBuilder)filters[0];
         else return filters;
     }
     private static IWhereBuilder ParseBlock(string str, ref int i, string percentSQLFieldName)

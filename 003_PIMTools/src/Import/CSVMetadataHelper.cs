@@ -1,4 +1,4 @@
-using ImportTool;
+using static de.BrileTia.PIM.Tools.Import.ImportTool;
 using System;
 using de.BrileTia.PIM.Objects;
 using de.BrileTia.Metro.Dialogs.ImportExport;
@@ -11,11 +11,11 @@ namespace de.BrileTia.PIM.Tools.Import
 {
     internal static class CSVMetadataHelper
     {
-        public static bool CheckIfValueShouldBeSet<T>(this TargetFieldCollection currentMetadata, string nameofProperty, string oldValue, string newValue) where T : MappableObject => currentMetadata.CheckIfValueShouldBeSet<T, string>(nameofProperty, oldValue, newValue, i => string.IsNullOrWhiteSpace(i));
-        public static bool CheckIfValueShouldBeSet<T>(this TargetFieldCollection currentMetadata, string nameofProperty, int oldValue, int newValue) where T : MappableObject => currentMetadata.CheckIfValueShouldBeSet<T, int>(nameofProperty, oldValue, newValue, i => i == 0);
-        public static bool CheckIfValueShouldBeSet<T>(this TargetFieldCollection currentMetadata, string nameofProperty, int? oldValue, int? newValue) where T : MappableObject => currentMetadata.CheckIfValueShouldBeSet<T, int?>(nameofProperty, oldValue, newValue, i => i == null);
-        public static bool CheckIfValueShouldBeSet<T>(this TargetFieldCollection currentMetadata, string nameofProperty, double oldValue, double newValue) where T : MappableObject => currentMetadata.CheckIfValueShouldBeSet<T, double>(nameofProperty, oldValue, newValue, i => i == 0);
-        public static bool CheckIfValueShouldBeSet<T>(this TargetFieldCollection currentMetadata, string nameofProperty, double? oldValue, double? newValue) where T : MappableObject => currentMetadata.CheckIfValueShouldBeSet<T, double?>(nameofProperty, oldValue, newValue, i => i == null);
+        public static bool CheckIfValueShouldBeSet(this TargetFieldCollection currentMetadata, string nameofProperty, string oldValue, string newValue) => currentMetadata.CheckIfValueShouldBeSet<DataSet, string>(nameofProperty, oldValue, newValue, i => string.IsNullOrWhiteSpace(i));
+        public static bool CheckIfValueShouldBeSet(this TargetFieldCollection currentMetadata, string nameofProperty, int oldValue, int newValue) => currentMetadata.CheckIfValueShouldBeSet<DataSet, int>(nameofProperty, oldValue, newValue, i => i == 0);
+        public static bool CheckIfValueShouldBeSet(this TargetFieldCollection currentMetadata, string nameofProperty, int? oldValue, int? newValue) => currentMetadata.CheckIfValueShouldBeSet<DataSet, int?>(nameofProperty, oldValue, newValue, i => i == null);
+        public static bool CheckIfValueShouldBeSet(this TargetFieldCollection currentMetadata, string nameofProperty, double oldValue, double newValue) => currentMetadata.CheckIfValueShouldBeSet<DataSet, double>(nameofProperty, oldValue, newValue, i => i == 0);
+        public static bool CheckIfValueShouldBeSet(this TargetFieldCollection currentMetadata, string nameofProperty, double? oldValue, double? newValue) => currentMetadata.CheckIfValueShouldBeSet<DataSet, double?>(nameofProperty, oldValue, newValue, i => i == null);
         public static bool CheckIfValueShouldBeSet<T, U>(this TargetFieldCollection currentMetadata, string nameofProperty, U oldValue, U newValue, Predicate<U> isEmpty) where T : MappableObject
         {
             var fieldName = MappableObject.GetFieldByPropertyName<T>(nameofProperty);

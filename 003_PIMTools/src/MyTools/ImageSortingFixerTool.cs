@@ -6,6 +6,7 @@ using de.BrileTia.PIM.Objects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DBConnection = de.BrileTia.Data.MySqlConnector.MySqlHandler;
 
 namespace de.BrileTia.PIM.Tools.ImageSortingFixer
 {

@@ -10,11 +10,11 @@ namespace de.BrileTia.PIM.Tools
 {
     internal static class ParallelHelper
     {
-        public static void ExecureParallelOnDebugSerial<T>(IEnumerable<T> list, Action<T> callback)
+        public static void ExecureParallelOnDebugSerial<T>(this IEnumerable<T> list, Action<T> callback)
         {
             ExecureParallelOnDebugSerial(list, i => { callback(i); return true; });
         }
-        public static void ExecureParallelOnDebugSerial<T>(IEnumerable<T> list, Func<T, bool> callback)
+        public static void ExecureParallelOnDebugSerial<T>(this IEnumerable<T> list, Func<T, bool> callback)
         {
             if (Debugger.IsAttached && !CommandLineArgument.ContainsKey("parallel")
                 ||

@@ -30,6 +30,9 @@ namespace de.BrileTia.PIM.Tools
         internal static Settings CurrentSettings { get; private set; }
         internal static User CurrentUser { get; private set; }
         internal static HashSet<long> CurrentUserSupplierAccessLimit { get; private set; }
+        /// <summary>The current database handler, under the names some tools use.</summary>
+        public abstract class CurrentConnection : de.BrileTia.Data.MySqlConnector.MySqlHandler { private CurrentConnection() : base(false) { } }
+        public abstract class CurrentDBConnection : de.BrileTia.Data.MySqlConnector.MySqlHandler { private CurrentDBConnection() : base(false) { } }
 
 
         [STAThread]

@@ -51,7 +51,23 @@ namespace de.BrileTia.Core
         }
 
         public int CurrentPercentage => Max <= 0 ? 0 : (int)Math.Min(100, Value * 100 / Max);
-        public bool IsCanceled { get; set; }
+        private bool _IsCanceled;
+
+        /// <summary>With CanCancel, Escape pressed on an interactive console cancels.</summary>
+        public bool CanCancel { get; set; }
+
+        public bool IsCanceled
+        {
+            get
+            {
+                if (!_IsCanceled && CanCancel && !Console.IsInputRedirected && Console.KeyAvailable && Console.ReadKey(true).Key == ConsoleKey.Escape)
+                {
+                    _IsCanceled = true;
+                }
+                return _IsCanceled;
+            }
+            set => _IsCanceled = value;
+        }
         public bool IsIndeterminate { get; set; }
         public long Max { get; set; }
         public bool PrintMessageOn100Percent { get; set; }

@@ -9,6 +9,10 @@ namespace de.BrileTia.Core
     {
         public static T FindItem<T>(this IEnumerable<T> items, Func<T, bool> predicate)
         {
+            if (items == null)
+            {
+                return default;
+            }
             foreach (var item in items)
             {
                 if (predicate(item))
@@ -31,8 +35,13 @@ namespace de.BrileTia.Core
             return false;
         }
 
+        /// <summary>True for no items, and for no list at all (null).</summary>
         public static bool IsEmpty(this IEnumerable items)
         {
+            if (items == null)
+            {
+                return true;
+            }
             if (items is ICollection c)
             {
                 return c.Count == 0;

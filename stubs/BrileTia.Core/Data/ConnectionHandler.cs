@@ -10,7 +10,7 @@ using de.BrileTia.Data.SQL.Builder;
 
 namespace de.BrileTia.Data
 {
-    public abstract class ConnectionHandlerBase<TConnection, TCommand, TDataReader, TTransaction, TConnectionStringBuilder>
+    public abstract partial class ConnectionHandlerBase<TConnection, TCommand, TDataReader, TTransaction, TConnectionStringBuilder>
         where TConnection : DbConnection, new()
         where TCommand : DbCommand, new()
         where TDataReader : DbDataReader
@@ -30,17 +30,30 @@ namespace de.BrileTia.Data
 
         public virtual int ConnectionCount => 1;
 
+        /// <summary>Raised for each command made, before it runs (e.g. to set its CommandTimeout).</summary>
+        public event EventHandler<CommandCreationEventArgs> CommandCreation;
+
+        public class CommandCreationEventArgs : EventArgs
+        {
+            public CommandCreationEventArgs(TCommand dbCommand)
+            {
+                DbCommand = dbCommand;
+            }
+
+            public TCommand DbCommand { get; }
+        }
+
         protected abstract TConnectionStringBuilder GetConnectionStringBuilder();
 
-        /// <summary>Opens ConnectionCount connections; reports (index, count) after each.</summary>
-        public void Connect(Action<int, int> connected = null)
+        /// <summary>Opens ConnectionCount connections; hands (index, connection) to connected after each opens.</summary>
+        public void Connect(Action<int, TConnection> connected = null)
         {
             while (openCount < ConnectionCount)
             {
                 var connection = new TConnection { ConnectionString = GetConnectionStringBuilder().ConnectionString };
                 connection.Open();
                 connections.Add(connection);
-                connected?.Invoke(openCount, ConnectionCount);
+                connected?.Invoke(openCount, connection);
                 openCount++;
             }
         }
@@ -61,6 +74,7 @@ namespace de.BrileTia.Data
                         parameter.Value = p.Value ?? DBNull.Value;
                         cmd.Parameters.Add(parameter);
                     }
+                    CommandCreation?.Invoke(this, new CommandCreationEventArgs(cmd));
                     return run(cmd);
                 }
             }
@@ -112,26 +126,79 @@ namespace de.BrileTia.Data
             });
         }
 
+        /// <summary>Runs the command and hands its reader to read.</summary>
+        public T ExecuteReader<T>(Command command, Func<TDataReader, T> read)
+        {
+            return Use(command, cmd =>
+            {
+                using (var reader = (TDataReader)cmd.ExecuteReader())
+                {
+                    return read(reader);
+                }
+            });
+        }
+
         public T ExecuteMapSingle<T>(Command command) where T : MappableObject, new()
         {
             var list = ExecuteMapAll<List<T>, T>(command);
             return list.Count > 0 ? list[0] : null;
         }
+
+        /// <summary>Maps the rows one by one; stops when the callback returns false.</summary>
+        public void ExecuteMap<T>(Command command, Func<T, bool> row) where T : MappableObject, new()
+        {
+            Use(command, cmd =>
+            {
+                using (var reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var item = new T();
+                        item.Map(new ColumnValueSource(reader), MapConversionFlags.Convert);
+                        if (!row(item))
+                        {
+                            break;
+                        }
+                    }
+                }
+                return 0;
+            });
+        }
+
+        /// <summary>Hands the open reader of the command to the callback.</summary>
+        public void ExecuteReader(Command command, Action<TDataReader> read)
+        {
+            Use(command, cmd =>
+            {
+                using (var reader = (TDataReader)cmd.ExecuteReader())
+                {
+                    read(reader);
+                }
+                return 0;
+            });
+        }
     }
 
-    /// <summary>Runs commands on the current handler.</summary>
-    public static class ConnectionHandler<TConnection, TCommand, TDataReader, TTransaction, TConnectionStringBuilder>
+    /// <summary>Runs commands on the current handler; the base of the handlers (ImportTool casts MySqlHandler.Current to it).</summary>
+    public abstract partial class ConnectionHandler<TConnection, TCommand, TDataReader, TTransaction, TConnectionStringBuilder> : ConnectionHandlerBase<TConnection, TCommand, TDataReader, TTransaction, TConnectionStringBuilder>
         where TConnection : DbConnection, new()
         where TCommand : DbCommand, new()
         where TDataReader : DbDataReader
         where TTransaction : DbTransaction
         where TConnectionStringBuilder : DbConnectionStringBuilder
     {
+        protected ConnectionHandler(bool setCurrent)
+            : base(setCurrent)
+        {
+        }
+
         public static ConnectionHandlerBase<TConnection, TCommand, TDataReader, TTransaction, TConnectionStringBuilder> Current { get; internal set; }
 
         public static long SqlExecuteNonQuery(Command command) => Current.ExecuteNonQuery(command);
         public static T SqlExecuteScalar<T>(Command command) => Current.ExecuteScalar<T>(command);
         public static T SqlExecuteMapSingle<T>(Command command) where T : MappableObject, new() => Current.ExecuteMapSingle<T>(command);
+        public static void SqlExecuteMap<T>(Command command, Func<T, bool> row) where T : MappableObject, new() => Current.ExecuteMap(command, row);
+        public static void SqlExecuteReader(Command command, Action<TDataReader> read) => Current.ExecuteReader(command, read);
 
         public static TList SqlExecuteMapAll<TList, T>(Command command)
             where TList : ICollection<T>, new()
@@ -145,11 +212,12 @@ namespace de.BrileTia.Data
     using global::MySqlConnector;
 
     /// <summary>Runs commands on the current MySQL handler.</summary>
-    public static class ConnectionHandler
+    public static partial class ConnectionHandler
     {
         public static long SqlExecuteNonQuery(Command command) => ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteNonQuery(command);
         public static T SqlExecuteScalar<T>(Command command) => ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteScalar<T>(command);
         public static T SqlExecuteMapSingle<T>(Command command) where T : MappableObject, new() => ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteMapSingle<T>(command);
+        public static void SqlExecuteMap<T>(Command command, Func<T, bool> row) where T : MappableObject, new() => ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteMap(command, row);
 
         public static TList SqlExecuteMapAll<TList, T>(Command command)
             where TList : ICollection<T>, new()
@@ -162,7 +230,7 @@ namespace de.BrileTia.Data.MySqlConnector
 {
     using global::MySqlConnector;
 
-    public abstract class MySqlHandler : ConnectionHandlerBase<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>
+    public abstract class MySqlHandler : ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>
     {
         protected MySqlHandler(bool setCurrent)
             : base(setCurrent)
@@ -176,6 +244,9 @@ namespace de.BrileTia.Data.MySqlConnector
         public static long SqlExecuteNonQuery(Command command) => Current.ExecuteNonQuery(command);
         public static T SqlExecuteScalar<T>(Command command) => Current.ExecuteScalar<T>(command);
         public static T SqlExecuteMapSingle<T>(Command command) where T : MappableObject, new() => Current.ExecuteMapSingle<T>(command);
+        public static void SqlExecuteReader(Command command, Action<MySqlDataReader> read) => Current.ExecuteReader(command, read);
+        public static void SqlExecuteMap<T>(Command command, Func<T, bool> row) where T : MappableObject, new() => Current.ExecuteMap(command, row);
+        public static T SqlExecuteReader<T>(Command command, Func<MySqlDataReader, T> read) => Current.ExecuteReader(command, read);
 
         public static TList SqlExecuteMapAll<TList, T>(Command command)
             where TList : ICollection<T>, new()

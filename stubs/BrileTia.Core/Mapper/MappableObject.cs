@@ -64,6 +64,21 @@ namespace de.BrileTia.Core.Mapper
             return withTableName ? $"`{map.TableName}`.`{field.Name}`" : field.Name;
         }
 
+        public static string GetFieldByPropertyName(Type type, string propertyName, bool withTableName = false)
+        {
+            var map = GetMap(type);
+            var field = map.GetField(propertyName);
+            return withTableName ? $"`{map.TableName}`.`{field.Name}`" : field.Name;
+        }
+
+        /// <summary>The objects run their commands on the current MySQL handler (Merkmal.SqlExecuteMapAll...).</summary>
+        public static long SqlExecuteNonQuery(Command command) => de.BrileTia.Data.ConnectionHandler.SqlExecuteNonQuery(command);
+
+        public static TList SqlExecuteMapAll<TList, T>(Command command)
+            where TList : ICollection<T>, new()
+            where T : MappableObject, new()
+            => de.BrileTia.Data.ConnectionHandler.SqlExecuteMapAll<TList, T>(command);
+
         public static object ConvertValue(object value, Type type)
         {
             if (value == null || value is DBNull)
@@ -111,6 +126,8 @@ namespace de.BrileTia.Core.Mapper
             }
         }
 
+        public Dictionary<string, object> GetValues() => GetValues(MapConversionFlags.Convert, true);
+
         public Dictionary<string, object> GetValues(bool includePrimaryKeys) => GetValues(MapConversionFlags.Convert, includePrimaryKeys);
 
         /// <summary>The column values to write (enums as numbers).</summary>
@@ -145,9 +162,22 @@ namespace de.BrileTia.Core.Mapper
 
         public InsertIntoBuilder ToInsertBuilder() => ToInsertBuilder(false);
 
+        /// <summary>INSERT of the values; without includePrimaryKeys only a single (generated) key is left out, the parts of a composite key are written.</summary>
         public InsertIntoBuilder ToInsertBuilder(bool includePrimaryKeys)
         {
-            return new InsertIntoBuilder { TableName = new TableName(GetTableName()), Values = ToKeyValuePairs(includePrimaryKeys) };
+            return new InsertIntoBuilder { TableName = new TableName(GetTableName()), Values = ToKeyValuePairs(includePrimaryKeys || GetMap().PrimaryKeys.Count() > 1) };
+        }
+
+        /// <summary>The spelling with useCurrentState: the values as they are now, keys included unless told otherwise.</summary>
+        public InsertIntoBuilder ToInsertBuilder(bool includePrimaryKeys = true, bool useCurrentState = false)
+        {
+            return ToInsertBuilder(includePrimaryKeys);
+        }
+
+        /// <summary>The spelling with insertIgnoresDuplicateKey: INSERT IGNORE.</summary>
+        public InsertIntoBuilder ToInsertBuilder(bool insertIgnoresDuplicateKey, bool includePrimaryKeys = false, bool useCurrentState = false)
+        {
+            return insertIgnoresDuplicateKey ? ToInsertIgnoreBuilder(includePrimaryKeys) : ToInsertBuilder(includePrimaryKeys);
         }
 
         public InsertIntoBuilder ToInsertIgnoreBuilder(bool includePrimaryKeys = false)
@@ -174,14 +204,20 @@ namespace de.BrileTia.Core.Mapper
         /// <summary>Insert that fails on string values longer than their MaxStringLength.</summary>
         public InsertIntoBuilder ToVerifiedInsertBuilder(bool includePrimaryKeys = false)
         {
-            foreach (var field in GetMap().Fields)
+            ValidateStringLengths(this);
+            return ToInsertBuilder(includePrimaryKeys);
+        }
+
+        /// <summary>Throws ValidateStringLengthException for the first string value longer than its MaxStringLength.</summary>
+        public static void ValidateStringLengths(MappableObject mo)
+        {
+            foreach (var field in mo.GetMap().Fields)
             {
-                if (field.MaxStringLength > 0 && field.Property.GetValue(this) is string s && s.Length > field.MaxStringLength)
+                if (field.MaxStringLength > 0 && field.Property.GetValue(mo) is string s && s.Length > field.MaxStringLength)
                 {
                     throw new ValidateStringLengthException(field, s);
                 }
             }
-            return ToInsertBuilder(includePrimaryKeys);
         }
 
         private IWhereBuilder PrimaryKeyWhere()
@@ -195,9 +231,12 @@ namespace de.BrileTia.Core.Mapper
             return where;
         }
 
-        public UpdateBuilder ToUpdateBuilder()
+        public UpdateBuilder ToUpdateBuilder() => ToUpdateBuilder(false);
+
+        /// <summary>Update of the row by its primary key (the key columns are set too when includePrimaryKeys).</summary>
+        public UpdateBuilder ToUpdateBuilder(bool includePrimaryKeys)
         {
-            return new UpdateBuilder { TableName = new TableName(GetTableName()), SetList = ToKeyValuePairs(false), Where = PrimaryKeyWhere() };
+            return new UpdateBuilder { TableName = new TableName(GetTableName()), SetList = ToKeyValuePairs(includePrimaryKeys), Where = PrimaryKeyWhere() };
         }
 
         public DeleteBuilder ToDeleteBuilder()
@@ -215,10 +254,25 @@ namespace de.BrileTia.Core.Mapper
             }
             return copy;
         }
+
+        /// <summary>Merges source into target: every mapped non-key property that is empty in target (null, or a blank text) takes the value of source.</summary>
+        public static void Merge(MappableObject target, MappableObject source)
+        {
+            foreach (var field in target.GetMap().Fields.Where(f => !f.IsPrimaryKey && f.Property.CanRead && f.Property.CanWrite))
+            {
+                var value = field.Property.GetValue(target);
+                if (value == null || (value is string s && string.IsNullOrWhiteSpace(s)))
+                {
+                    var sourceValue = field.Property.DeclaringType.IsInstanceOfType(source) ? field.Property.GetValue(source) : null;
+                    if (sourceValue != null)
+                        field.Property.SetValue(target, sourceValue);
+                }
+            }
+        }
     }
 
     [Serializable]
-    public abstract class MappableNotifyBase : MappableObject, INotifyPropertyChanged
+    public abstract class MappableNotifyBase : MappableObject, INotifyPropertyChanged, IMappableNotifyPropertyChanged
     {
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;

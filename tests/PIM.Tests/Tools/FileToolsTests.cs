@@ -1,11 +1,9 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace de.BrileTia.PIM.Tests.Tools
@@ -64,8 +62,8 @@ namespace de.BrileTia.PIM.Tests.Tools
             File.WriteAllText(Path.Combine(dir, "sub", "b.jpg"), "abc");
             File.WriteAllText(Path.Combine(dir, "c.jpg"), "xyz");
 
-            // The J/N question is read with Console.ReadKey, which Mono answers only from a terminal: run it in one (script).
-            var run = RunInTerminal("[J/N]", "J", "command=DuplicateImageFinder", "path=" + dir);
+            // The J/N question is read with Console.ReadKey, which Mono answers only from a terminal.
+            var run = PimToolsRun.RunInTerminal(new[] { "command=DuplicateImageFinder", "path=" + dir }, PimToolsRun.Step.Keys("[J/N]", "J"));
 
             Assert.True(run.ExitCode == 0, run.Output);
             Assert.Contains("2   900150983CD24FB0D6963F7D28E17F72", run.Output);
@@ -127,50 +125,6 @@ namespace de.BrileTia.PIM.Tests.Tools
                 .Select(f => f.Substring(dir.Length + 1).Replace('\\', '/'))
                 .OrderBy(f => f, StringComparer.Ordinal)
                 .ToArray();
-        }
-
-        /// <summary>
-        /// Like PimToolsRun.RunWithInput, but in a terminal (script), answered as a terminal and a user would:
-        /// Mono's cursor query (ESC[6n) gets a position, the answer is typed once the prompt shows. At most 60 s.
-        /// </summary>
-        private static (int ExitCode, string Output) RunInTerminal(string prompt, string answer, params string[] args)
-        {
-            var command = "stty cols 120 rows 40; TERM=xterm timeout 60 mono PimToolsRunner.exe " + string.Join(" ", args.Select(a => "'" + a + "'"));
-            var info = new ProcessStartInfo("script", "-qec \"" + command + "\" /dev/null")
-            {
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            using (var p = Process.Start(info))
-            {
-                var output = new StringBuilder();
-                var buffer = new char[4096];
-                int n, queriesAnswered = 0;
-                var answered = false;
-                while (output.Length < 100000 && (n = p.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
-                {
-                    output.Append(buffer, 0, n);
-                    var text = output.ToString();
-                    for (var queries = Regex.Matches(text, @"\x1b\[6n").Count; queriesAnswered < queries; queriesAnswered++)
-                    {
-                        p.StandardInput.Write("\x1b[1;1R");
-                    }
-                    if (!answered && text.Contains(prompt))
-                    {
-                        p.StandardInput.Write(answer);
-                        answered = true;
-                    }
-                    p.StandardInput.Flush();
-                }
-                if (!p.WaitForExit(90000))
-                {
-                    p.Kill();
-                    return (-1, output.ToString());
-                }
-                return (p.ExitCode, output.ToString());
-            }
         }
     }
 }

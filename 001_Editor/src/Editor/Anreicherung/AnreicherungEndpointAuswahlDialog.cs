@@ -15,6 +15,7 @@ using de.BrileTia.UI.Utilities;
 
 namespace de.BrileTia.PIM.Editor.Anreicherung
 {
+    using Objects = de.BrileTia.PIM.Objects;
     internal class AnreicherungEndpointAuswahlDialog : AuswahlDialog<Objects.Anreicherung.AnreicherungEndpoint>
     {
         public AnreicherungEndpointAuswahlDialog() : base(AppEx.AppFindString("endpoint"), false, WindowStartupLocation.CenterOwner, true)

@@ -6,6 +6,7 @@ using MySqlConnector;
 
 namespace de.BrileTia.PIM.Editor.Anreicherung
 {
+    using Objects = de.BrileTia.PIM.Objects;
     class AnreicherungEndpointEditListViewModel : ListEditViewModel<Objects.Anreicherung.AnreicherungEndpoint, long>
     {
         protected override Objects.Anreicherung.AnreicherungEndpoint GetNewAddItem(ITransactionCommandExecutor<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction> ctpair)

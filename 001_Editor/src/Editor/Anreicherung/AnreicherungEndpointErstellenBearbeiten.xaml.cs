@@ -12,6 +12,7 @@ using de.BrileTia.UI.Dialogs;
 
 namespace de.BrileTia.PIM.Editor.Anreicherung
 {
+    using Objects = de.BrileTia.PIM.Objects;
     /// <summary>
     /// Interaktionslogik für AnreicherungEndpointErstellenBearbeiten.xaml
     /// </summary>

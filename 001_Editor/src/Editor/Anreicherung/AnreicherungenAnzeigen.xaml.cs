@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using de.BrileTia.Core;
 using de.BrileTia.Core.UI;
+using de.BrileTia.PIM.Editor.Anreicherung.AnreicherungenConfig;
 using de.BrileTia.Metro.Dialogs;
 
 namespace de.BrileTia.PIM.Editor.Anreicherung

@@ -3,6 +3,8 @@ using de.BrileTia.Core.UI;
 
 namespace de.BrileTia.PIM.Editor.Anreicherung
 {
+    using Objects = de.BrileTia.PIM.Objects;
+    using Data = de.BrileTia.Data;
     /// <summary>
     /// Interaktionslogik für AnreicherungenFehlendeGTINsControl.xaml
     /// </summary>

@@ -4,14 +4,17 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using de.BrileTia.Core;
+using de.BrileTia.Core.Mapper;
 using de.BrileTia.Core.UI;
 using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.Metro.Dialogs;
 using de.BrileTia.PIM.Editor.Stammdaten;
 using de.BrileTia.PIM.Objects;
+using de.BrileTia.UI;
 using de.BrileTia.UI.AppHandling;
 using de.BrileTia.UI.Converter;
 using MahApps.Metro.IconPacks;
+using PimHandlerBase = de.BrileTia.Data.ConnectionHandler<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction, MySqlConnector.MySqlConnectionStringBuilder>;
 
 namespace de.BrileTia.PIM.Editor.AuswahlBearbeitenInfos
 {
@@ -63,7 +66,7 @@ namespace de.BrileTia.PIM.Editor.AuswahlBearbeitenInfos
 								 {
 									 ctpair.ExecuteNonQuery(( new UpdateBuilder
 									 {
-										 SetList = KeyValuePair.FromMappableObject<Document>("Lieferant", lad.SelectedItem, true),
+										 SetList = KeyValuePair.FromMappableObject<Document>("Lieferant", lad.SelectedItem.ID, true),
 										 TableName = TableName.FromMappableObject<Document>(),
 										 Where = FieldValueComparer.FromMappableObject<Document>("Lieferant", Operator.Equal, item.ID, true)
 									 }));

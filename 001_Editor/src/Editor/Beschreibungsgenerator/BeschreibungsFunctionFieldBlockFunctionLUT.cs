@@ -7,6 +7,8 @@ using de.BrileTia.PIM.Objects;
 using de.BrileTia.UI.Controls;
 using de.BrileTia.UI.WPF;
 using de.BrileTia.UI.WPF.Objects;
+using de.BrileTia.UI;
+using BaseDB = de.BrileTia.Data.MySqlConnector.MySqlHandler;
 using MySqlConnector;
 using System;
 using System.Collections.Generic;

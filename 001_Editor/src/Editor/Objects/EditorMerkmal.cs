@@ -79,7 +79,7 @@ public class EditorMerkmal : Merkmal, ISelectableIDObject, IIDObject, ISelectabl
           Field.FromMappableObject<SupplierCount>(nameof(Lieferant.ID)),
           Field.FromMappableObject<SupplierCount>(nameof(Lieferant.ShortCutIM32)),
           Field.FromMappableObject<SupplierCount>(nameof(Lieferant.Description)),
-          new Count(MappableObject.GetFieldByPropertyName<Lieferant>(nameof(Lieferant.ID))).Alias<Count, SupplierCount>(nameof(SupplierCount.UsedCount)),
+          new Count(MappableObject.GetFieldByPropertyName<Lieferant>(nameof(Lieferant.ID))) { Alias = MappableObject.GetFieldByPropertyName<SupplierCount>(nameof(SupplierCount.UsedCount)) },
         };
         qb.From = new SubqueryField()
         {

@@ -466,7 +466,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                         {
                             Fields = Count.All,
                             From = TableName.FromMappableObject<VariationsMerkmal>(),
-                            Where = FieldComparer.FromMappableObject<ArtikelVariation, VariationsMerkmal>(nameof(IDObject.ID), Operator.Equal, nameof(MerkmalForeignKey.ForeignKey))
+                            Where = FieldComparer.FromMappableObject<ArtikelVariation, VariationsMerkmal>(nameof(IDObject.ID), Operator.Equal, nameof(HasMerkmalBase.ForeignKey))
                         },
                         Alias = MappableObject.GetFieldByPropertyName<ArtikelVariation>(nameof(ArtikelVariation.AnzahlMerkmale))
                     }

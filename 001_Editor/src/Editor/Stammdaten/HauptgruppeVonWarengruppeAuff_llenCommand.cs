@@ -11,7 +11,6 @@ using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.Infoman.DBA;
 using de.BrileTia.Metro.Dialogs;
 using de.BrileTia.PIM.Data;
-using de.BrileTia.PIM.Data.SQL.Builder;
 using de.BrileTia.PIM.Editor.Objects;
 using de.BrileTia.PIM.Objects;
 using static de.BrileTia.UI.AppEx;

@@ -1,4 +1,5 @@
 using static de.BrileTia.Core.Data.Excel;
+using de.BrileTia.Core;
 using de.BrileTia.Core.IO;
 using de.BrileTia.Core.Mapper;
 using de.BrileTia.Core.UI;
@@ -7,6 +8,7 @@ using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.Infoman.DBA;
 using de.BrileTia.Metro.Dialogs;
 using de.BrileTia.PIM.Data;
+using de.BrileTia.PIM.Editor.Anreicherung;
 using de.BrileTia.PIM.Editor.Objects;
 using de.BrileTia.PIM.Editor.Stammdaten;
 using de.BrileTia.PIM.Objects;
@@ -192,7 +194,7 @@ namespace de.BrileTia.PIM.Editor
                     {
                         try
                         {
-                            ImportItem item = null;
+                            Anreicherung.ImportItem item = null;
                             var cancel = false;
                             ProgressDialog.Show((pdlg, d) =>
                             {
@@ -211,7 +213,7 @@ namespace de.BrileTia.PIM.Editor
                                     return;
                                 }
 
-                                item = new ImportItem(p.GTIN, format, p.Daten);
+                                item = new Anreicherung.ImportItem(p.GTIN, format, p.Daten);
                                 FillImportItemFromRow(item, format);
                                 TryToCompleteImportItem(item);
                             });
@@ -274,7 +276,7 @@ namespace de.BrileTia.PIM.Editor
         }
 
         protected override bool AddLimitToSelectBuilder => false;
-        private void FillImportItemFromRow(ImportItem item, FileFormatInfos format)
+        private void FillImportItemFromRow(Anreicherung.ImportItem item, FileFormatInfos format)
         {
             // Artikel
             item.Lieferant.ShortCutIM32 = item.TryGetValueFromRow<string>(format.LieferantColumn);
@@ -378,7 +380,7 @@ namespace de.BrileTia.PIM.Editor
             newitem.MerkmalID = mm.ID;
             return newitem;
         }
-        private void Import(ImportItem item)
+        private void Import(Anreicherung.ImportItem item)
         {
             ConnectionHandler.SqlUseTransaction(ctpair =>
             {
@@ -438,7 +440,7 @@ namespace de.BrileTia.PIM.Editor
             mm.ID = ctpair.ExecuteNonQuery(mm.ToInsertBuilder());
         }
 
-        private void TryToCompleteImportItem(ImportItem item)
+        private void TryToCompleteImportItem(Anreicherung.ImportItem item)
         {
             // Sucht nach Lieferant/Artikel/MM wenn neu
             FindBasedOnFields<LieferantBase>(item.Lieferant, o => item.Lieferant = o, nameof(Lieferant.ShortCutIM32), nameof(Lieferant.Description));
@@ -490,7 +492,7 @@ namespace de.BrileTia.PIM.Editor
                     Field.FromMappableObject<EditorAnreicherungResult, AnreicherungFehlendeGTINGroup>(nameof(EditorAnreicherungResult.FormatName), nameof(AnreicherungFehlendeGTINGroup.Format)),
                     new Comparer()
                     {
-                        Left = Count.FromMappableObject<ArtikelVariation>(nameof(MappableObject.ID)),
+                        Left = Count.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.ID)),
                         Operator = DatabaseTypes.Database.Types.Operator.GreaterThen,
                         Right = new ValueField(0),
                         Alias = MappableObject.GetFieldByPropertyName<AnreicherungFehlendeGTINGroup>(nameof(AnreicherungFehlendeGTINGroup.VariationWithGTINExists))

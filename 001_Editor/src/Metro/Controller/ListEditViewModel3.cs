@@ -45,7 +45,7 @@ namespace de.BrileTia.PIM.Editor
                 From = TableName.FromMappableObject<DocumentType>(),
             };
             PimStringHelper.AddPimStringSelect<DocumentType>(sle, nameof(DocumentType.BezeichnungStringID), nameof(DocumentType.BezeichnungString));
-            PimStringHelper.AddStringValueSearch<DocumentType>(sle, "DocumentType", SearchText);
+            PimStringHelper.AddStringValueSearch<DocumentType>(sle, nameof(DocumentType.BezeichnungString), SearchText);
             return sle;
         }
 
@@ -119,7 +119,7 @@ namespace de.BrileTia.PIM.Editor
                 From = TableName.FromMappableObject<MerkmalType>(),
             };
             PimStringHelper.AddPimStringSelect<MerkmalType>(sle, nameof(MerkmalType.StringSetID), nameof(MerkmalType.DefaultPimString));
-            PimStringHelper.AddStringValueSearch<DocumentType>(sle, "DocumentType", SearchText);
+            PimStringHelper.AddStringValueSearch<MerkmalType>(sle, nameof(MerkmalType.DefaultPimString), SearchText);
             return sle;
         }
 

@@ -251,7 +251,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 			var fields = new FieldCollection
 			{
 				Field.FromMappableObject<ArtikelVariation, LieferanenfarbenBulkGruppe>(nameof(ArtikelVariation.Lieferantfarbe), nameof(LieferanenfarbenBulkGruppe.Farbe)),
-				Count.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.Lieferantfarbe)).Alias<Count, LieferanenfarbenBulkGruppe>("UsedCount")
+				AliasExtension.Alias<Count, LieferanenfarbenBulkGruppe>(Count.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.Lieferantfarbe)), "UsedCount")
 			};
 			var sb = new SelectBuilder
 			{

@@ -17,8 +17,8 @@ namespace de.BrileTia.PIM.Editor
     using Core.Mapper;
     using Core.Threading;
     using Core.UI;
-    using Data;
-    using Data.SQL.Builder;
+    using de.BrileTia.Data;
+    using de.BrileTia.Data.SQL.Builder;
     using Metro.Dialogs;
     using MySqlConnector;
 

@@ -47,8 +47,8 @@ namespace de.BrileTia.PIM.Editor.Controls
             var _this = ((RatingDisplay)d);
 
             var letter = _this.Rating.HasValue && _this.MaxRating.HasValue
-                ? Objects.Rating.RatingToString(_this.Rating.Value, _this.MaxRating.Value)
-                : Objects.Rating.WorstRating;
+                ? PIM.Objects.Rating.RatingToString(_this.Rating.Value, _this.MaxRating.Value)
+                : PIM.Objects.Rating.WorstRating;
 
             var brush = RatingBrushes.FindItem(i => i.Name == letter);
             if (brush != null)

@@ -25,6 +25,6 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport.IO
         public static readonly int MM8LieferantLT = Excel.ExcelColumnToArrayIndex("T");
         public static readonly int MM9SaisonKT = Excel.ExcelColumnToArrayIndex("U");
         public static readonly int MM9SaisonLT = Excel.ExcelColumnToArrayIndex("V");
-        public static readonly int Zusatztext = Excel.ExcelColumnToArrayIndex("D");
+        public static readonly int Zusatztext = Excel.ExcelColumnToArrayIndex("C");
     }
 }

@@ -3,7 +3,7 @@ using de.BrileTia.Core.Mapper;
 namespace de.BrileTia.PIM.Objects
 {
     /// <summary>Ein Datensatz mit der ID als Primärschlüssel; gleich sind zwei Objekte desselben Typs mit derselben ID.</summary>
-    public abstract class IDObject : MappableNotifyBase
+    public abstract class IDObject : MappableNotifyBase, IIDObject
     {
         private long _ID;
 

@@ -12,7 +12,7 @@ namespace de.BrileTia.PIM.Objects
         }
 
         /// <summary>Der Bildtyp einer Datei nach ihrer Endung, null wenn kein bekannter.</summary>
-        public static ImageType? FindType(string path)
+        public static ImageType? FindType(this string path)
         {
             var ext = Path.GetExtension(path);
             if (string.Equals(ext, ".jpg", StringComparison.OrdinalIgnoreCase) || string.Equals(ext, ".jpeg", StringComparison.OrdinalIgnoreCase))

@@ -40,7 +40,7 @@ namespace de.BrileTia.PIM.Objects
 
         [Mappable]
         [Relation(typeof(MerkmalTypeBase), nameof(ID))]
-        public long MerkmalTypeID
+        public virtual long MerkmalTypeID
         {
             get { return _MerkmalTypeID; }
             set

@@ -13,7 +13,7 @@ namespace de.BrileTia.PIM.Objects
     public abstract class PictureBase : IDAddedChangedObject, IDisposable
     {
         private Stream _DataSteam;
-        private long _ForeignKey;
+        private long? _ForeignKey;
         private int _Index;
         private bool _IstHauptbild;
         private string _Name;
@@ -31,7 +31,7 @@ namespace de.BrileTia.PIM.Objects
         }
 
         [Mappable]
-        public virtual long ForeignKey
+        public virtual long? ForeignKey
         {
             get { return _ForeignKey; }
             set

@@ -3,7 +3,7 @@ using de.BrileTia.Core.Mapper;
 namespace de.BrileTia.PIM.Objects
 {
     [TableName("VariationPicture")]
-    public class VariationPicture : PictureBase
+    public class VariationPicture : PictureBase, IEnableable
     {
         private long? _GTINBildGTIN;
         private bool _IsEnabled = true;
@@ -32,7 +32,7 @@ namespace de.BrileTia.PIM.Objects
 
         [Mappable]
         [Relation(typeof(ArtikelVariationBase), nameof(ID))]
-        public override long ForeignKey
+        public override long? ForeignKey
         {
             get { return base.ForeignKey; }
             set { base.ForeignKey = value; }

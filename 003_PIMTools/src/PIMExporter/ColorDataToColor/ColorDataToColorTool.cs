@@ -37,7 +37,7 @@ namespace de.BrileTia.PIM.Tools.ColorDataToColor
             selectBuilder.From = TableName.FromMappableObject<MerkmalBase>();
             selectBuilder.Where = FieldValueComparer.FromMappableObject<MerkmalBase>(MerkmalBase.Fields.DataType.Name, Operator.Equals, MerkmalDataType.Collection);
 
-            var merkmale = MySqlHandler.Current.SqlExecuteMapAll<List<MerkmalBase>, MerkmalBase>(selectBuilder);
+            var merkmale = MySqlHandler.SqlExecuteMapAll<List<MerkmalBase>, MerkmalBase>(selectBuilder);
             int i = 0;
 
             Parallel.ForEach(merkmale, new ParallelOptions() { MaxDegreeOfParallelism = MySqlHandler.Current.ConnectionCount * 2 },
@@ -54,7 +54,7 @@ namespace de.BrileTia.PIM.Tools.ColorDataToColor
                     byte bByte = item.Data[2];
                     Color color = new Color(rByte, gByte, bByte);
                     
-                    MySqlHandler.Current.SqlExecuteNonQuery(new UpdateBuilder()
+                    MySqlHandler.SqlExecuteNonQuery(new UpdateBuilder()
                     {
                         SetList = new KeyValuePairCollection()
                         {

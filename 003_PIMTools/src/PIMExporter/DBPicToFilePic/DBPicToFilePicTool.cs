@@ -29,10 +29,10 @@ namespace de.BrileTia.PIM.Tools.DBPicToFIlePic
             var selectBuilderCount = selectBuilder.Clone();
             selectBuilderCount.Fields = Count.All;
 
-            int count = MySqlHandler.Current.SqlExecuteScalar<int>(selectBuilderCount);
+            int count = MySqlHandler.SqlExecuteScalar<int>(selectBuilderCount);
 
             using (PimConsoleProgress progress = new PimConsoleProgress(count))
-                MySqlHandler.Current.SqlExecuteReader(selectBuilder, reader =>
+                MySqlHandler.SqlExecuteReader(selectBuilder, reader =>
                  {
                      while(reader.Read())
                      {

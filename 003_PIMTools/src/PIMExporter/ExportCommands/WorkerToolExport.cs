@@ -1,4 +1,5 @@
 using de.BrileTia.Data.SQL.Builder;
+using de.BrileTia.Infoman.DBA;
 using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Objects;
 using de.BrileTia.PIM.Tools;

@@ -20,7 +20,7 @@ namespace de.BrileTia.PIM.Tools.LabelAndSeriesToNonLocalizedMerkmal
 
 		public override bool Execute(bool isCommandLineStart, string[] args)
 		{
-			long landID = (long)ImportTool.SelectLand();
+			long landID = CommandLineHelper.SelectLand().ID;
 			Console.WriteLine();
 
 			ToNonLocalized(MERKMALTYPE.MERKMALTYPE_LABEL, landID);

@@ -5,7 +5,7 @@ using de.BrileTia.PIM.Objects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static de.BrileTia.PIM.Data.DBInteraction;
+using static de.BrileTia.Data.MySqlConnector.MySqlHandler;
 using static System.Console;
 
 namespace de.BrileTia.PIM.Tools.RemoveDuplicateMerkamle

@@ -30,6 +30,7 @@ using System.Windows.Forms;
 using System.Windows.Threading;
 
 using FileAccess = System.IO.FileAccess;
+using DBObject = de.BrileTia.PIM.Objects.IDAddedChangedObject;
 using DbHandler = de.BrileTia.Data.ConnectionHandler<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction, MySqlConnector.MySqlConnectionStringBuilder>;
 
 namespace de.BrileTia.PIM.Tools.Import;
@@ -154,7 +155,7 @@ public class ImportTool : ToolBase
             {
                 ImportStats stats;
                 var failedFile = Path.Combine(Path.GetDirectoryName(filename),
-                    "failed_" + Path.GetFileNameWithoutExtension(filename) + "." +
+                    "failed_" + Path.GetFileNameWithoutExtension(filename) +
                     Path.GetExtension(filename));
 
                 Console.WriteLine("lesen...");

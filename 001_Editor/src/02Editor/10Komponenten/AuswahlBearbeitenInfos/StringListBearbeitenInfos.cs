@@ -59,7 +59,7 @@ namespace de.BrileTia.PIM.Editor.AuswahlBearbeitenInfos
             }
         }
 
-        public StringListBearbeitenInfos(long? setid, Data.ITransactionCommandExecutor<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction> connectionTransactionPair) :
+        public StringListBearbeitenInfos(long? setid, de.BrileTia.Data.ITransactionCommandExecutor<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction> connectionTransactionPair) :
            base(new Stammdaten.StringListEditViewModel(setid, connectionTransactionPair, false))
         {
 

@@ -59,10 +59,10 @@ namespace de.BrileTia.PIM.Editor.Stammdaten {
             };
 
             if (LieferantFilter != null) {
-                whereClause.Add(FieldValueComparer.FromMappableObject<Lieferant>(nameof(Lieferant.ID), Data.SQL.Builder.Operator.Equals, LieferantFilter.ID));
+                whereClause.Add(FieldValueComparer.FromMappableObject<Lieferant>(nameof(Lieferant.ID), Operator.Equals, LieferantFilter.ID));
             }
             if (!Blacklist.IsEmpty()) {
-                whereClause.Add(InBuilder<long>.CreateFromMappableObject<Artikel>(nameof(Artikel.ID), Blacklist).IsNot());
+                whereClause.Add(InBuilder<long>.CreateFromMappableObject<Artikel>(nameof(Artikel.ID), Blacklist, isNot: true));
             }
             return whereClause;
         }

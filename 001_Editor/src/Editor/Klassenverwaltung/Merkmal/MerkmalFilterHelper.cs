@@ -8,6 +8,8 @@ using de.BrileTia.PIM.Objects;
 
 namespace de.BrileTia.PIM.Editor
 {
+    using Data = de.BrileTia.Data;
+
     public static class MerkmalFilterHelper
     {
         public static SelectBuilder AddHasMerkmalFilter<T, U>(this SelectBuilder sb, long merkmalID)

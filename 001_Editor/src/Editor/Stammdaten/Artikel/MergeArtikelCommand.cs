@@ -15,7 +15,7 @@ using System.Windows;
 namespace de.BrileTia.PIM.Editor
 {
     class MergeArtikelCommand<T>
-        : MergeCommandBase<T, VariationsMerkmal>
+        : MergeCommandBase<T, ArtikelMerkmal>
         where T : Artikel
     {
         #region Constructors

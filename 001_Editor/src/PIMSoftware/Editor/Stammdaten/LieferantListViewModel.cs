@@ -7,6 +7,7 @@ using MahApps.Metro.Controls.Dialogs;
 using MySqlConnector;
 using System.Collections.Generic;
 using System.Linq;
+using Mapper = de.BrileTia.Core.Mapper;
 
 namespace de.BrileTia.PIM.Editor.Stammdaten
 {
@@ -27,7 +28,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 
             if (!BlacklistIDs.IsEmpty())
             {
-                whereBuilder.Add(InBuilder<long>.CreateFromMappableObject<Lieferant>("ID", BlacklistIDs).IsNot());
+                whereBuilder.Add(InBuilder<long>.CreateFromMappableObject<Lieferant>("ID", BlacklistIDs, isNot: true));
             }
 
             if (FreigegebenFilter.HasValue)

@@ -15,7 +15,6 @@ using de.BrileTia.Data;
 using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.Infoman.DBA;
 using de.BrileTia.Metro.Dialogs;
-using de.BrileTia.PIM.Core;
 using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Editor.Objects;
 using de.BrileTia.PIM.Objects;
@@ -166,6 +165,8 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 
 	 return newItem;
   }
+
+  protected override bool ModifyItem(Element copy) => new MerkmalErstellenBearbeiten(copy).ShowDialog().GetValueOrDefault();
 
   protected virtual IEnumerable<U> GetSelectMerkmalItemsList(ITransactionCommandExecutor<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction> ctpair, Dispatcher dispatcher)
 	{

@@ -3,6 +3,7 @@ using de.BrileTia.Core.Mapper;
 using de.BrileTia.Core.Text;
 using de.BrileTia.Core.Web;
 using de.BrileTia.PIM.Data;
+using de.BrileTia.PIM.Objects;
 using de.BrileTia.PIM.Tools.Anreicherung;
 using System;
 using System.Collections.Generic;

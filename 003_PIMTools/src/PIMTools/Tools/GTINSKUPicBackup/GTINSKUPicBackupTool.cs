@@ -40,11 +40,11 @@ namespace de.BrileTia.PIM.Tools.GTINSKUPicBackup
 					item.Picture.ID.ToString() + item.Picture.Type.Value.GetFileExtension());
 
 				var result = ImageBackupHelper.Create(
-					imagePath: filepath,
+					source: filepath,
 					lieferant: item.Lieferant,
-					artikelvariation: item.Variation,
+					variation: item.Variation,
 					picture: item.Picture,
-					skuOrGtinPath: out string tempFile);
+					targetFilePath: out string tempFile);
 
 				Console.WriteLine($"{item.Picture.ID}: {filepath} -> {tempFile} ({result})");
 

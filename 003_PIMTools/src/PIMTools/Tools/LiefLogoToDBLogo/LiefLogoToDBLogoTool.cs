@@ -25,10 +25,12 @@ namespace de.BrileTia.PIM.Tools.LiefLogoToDBLogo
 			}
 		}
 
+		public override bool RequiresUser => true;
+
 		public override bool Execute(bool isCommandLineStart, string[] args)
 		{
 			Console.WriteLine("Ordner wählen");
-			string picPath = TaskHelper.ExecuteInSTAThread(() =>
+			string picPath = CommandLineHelper.TryGetParam("path", out string pathParam) ? pathParam : TaskHelper.ExecuteInSTAThread(() =>
 			{
 				var fbd = new FolderBrowserDialog();
 				if (fbd.ShowDialog() != DialogResult.OK)

@@ -43,7 +43,7 @@ namespace de.BrileTia.PIM.Tools
                         progress.Increment();
                         foreach (var imageDir in Directory.EnumerateDirectories(dsDir))
                         {
-                            var lastSlash = imageDir.LastIndexOf('\\');
+                            var lastSlash = imageDir.LastIndexOf(Path.DirectorySeparatorChar);
                             var tsn = long.Parse(imageDir.Substring(lastSlash + 1));
 
                             WithPicture( imageDir, tsn, context, progress);

@@ -12,7 +12,7 @@ namespace de.BrileTia.PIM.Tools.Import
     {
         readonly object dictLock = new object();
         Dictionary<MERKMALTYPE, Tuple<object, Dictionary<string, Merkmal>>> dict = new Dictionary<MERKMALTYPE, Tuple<object, Dictionary<string, Merkmal>>>();
-        public Merkmal GetMerkmal(MERKMALTYPE type, string kurztext, string langtext, string bteCode, string modeCode, string easCode, string dtbCode, string fedasCode, List<string> importLogMessages)
+        public Merkmal GetMerkmal(MERKMALTYPE type, string kurztext, string langtext, string bteCode = null, string modeCode = null, string easCode = null, string dtbCode = null, string fedasCode = null, List<string> importLogMessages = null)
         {
             if (kurztext == null && langtext == null)
             {

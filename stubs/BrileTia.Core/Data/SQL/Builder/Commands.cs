@@ -5,7 +5,10 @@ using de.BrileTia.Data.SQL.Builder.Definition;
 
 namespace de.BrileTia.Data.SQL.Builder
 {
-    /// <summary>A table: in FROM its name, in a select list all its columns.</summary>
+    /// <summary>
+    /// A table: in FROM its name, in a select list all its columns; those of a mapped type one by one with the alias
+    /// `table.column` that the mapper looks for first (so they stay apart from same-named columns of other tables).
+    /// </summary>
     public class TableName : IFromBuilder, ISelectField
     {
         public TableName(string name)
@@ -14,16 +17,35 @@ namespace de.BrileTia.Data.SQL.Builder
         }
 
         public string Name { get; }
+        public System.Type MappedType { get; private set; }
 
-        public static TableName FromMappableObject<T>() where T : MappableObject => new TableName(MappableObject.GetTableName(typeof(T)));
+        public static TableName FromMappableObject<T>() where T : MappableObject => new TableName(MappableObject.GetTableName(typeof(T))) { MappedType = typeof(T) };
 
-        public void BuildField(SqlContext context, bool withAlias) => context.AppendName(Name).Append(".*");
+        public void BuildField(SqlContext context, bool withAlias)
+        {
+            if (MappedType == null)
+            {
+                context.AppendName(Name).Append(".*");
+                return;
+            }
+            var first = true;
+            foreach (var f in MappableObject.GetMap(MappedType).Fields)
+            {
+                // columns that are read and written; computed (read only) and write only (blob) values are left out
+                if ((f.Direction & MapDirection.Select) == 0 || (f.Direction & MapDirection.Write) == 0)
+                {
+                    continue;
+                }
+                context.Append(first ? "" : ", ").AppendName(Name + "." + f.Name).AppendAlias(Name + "." + f.Name);
+                first = false;
+            }
+        }
         public void BuildFrom(SqlContext context) => context.AppendName(Name);
     }
 
     public enum Join
     {
-        Inner, InnerJoin = Inner,
+        Inner, InnerJoin = Inner, Join = Inner,
         Left,
         Right,
     }
@@ -51,7 +73,10 @@ namespace de.BrileTia.Data.SQL.Builder
         {
             Left.BuildFrom(context);
             context.Append(Join == Join.Left ? " LEFT JOIN " : Join == Join.Right ? " RIGHT JOIN " : " INNER JOIN ");
+            // a join on the right side is nested: (a JOIN b ON ...)
+            context.Append(Right is JoinBuilder ? "(" : "");
             Right.BuildFrom(context);
+            context.Append(Right is JoinBuilder ? ")" : "");
             context.Append(" ON ");
             On.BuildWhere(context);
         }
@@ -83,6 +108,13 @@ namespace de.BrileTia.Data.SQL.Builder
             where T : MappableObject
         {
             return new OrderBy(Builder.Field.FromMappableObject<T>(propertyName, withTableName), direction);
+        }
+
+        /// <summary>The spelling with appendIfAlreadyExists (a new ORDER BY has nothing to append to: the same order).</summary>
+        public static OrderBy FromMappableObject<T>(string propertyName, SortDirection direction, bool appendIfAlreadyExists, bool withTableName = true)
+            where T : MappableObject
+        {
+            return FromMappableObject<T>(propertyName, direction, withTableName);
         }
 
         public virtual void Build(SqlContext context)
@@ -117,6 +149,11 @@ namespace de.BrileTia.Data.SQL.Builder
 
     public class GroupByCollection : List<ISelectField>
     {
+        /// <summary>Adds the fields of another group-by list (collection initializer of GroupBy.FromMappableObject results).</summary>
+        public void Add(GroupByCollection fields)
+        {
+            AddRange(fields);
+        }
     }
 
     public static class GroupBy
@@ -129,6 +166,11 @@ namespace de.BrileTia.Data.SQL.Builder
                 c.Add(Field.FromMappableObject<T>(p));
             }
             return c;
+        }
+
+        public static GroupByCollection FromMappableObject<T>(string propertyName, bool withTableName) where T : MappableObject
+        {
+            return new GroupByCollection { Field.FromMappableObject<T>(propertyName, withTableName) };
         }
     }
 
@@ -155,7 +197,7 @@ namespace de.BrileTia.Data.SQL.Builder
         }
     }
 
-    public class SelectBuilder : QueryBuilder, IFromBuilder
+    public class SelectBuilder : QueryBuilder, IFromBuilder, ISelectField
     {
         public ISelectField Fields { get; set; }
         public IFromBuilder From { get; set; }
@@ -236,12 +278,40 @@ namespace de.BrileTia.Data.SQL.Builder
             Build(context);
             context.Append(") AS `sub`");
         }
+
+        /// <summary>As a value: (SELECT ...).</summary>
+        public void BuildField(SqlContext context, bool withAlias)
+        {
+            context.Append("(");
+            Build(context);
+            context.Append(")");
+        }
+    }
+
+    /// <summary>One or more column = value pairs.</summary>
+    public interface IKeyEqualsValueBuilder
+    {
     }
 
     /// <summary>column = value, in SET lists and insert values.</summary>
-    public class KeyValuePair
+    public class KeyValuePair : IKeyEqualsValueBuilder
     {
-        public ISelectField Key { get; set; }
+        public KeyValuePair()
+        {
+        }
+
+        public KeyValuePair(string key, object value)
+        {
+            Key = new Field(key);
+            Value = value;
+        }
+
+        public static implicit operator KeyValuePairCollection(KeyValuePair pair) => new KeyValuePairCollection { pair };
+
+        /// <summary>The column: an ISelectField, or a column name (new KeyValuePair { Key = "`T`.`C`" }).</summary>
+        public object Key { get; set; }
+
+        public ISelectField KeyField => Key as ISelectField ?? new Field((string)Key);
         public object Value { get; set; }
 
         public static KeyValuePair FromMappableObject<T>(string propertyName, object value, bool withTableName = false) where T : MappableObject
@@ -250,9 +320,22 @@ namespace de.BrileTia.Data.SQL.Builder
         }
     }
 
-    public class KeyValuePairCollection : List<KeyValuePair>
+    public class KeyValuePairCollection : List<KeyValuePair>, IKeyEqualsValueBuilder
     {
         public bool IsEmpty() => Count == 0;
+
+        /// <summary>Adds a pair or all pairs of a collection; null is left out.</summary>
+        public void Add(IKeyEqualsValueBuilder item)
+        {
+            if (item is KeyValuePair pair)
+            {
+                base.Add(pair);
+            }
+            else if (item is KeyValuePairCollection collection)
+            {
+                AddRange(collection);
+            }
+        }
     }
 
     public enum InsertMode
@@ -269,31 +352,48 @@ namespace de.BrileTia.Data.SQL.Builder
         public TableName TableName { get; set; }
         public KeyValuePairCollection Values { get; set; } = new KeyValuePairCollection();
 
+        /// <summary>The rows of an insert of several objects (columns of the first); with no row the command does nothing.</summary>
+        public List<KeyValuePairCollection> Rows { get; set; }
+
         public override void Build(SqlContext context)
         {
+            if (Rows != null)
+            {
+                if (Rows.Count == 0)
+                {
+                    context.Append("DO 0");
+                    return;
+                }
+                Values = Rows[0];
+            }
             context.Append(Mode == InsertMode.Replace ? "REPLACE INTO " : Mode == InsertMode.Ignore ? "INSERT IGNORE INTO " : "INSERT INTO ");
             TableName.BuildFrom(context);
             context.Append(" (");
             for (int i = 0; i < Values.Count; i++)
             {
                 context.Append(i > 0 ? ", " : "");
-                Values[i].Key.BuildField(context, false);
+                Values[i].KeyField.BuildField(context, false);
             }
-            context.Append(") VALUES (");
-            for (int i = 0; i < Values.Count; i++)
+            context.Append(") VALUES ");
+            var rows = Rows ?? new List<KeyValuePairCollection> { Values };
+            for (int r = 0; r < rows.Count; r++)
             {
-                context.Append(i > 0 ? ", " : "").AppendValue(Values[i].Value);
+                context.Append(r > 0 ? ", (" : "(");
+                for (int i = 0; i < rows[r].Count; i++)
+                {
+                    context.Append(i > 0 ? ", " : "").AppendValue(rows[r][i].Value);
+                }
+                context.Append(")");
             }
-            context.Append(")");
             if (Mode == InsertMode.OnDuplicateKeyUpdate)
             {
                 context.Append(" ON DUPLICATE KEY UPDATE ");
                 for (int i = 0; i < Values.Count; i++)
                 {
                     context.Append(i > 0 ? ", " : "");
-                    Values[i].Key.BuildField(context, false);
+                    Values[i].KeyField.BuildField(context, false);
                     context.Append(" = VALUES(");
-                    Values[i].Key.BuildField(context, false);
+                    Values[i].KeyField.BuildField(context, false);
                     context.Append(")");
                 }
             }
@@ -314,7 +414,7 @@ namespace de.BrileTia.Data.SQL.Builder
             for (int i = 0; i < SetList.Count; i++)
             {
                 context.Append(i > 0 ? ", " : "");
-                SetList[i].Key.BuildField(context, false);
+                SetList[i].KeyField.BuildField(context, false);
                 context.Append(" = ").AppendValue(SetList[i].Value);
             }
             if (Where != null)

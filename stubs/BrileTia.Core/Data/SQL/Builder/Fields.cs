@@ -10,6 +10,9 @@ namespace de.BrileTia.Data.SQL.Builder
     {
         public string Alias { get; set; }
         public abstract void BuildField(SqlContext context, bool withAlias);
+
+        /// <summary>A column or expression by its name ("table.column").</summary>
+        public static implicit operator FieldReference(string name) => new Field(name);
     }
 
     /// <summary>A column of a mapped type, `table`.`column`.</summary>
@@ -18,9 +21,15 @@ namespace de.BrileTia.Data.SQL.Builder
         public MappableFieldReference(TypeMap map, MappableFieldInfo field, bool withTableName)
         {
             Name = withTableName ? map.TableName + "." + field.Name : field.Name;
+            ColumnName = field.Name;
         }
 
         public string Name { get; }
+        /// <summary>The column alone (without table).</summary>
+        public string ColumnName { get; }
+
+        /// <summary>The column name, e.g. as the alias of a subquery field that fills this property.</summary>
+        public static implicit operator string(MappableFieldReference reference) => reference?.ColumnName;
 
         public override void BuildField(SqlContext context, bool withAlias)
         {
@@ -63,6 +72,12 @@ namespace de.BrileTia.Data.SQL.Builder
             Reference = reference;
         }
 
+        /// <summary>A mapped column (not its column name alone, which the reference also converts to).</summary>
+        public Field(MappableFieldReference reference)
+            : this((FieldReference)reference)
+        {
+        }
+
         public string Name { get; }
         public FieldReference Reference { get; }
 
@@ -71,9 +86,9 @@ namespace de.BrileTia.Data.SQL.Builder
             return new Field(MappableObject.GetFieldByPropertyName<T>(propertyName, withTableName));
         }
 
-        public static Field FromMappableObject<T>(string propertyName, string alias) where T : MappableObject
+        public static Field FromMappableObject<T>(string propertyName, string alias, bool withTableName = true) where T : MappableObject
         {
-            var field = FromMappableObject<T>(propertyName);
+            var field = FromMappableObject<T>(propertyName, withTableName);
             field.Alias = alias;
             return field;
         }
@@ -132,6 +147,8 @@ namespace de.BrileTia.Data.SQL.Builder
         {
             AddRange(fields.Where(f => f != null));
         }
+
+        public void AddRange(params ISelectField[] fields) => base.AddRange(fields);
 
         /// <summary>Columns of T (all mapped ones when none is named), each with the alias `table.column` that the mapper looks for first.</summary>
         public static FieldCollection FromMappableObject<T>(params string[] propertyNames) where T : MappableObject
@@ -205,9 +222,15 @@ namespace de.BrileTia.Data.SQL.Builder
         public Count(string field) : base("COUNT", new Field(field)) { }
         public static Count All => new Count(Builder.Field.All);
         public static Count FromMappableObject<T>(string propertyName) where T : MappableObject => new Count(Builder.Field.FromMappableObject<T>(propertyName));
+        public static Count FromMappableObject<T>(string propertyName, string alias) where T : MappableObject => new Count(Builder.Field.FromMappableObject<T>(propertyName)) { Alias = alias };
     }
 
-    public class IfNull : ISelectField, IAlias
+    /// <summary>A computed value in a select list.</summary>
+    public interface IFunction : ISelectField
+    {
+    }
+
+    public class IfNull : IFunction, IAlias
     {
         public IfNull()
         {
@@ -244,7 +267,7 @@ namespace de.BrileTia.Data.SQL.Builder
     }
 
     /// <summary>Left (+ - * /) Right.</summary>
-    public class MultiFunction : ISelectField, IAlias
+    public class MultiFunction : IFunction, IAlias
     {
         public string Alias { get; set; }
         public object Left { get; set; }

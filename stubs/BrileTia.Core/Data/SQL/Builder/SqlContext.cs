@@ -91,6 +91,9 @@ namespace de.BrileTia.Data.SQL.Builder
         }
 
         public override string ToString() => ToSql().Sql.ToString();
+
+        /// <summary>SQL text as a command (<see cref="RawCommand"/>).</summary>
+        public static implicit operator Command(string sql) => new RawCommand(sql);
     }
 
     public abstract class QueryBuilder : Command

@@ -50,17 +50,41 @@ namespace de.BrileTia.Data.SQL.Builder
         }
 
         public ISelectField Field { get; set; }
+        /// <summary>NOT (field op value).</summary>
+        public bool IsNot { get; set; }
         public Operator Operator { get; set; }
         public object Value { get; set; }
 
-        public static FieldValueComparer FromMappableObject<T>(string propertyName, Operator op, object value, bool paramNameIdentifierIsUnique = false)
+        public static FieldValueComparer FromMappableObject<T>(string propertyName, Operator op, object value, bool paramNameIdentifierIsUnique = false, bool useCurrentState = false)
             where T : MappableObject
         {
             return new FieldValueComparer(Builder.Field.FromMappableObject<T>(propertyName), op, value);
         }
 
+        /// <summary>The spelling with values: field = value.</summary>
+        public static FieldValueComparer FromMappableObject<T>(string propertyName, object values)
+            where T : MappableObject
+        {
+            return FromMappableObject<T>(propertyName, Operator.Equal, values);
+        }
+
         public void BuildWhere(SqlContext context)
         {
+            if (IsNot)
+            {
+                context.Append("NOT (");
+                IsNot = false;
+                try
+                {
+                    BuildWhere(context);
+                }
+                finally
+                {
+                    IsNot = true;
+                }
+                context.Append(")");
+                return;
+            }
             Field.BuildField(context, false);
             if (Value == null && (Operator == Operator.Equal || Operator == Operator.NotEquals))
             {
@@ -80,9 +104,9 @@ namespace de.BrileTia.Data.SQL.Builder
 
         public FieldComparer(ISelectField left, Operator op, ISelectField right)
         {
-            Left = left;
+            Left = left as FieldReference ?? new SelectFieldReference(left);
             Operator = op;
-            Right = right;
+            Right = right as FieldReference ?? new SelectFieldReference(right);
         }
 
         public FieldComparer(string left, Operator op, string right)
@@ -90,9 +114,9 @@ namespace de.BrileTia.Data.SQL.Builder
         {
         }
 
-        public ISelectField Left { get; set; }
+        public FieldReference Left { get; set; }
         public Operator Operator { get; set; }
-        public ISelectField Right { get; set; }
+        public FieldReference Right { get; set; }
 
         public static FieldComparer FromMappableObject<TLeft, TRight>(string leftProperty, Operator op, string rightProperty)
             where TLeft : MappableObject where TRight : MappableObject
@@ -113,6 +137,19 @@ namespace de.BrileTia.Data.SQL.Builder
             Left.BuildField(context, false);
             context.Append(OperatorSql.ToSql(Operator));
             Right.BuildField(context, false);
+        }
+
+        /// <summary>Any select field (a function, a subquery) as a side of the comparison.</summary>
+        private class SelectFieldReference : FieldReference
+        {
+            private readonly ISelectField field;
+
+            public SelectFieldReference(ISelectField field)
+            {
+                this.field = field;
+            }
+
+            public override void BuildField(SqlContext context, bool withAlias) => field.BuildField(context, false);
         }
     }
 
@@ -197,6 +234,7 @@ namespace de.BrileTia.Data.SQL.Builder
         public bool IsNot { get; set; }
         public InBuilderNoItemsBehavior NoItemsBehavior { get; set; }
         public List<T> Values { get; }
+        public int Count => Values.Count;
 
         public static InBuilder<T> CreateFromMappableObject<TObject>(string nameOfMappbleObjectProperty, IEnumerable<T> values,
             bool withTableName = true, InBuilderNoItemsBehavior noItemsBehavior = InBuilderNoItemsBehavior.AlwaysFalse, bool isNot = false)
@@ -204,6 +242,8 @@ namespace de.BrileTia.Data.SQL.Builder
         {
             return new InBuilder<T>(Builder.Field.FromMappableObject<TObject>(nameOfMappbleObjectProperty, withTableName), values, noItemsBehavior) { IsNot = isNot };
         }
+
+        public void Add(T value) => Values.Add(value);
 
         public void BuildWhere(SqlContext context)
         {

@@ -1,4 +1,5 @@
 using de.BrileTia.Core;
+using de.BrileTia.Core.Mapper;
 using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.Metro;
 using de.BrileTia.Metro.Dialogs;

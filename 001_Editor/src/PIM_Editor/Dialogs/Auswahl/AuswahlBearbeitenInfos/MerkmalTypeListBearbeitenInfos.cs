@@ -54,7 +54,7 @@ namespace de.BrileTia.PIM.Editor.AuswahlBearbeitenInfos
                                  SetList = KeyValuePair.FromMappableObject<Merkmal>
                                  (nameof(Merkmal.MerkmalTypeID), target.ID),
                                  TableName = TableName.FromMappableObject<Merkmal>(),
-                                 Where = FieldValueComparer.FromMappableObject<Merkmal>(nameof(Merkmal.MerkmalTypeID), values: p.ID)
+                                 Where = FieldValueComparer.FromMappableObject<Merkmal>(nameof(Merkmal.MerkmalTypeID), Operator.Equal, p.ID)
                              };
 
                              DeleteBuilder refDB = p.ToDeleteBuilder();

@@ -1,3 +1,4 @@
+using Connection = de.BrileTia.Data.MySqlConnector.MySqlHandler;
 using de.BrileTia.Core.Threading;
 using de.BrileTia.Core.Web;
 using de.BrileTia.Data.SQL.Builder;

@@ -4,6 +4,7 @@ using de.BrileTia.PIM.Objects;
 using System;
 using System.Drawing;
 using System.IO;
+using Connection = de.BrileTia.Data.MySqlConnector.MySqlHandler;
 
 namespace de.BrileTia.PIM.Tools.RemoveInvalidPictureFiles
 {

@@ -1,3 +1,4 @@
+using Connection = de.BrileTia.Data.MySqlConnector.MySqlHandler;
 using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Objects;

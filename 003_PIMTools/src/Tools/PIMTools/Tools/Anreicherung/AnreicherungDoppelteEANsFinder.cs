@@ -61,7 +61,7 @@ namespace de.BrileTia.PIM.Tools.AnreicherungDoppelteEANsFinder
             protected override void PostImport(IDataSourceReader file, Dispatcher dispatcher, Core.IProgress progress, bool success, TargetFieldCollection targetFields)
             {
                 base.PostImport(file, dispatcher, progress, success, targetFields);
-                dispatcher.Invoke(() => MetroMessageBox.Show("Fenster zur Anzeige der Ergebnisse schließen", "Ergebnisse", MessageBoxButton.OK, MessageBoxImage.Information));
+                dispatcher.Invoke(new Action(() => MetroMessageBox.Show("Fenster zur Anzeige der Ergebnisse schließen", "Ergebnisse", MessageBoxButton.OK, MessageBoxImage.Information)));
             }
         }
 

@@ -68,7 +68,7 @@ namespace de.BrileTia.PIM.Tools.Export.ExportCommands
                     },
                     On = new FieldComparer()
                     {
-                        Left = MappableObject.GetFieldByPropertyName<ArtikelVariation>(nameof(ArtikelVariation.ID)),
+                        Left = MappableObject.GetFieldByPropertyName<ArtikelVariation>(nameof(ArtikelVariation.ID), true),
                         Operator = Operator.Equal,
                         Right = "innerTable.varID"
                     }

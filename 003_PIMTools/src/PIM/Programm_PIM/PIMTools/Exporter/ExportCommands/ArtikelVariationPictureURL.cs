@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using de.BrileTia.Core;
 using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.PIM.Objects;
 

@@ -1,0 +1,110 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using de.BrileTia.PIM.Objects;
+using Xunit;
+using ConnectionHandler = de.BrileTia.Data.ConnectionHandler<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction, MySqlConnector.MySqlConnectionStringBuilder>;
+
+namespace de.BrileTia.PIM.Tests.Tools
+{
+    /// <summary>The CSV import (command=Import, issue 6): the file is chosen in its WinForms file dialog, answered with xdotool on an own Xvfb.</summary>
+    public class ImportToolTests : IDisposable
+    {
+
+        private readonly string suffix = Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly long gtin = 2000000000000 + new Random().Next(0, int.MaxValue) * 7L;
+        private readonly User user;
+
+        public ImportToolTests()
+        {
+            Database.Connect();
+            user = new User { Username = "import-" + suffix, PasswordSalt = "salz", UserRole = UserRole.Admin, IsActive = true, EditorAccessFlags = UserAccessFlags.EditorSupplierSerieProduct };
+            user.Passwort = User.GenerateUserPasswordHash("geheim", user.PasswordSalt);
+            user.ID = ConnectionHandler.SqlExecuteNonQuery(user.ToInsertBuilder());
+        }
+
+        public void Dispose()
+        {
+            ConnectionHandler.SqlExecuteNonQuery(user.ToDeleteBuilder());
+        }
+
+        /// <summary>One row of the format: the columns the format maps, by DataSet name (the others stay empty).</summary>
+        private static string Row(string format, params (string Field, object Value)[] values)
+        {
+            var columns = format == "Workertool"
+                ? new[] { "", "", "LieferantnameKurz", "LieferantnameLang", "Artikelname", "Artikelzusatztext", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "Lieferantenfarbe", "EANGTIN", "", "EKCent", "VKCent", "", "", "", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang" }
+                : new[] { "LieferantnameKurz", "LieferantnameLang", "Artikelname", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "Merkmal4Kurz", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "SaisonKurz", "Lieferantenfarbe", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang", "SaisonLang", "", "EANGTIN", "Artikelzusatztext", "", "", "", "", "", "EKCent", "", "VKCent" };
+            return string.Join(";", columns.Select(c => c == "" ? "" : values.FirstOrDefault(v => v.Field == c).Value?.ToString() ?? ""));
+        }
+
+        private (string File, string Lieferant, string Artikel) WriteFile(string folder, string format, params (string Field, object Value)[][] rows)
+        {
+            var lief = "L" + suffix;
+            var art = "Art " + suffix;
+            var file = Path.Combine(folder, "import" + format + ".csv");
+            var common = new (string, object)[] { ("LieferantnameKurz", lief), ("LieferantnameLang", "Lieferant " + suffix), ("Artikelname", art), ("HauptgruppeKurz", "HG" + suffix), ("HauptgruppeLang", "Hauptgruppe " + suffix), ("WarengruppeKurz", "WG" + suffix), ("WarengruppeLang", "Warengruppe " + suffix), ("Merkmal3Kurz", "SE" + suffix), ("Merkmal3Lang", "Serie " + suffix), ("EKCent", 1250), ("VKCent", 2999) };
+            File.WriteAllLines(file, new[] { "Kopfzeile" }.Concat(rows.Select(r => Row(format, common.Concat(r).ToArray()))), Encoding.Default);
+            return (file, lief, art);
+        }
+
+        private static long Count(string sql) => ConnectionHandler.SqlExecuteScalar<long>("SELECT COUNT(*) " + sql);
+
+        [Theory]
+        [InlineData("Workertool")]
+        [InlineData("LS_ARTIKEL_DATEN_EXPORT")]
+        public void ImportsTheFormatFailsRowsWithoutLieferantenfarbeAndUpdatesOnReimport(string format)
+        {
+            var folder = PimToolsRun.NewFolder();
+            var (file, lief, art) = WriteFile(folder, format,
+                new (string, object)[] { ("EANGTIN", gtin), ("Lieferantenfarbe", "rot"), ("FarbeKurz", "FR" + suffix), ("FarbeLang", "Rot " + suffix), ("GroesseKurz", "GM" + suffix), ("GroesseLang", "M " + suffix) },
+                new (string, object)[] { ("EANGTIN", gtin + 1), ("FarbeKurz", "FB" + suffix), ("FarbeLang", "Blau " + suffix), ("GroesseKurz", "GL" + suffix), ("GroesseLang", "L " + suffix) });
+
+            for (int run = 0; run < 2; run++)
+            {
+                var (exitCode, output) = Import(format, file);
+                Assert.True(exitCode == 0, output);
+            }
+
+            var artikel = $"FROM Artikel a JOIN Lieferant l ON l.ID = a.LieferantID WHERE l.ShortCutIM32 = '{lief}' AND a.Name = '{art}' AND a.EK = 1250 AND a.VK = 2999";
+            Assert.Equal(1, Count(artikel));
+            Assert.Equal(1, Count($"FROM ArtikelVariation v JOIN Artikel a ON a.ID = v.IDArtikel WHERE a.Name = '{art}' AND v.GTIN = {gtin} AND v.Lieferantfarbe = 'rot'"));
+            Assert.Equal(0, Count($"FROM ArtikelVariation WHERE GTIN = {gtin + 1}"));
+            Assert.Equal(2, Count($"FROM VariationsMerkmal vm JOIN ArtikelVariation v ON v.ID = vm.ForeignKey JOIN Merkmal m ON m.ID = vm.MerkmalID WHERE v.GTIN = {gtin} AND m.ShortCutIM32 IN ('FR{suffix}', 'GM{suffix}')"));
+            Assert.Equal(3, Count($"FROM ArtikelMerkmal am JOIN Artikel a ON a.ID = am.ForeignKey JOIN Merkmal m ON m.ID = am.MerkmalID WHERE a.Name = '{art}' AND m.ShortCutIM32 IN ('HG{suffix}', 'WG{suffix}', 'SE{suffix}')"));
+            Assert.Equal(1, Count($"FROM Lieferantenserien ls JOIN Merkmal m ON m.ID = ls.MerkmalID WHERE m.ShortCutIM32 = 'SE{suffix}'"));
+
+            var failed = File.ReadAllLines(Path.Combine(folder, "failed_import" + format + ".csv"), Encoding.Default);
+            Assert.Contains(failed, l => l.StartsWith("2;") && l.Contains((gtin + 1).ToString()) && l.Contains("Lieferantenfarbe"));
+            Assert.DoesNotContain(failed, l => l.Contains(gtin + ";"));
+        }
+
+        [Fact]
+        public void VariationSearchTakesTheGtinBeforeArtikelAndLieferantenfarbe()
+        {
+            var folder = PimToolsRun.NewFolder();
+            var first = new (string, object)[] { ("EANGTIN", gtin), ("Lieferantenfarbe", "rot"), ("FarbeKurz", "FR" + suffix), ("FarbeLang", "Rot " + suffix), ("GroesseKurz", "GM" + suffix), ("GroesseLang", "M " + suffix) };
+            var (file, _, art) = WriteFile(folder, "Workertool", first);
+            Assert.Equal(0, Import("Workertool", file).ExitCode);
+            var artikelID = ConnectionHandler.SqlExecuteScalar<long>($"SELECT IDArtikel FROM ArtikelVariation WHERE GTIN = {gtin}");
+            ConnectionHandler.SqlExecuteNonQuery(new ArtikelVariation { IDArtikel = artikelID, GTIN = gtin + 1, Lieferantfarbe = "blau" }.ToInsertBuilder());
+
+            // GTIN of the "blau" variation with the Lieferantenfarbe of the first: the GTIN search comes first, so "blau" gets the new Farbe.
+            (file, _, _) = WriteFile(folder, "Workertool", new (string, object)[] { ("EANGTIN", gtin + 1), ("Lieferantenfarbe", "rot"), ("FarbeKurz", "FG" + suffix), ("FarbeLang", "Gruen " + suffix), ("GroesseKurz", "GM" + suffix), ("GroesseLang", "M " + suffix) });
+            Assert.Equal(0, Import("Workertool", file).ExitCode);
+
+            Assert.Equal(2, Count($"FROM ArtikelVariation WHERE IDArtikel = {artikelID}"));
+            Assert.Equal(1, Count($"FROM VariationsMerkmal vm JOIN ArtikelVariation v ON v.ID = vm.ForeignKey JOIN Merkmal m ON m.ID = vm.MerkmalID WHERE v.GTIN = {gtin + 1} AND v.Lieferantfarbe = 'blau' AND m.ShortCutIM32 = 'FG{suffix}'"));
+            Assert.Equal(0, Count($"FROM VariationsMerkmal vm JOIN ArtikelVariation v ON v.ID = vm.ForeignKey JOIN Merkmal m ON m.ID = vm.MerkmalID WHERE v.GTIN = {gtin} AND m.ShortCutIM32 = 'FG{suffix}'"));
+        }
+
+        /// <summary>Runs command=Import and types the file into the WinForms file dialog, as a user does.</summary>
+        private (int ExitCode, string Output) Import(string format, string file)
+        {
+            var args = new[] { "command=Import", "user=" + user.Username, "password=geheim", "format=" + format, "land=DE", "importLogLevel=Default" };
+            return PimToolsRun.RunInTerminal(args, PimToolsRun.Step.Dialog("", file, "Importdatei"));
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the names of WPF base and field types (PresentationFramework), for type loading only: Mono has no WPF,
+// and one PIMtools type that derives from a WPF class or holds a WPF field makes Assembly.GetTypes() fail, which
+// PimTools.GetTools calls. The runner hands these names in when Mono asks for PresentationFramework; nothing of WPF runs.
+namespace System.Windows
+{
+    public class DataTemplate { }
+    public class ResourceDictionary { }
+}
+
+namespace System.Windows.Controls
+{
+    public class UserControl { }
+}
