@@ -87,18 +87,7 @@ namespace de.BrileTia.Data
         /// <summary>Runs the command; an insert returns the new ID, anything else the count of rows it changed.</summary>
         public long ExecuteNonQuery(Command command)
         {
-            return Use(command, cmd =>
-            {
-                long affected = cmd.ExecuteNonQuery();
-                if (command is InsertIntoBuilder)
-                {
-                    cmd.CommandText = "SELECT LAST_INSERT_ID()";
-                    cmd.Parameters.Clear();
-                    var id = Convert.ToInt64(cmd.ExecuteScalar());
-                    return id != 0 ? id : affected;
-                }
-                return affected;
-            });
+            return Use(command, cmd => ConnectionHandler.RunNonQuery(cmd, command));
         }
 
         public T ExecuteScalar<T>(Command command)
@@ -214,6 +203,20 @@ namespace de.BrileTia.Data
     /// <summary>Runs commands on the current MySQL handler.</summary>
     public static partial class ConnectionHandler
     {
+        /// <summary>Runs the prepared command: an insert returns the new ID, anything else the count of rows it changed.</summary>
+        internal static long RunNonQuery(DbCommand cmd, Command command)
+        {
+            long affected = cmd.ExecuteNonQuery();
+            if (command is InsertIntoBuilder)
+            {
+                cmd.CommandText = "SELECT LAST_INSERT_ID()";
+                cmd.Parameters.Clear();
+                var id = Convert.ToInt64(cmd.ExecuteScalar());
+                return id != 0 ? id : affected;
+            }
+            return affected;
+        }
+
         public static long SqlExecuteNonQuery(Command command) => ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteNonQuery(command);
         public static T SqlExecuteScalar<T>(Command command) => ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteScalar<T>(command);
         public static T SqlExecuteMapSingle<T>(Command command) where T : MappableObject, new() => ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteMapSingle<T>(command);

@@ -99,18 +99,7 @@ namespace de.BrileTia.Data
         /// <summary>Runs the command; an insert returns the new ID, anything else the count of rows it changed.</summary>
         public long ExecuteNonQuery(Command command)
         {
-            return Use(command, cmd =>
-            {
-                long affected = cmd.ExecuteNonQuery();
-                if (command is InsertIntoBuilder)
-                {
-                    cmd.CommandText = "SELECT LAST_INSERT_ID()";
-                    cmd.Parameters.Clear();
-                    var id = Convert.ToInt64(cmd.ExecuteScalar());
-                    return id != 0 ? id : affected;
-                }
-                return affected;
-            });
+            return Use(command, cmd => ConnectionHandler.RunNonQuery(cmd, command));
         }
 
         public T ExecuteScalar<T>(Command command)
