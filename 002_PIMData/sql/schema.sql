@@ -175,12 +175,10 @@ CREATE TABLE `Verkaufer` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `GLN` (
-    `ID` BIGINT AUTO_INCREMENT PRIMARY KEY,
-    `GLNNummer` BIGINT NOT NULL DEFAULT 0,
+    `ID` BIGINT PRIMARY KEY,
     `LabelName` VARCHAR(255),
     `LieferantID` BIGINT,
     `VerkauferID` BIGINT,
-    UNIQUE KEY `UX_GLN_GLNNummer` (`GLNNummer`),
     KEY `IX_GLN_LieferantID` (`LieferantID`),
     KEY `IX_GLN_VerkauferID` (`VerkauferID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -60,6 +60,8 @@ namespace de.BrileTia.Core.Mapper
     [AttributeUsage(AttributeTargets.Property, Inherited = true)]
     public class PrimaryKeyAttribute : Attribute
     {
+        /// <summary>The database makes the key (AUTO_INCREMENT), so an insert leaves it out; false: the object brings it.</summary>
+        public bool Generated { get; set; } = true;
     }
 
     /// <summary>The property holds the key (PropertyName) of a row of the table of Type.</summary>

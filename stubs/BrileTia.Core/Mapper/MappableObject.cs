@@ -162,10 +162,11 @@ namespace de.BrileTia.Core.Mapper
 
         public InsertIntoBuilder ToInsertBuilder() => ToInsertBuilder(false);
 
-        /// <summary>INSERT of the values; without includePrimaryKeys only a single (generated) key is left out, the parts of a composite key are written.</summary>
+        /// <summary>INSERT of the values; without includePrimaryKeys only a single generated key is left out, the parts of a composite key and keys the object brings are written.</summary>
         public InsertIntoBuilder ToInsertBuilder(bool includePrimaryKeys)
         {
-            return new InsertIntoBuilder { TableName = new TableName(GetTableName()), Values = ToKeyValuePairs(includePrimaryKeys || GetMap().PrimaryKeys.Count() > 1) };
+            var keys = GetMap().PrimaryKeys.ToList();
+            return new InsertIntoBuilder { TableName = new TableName(GetTableName()), Values = ToKeyValuePairs(includePrimaryKeys || keys.Count > 1 || keys.Any(k => !k.IsGeneratedKey)) };
         }
 
         /// <summary>The spelling with useCurrentState: the values as they are now, keys included unless told otherwise.</summary>

@@ -17,11 +17,13 @@ namespace de.BrileTia.Core.Mapper
             Direction = attribute.Direction;
             MaxStringLength = attribute.MaxStringLength;
             IsPrimaryKey = property.IsDefined(typeof(PrimaryKeyAttribute), true);
+            IsGeneratedKey = property.GetCustomAttribute<PrimaryKeyAttribute>(true)?.Generated ?? true;
             Relation = property.GetCustomAttribute<RelationAttribute>(true);
         }
 
         public MapDirection Direction { get; }
         public bool IsPrimaryKey { get; internal set; }
+        public bool IsGeneratedKey { get; }
         public int MaxStringLength { get; }
         public string Name { get; }
         public PropertyInfo Property { get; }

@@ -261,7 +261,7 @@ namespace de.BrileTia.PIM.Tests.Tools
 
             CallImportMappableRow(dialog, NewRow(dialog, ("GLNNummer", gln), ("LieferantKurztext", lieferant.ShortCutIM32)));
 
-            Assert.Equal(new long?[] { lieferant.ID }, Where<GLN>(nameof(GLN.GLNNummer), gln).Select(g => g.LieferantID));
+            Assert.Equal(new long?[] { lieferant.ID }, Where<GLN>(nameof(GLN.ID), gln).Select(g => g.LieferantID));
             Assert.Throws<ArgumentException>(() => CallImportMappableRow(dialog, NewRow(dialog, ("GLNNummer", gln + 1), ("LieferantKurztext", "fehlt" + suffix))));
         }
 

@@ -6,20 +6,24 @@ namespace de.BrileTia.PIM.Objects
     [TableName("GLN")]
     public class GLN : IDObject
     {
-        private long _GLNNummer;
         private string _LabelName;
         private long? _LieferantID;
         private long? _VerkauferID;
 
+        /// <summary>Die GLN-Nummer ist der Schlüssel der Zeile.</summary>
         [Mappable]
+        [PrimaryKey(Generated = false)]
+        public override long ID
+        {
+            get { return base.ID; }
+            set { base.ID = value; }
+        }
+
+        /// <summary>Die GLN-Nummer, wie die GLN-Importe sie nennen (= ID).</summary>
         public long GLNNummer
         {
-            get { return _GLNNummer; }
-            set
-            {
-                _GLNNummer = value;
-                RaisePropertyChanged(nameof(GLNNummer));
-            }
+            get { return ID; }
+            set { ID = value; }
         }
 
         [Mappable(MaxStringLength = 255)]
