@@ -39,7 +39,7 @@ namespace de.BrileTia.PIM.Tests.Tools
 
             Assert.True(run.ExitCode == 0, run.Output);
             var structs = File.ReadAllText(Path.Combine(dir, "PIMStructs.h"));
-            Assert.Contains("struct tagPIM_GLN\n\t{\n\t\t__int64 glnnummer;\n\t\tchar labelName[256];", structs.Replace("\r", ""));
+            Assert.Contains("struct tagPIM_GLN\n\t{\n\t\t__int64 id;\n\t\t__int64 glnnummer;\n\t\tchar labelName[256];", structs.Replace("\r", ""));
             Assert.Contains("\t\tLPPIM_ARTIKELVARIATION_LIST variations;", structs);
             Assert.Contains("PIM_URL_GENERATOR_COUNTRIES(char* buffer, int bufferLength);", File.ReadAllText(Path.Combine(dir, "URLGenerator.h")));
         }

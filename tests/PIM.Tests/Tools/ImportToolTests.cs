@@ -36,7 +36,7 @@ namespace de.BrileTia.PIM.Tests.Tools
         {
             var columns = format == "Workertool"
                 ? new[] { "", "", "LieferantnameKurz", "LieferantnameLang", "Artikelname", "Artikelzusatztext", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "Lieferantenfarbe", "EANGTIN", "", "EKCent", "VKCent", "", "", "", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang" }
-                : new[] { "LieferantnameKurz", "LieferantnameLang", "Artikelname", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "Merkmal4Kurz", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "SaisonKurz", "Lieferantenfarbe", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang", "SaisonLang", "", "EANGTIN", "Artikelzusatztext", "", "", "", "", "", "EKCent", "", "VKCent" };
+                : new[] { "LieferantnameKurz", "LieferantnameLang", "Artikelname", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "Merkmal4Kurz", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "SaisonKurz", "Lieferantenfarbe", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang", "SaisonLang", "", "EANGTIN", "Artikelzusatztext", "", "", "", "", "", "EKCent", "", "VKCent", "", "LieferantGLN01" };
             return string.Join(";", columns.Select(c => c == "" ? "" : values.FirstOrDefault(v => v.Field == c).Value?.ToString() ?? ""));
         }
 
@@ -45,7 +45,7 @@ namespace de.BrileTia.PIM.Tests.Tools
             var lief = "L" + suffix;
             var art = "Art " + suffix;
             var file = Path.Combine(folder, "import" + format + ".csv");
-            var common = new (string, object)[] { ("LieferantnameKurz", lief), ("LieferantnameLang", "Lieferant " + suffix), ("Artikelname", art), ("HauptgruppeKurz", "HG" + suffix), ("HauptgruppeLang", "Hauptgruppe " + suffix), ("WarengruppeKurz", "WG" + suffix), ("WarengruppeLang", "Warengruppe " + suffix), ("Merkmal3Kurz", "SE" + suffix), ("Merkmal3Lang", "Serie " + suffix), ("EKCent", 1250), ("VKCent", 2999) };
+            var common = new (string, object)[] { ("LieferantnameKurz", lief), ("LieferantnameLang", "Lieferant " + suffix), ("Artikelname", art), ("HauptgruppeKurz", "HG" + suffix), ("HauptgruppeLang", "Hauptgruppe " + suffix), ("WarengruppeKurz", "WG" + suffix), ("WarengruppeLang", "Warengruppe " + suffix), ("Merkmal3Kurz", "SE" + suffix), ("Merkmal3Lang", "Serie " + suffix), ("EKCent", 1250), ("VKCent", 2999), ("LieferantGLN01", gtin + 7) };
             File.WriteAllLines(file, new[] { "Kopfzeile" }.Concat(rows.Select(r => Row(format, common.Concat(r).ToArray()))), Encoding.Default);
             return (file, lief, art);
         }
@@ -75,6 +75,7 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.Equal(2, Count($"FROM VariationsMerkmal vm JOIN ArtikelVariation v ON v.ID = vm.ForeignKey JOIN Merkmal m ON m.ID = vm.MerkmalID WHERE v.GTIN = {gtin} AND m.ShortCutIM32 IN ('FR{suffix}', 'GM{suffix}')"));
             Assert.Equal(3, Count($"FROM ArtikelMerkmal am JOIN Artikel a ON a.ID = am.ForeignKey JOIN Merkmal m ON m.ID = am.MerkmalID WHERE a.Name = '{art}' AND m.ShortCutIM32 IN ('HG{suffix}', 'WG{suffix}', 'SE{suffix}')"));
             Assert.Equal(1, Count($"FROM Lieferantenserien ls JOIN Merkmal m ON m.ID = ls.MerkmalID WHERE m.ShortCutIM32 = 'SE{suffix}'"));
+            Assert.Equal(format == "Workertool" ? 0 : 1, Count($"FROM GLN g JOIN Lieferant l ON l.ID = g.LieferantID WHERE g.ID = {gtin + 7} AND l.ShortCutIM32 = '{lief}'"));
 
             var failed = File.ReadAllLines(Path.Combine(folder, "failed_import" + format + ".csv"), Encoding.Default);
             Assert.Contains(failed, l => l.StartsWith("2;") && l.Contains((gtin + 1).ToString()) && l.Contains("Lieferantenfarbe"));
