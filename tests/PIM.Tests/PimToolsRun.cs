@@ -46,7 +46,8 @@ namespace de.BrileTia.PIM.Tests
         /// <summary>
         /// The tool as a user runs it at a terminal (script), for prompts that Mono reads only from one (Console.ReadKey, menus), with a screen
         /// (an own Xvfb) where a step answers a file dialog (xdotool): Mono's cursor queries (ESC[6n) get a position, each step is done once its
-        /// prompt shows (after the previous one). At most 120 s.
+        /// prompt shows (after the previous one). At most 120 s; timeout stays in the terminal's foreground group
+        /// (script may start it from a shell that forks it), or Mono's terminal reads would stop it.
         /// </summary>
         public static (int ExitCode, string Output) RunInTerminal(string[] args, params Step[] steps)
         {
@@ -54,7 +55,7 @@ namespace de.BrileTia.PIM.Tests
             try
             {
                 var display = xvfb == null ? null : ":" + xvfb.StandardOutput.ReadLine();
-                var line = "stty cols 120 rows 40; TERM=xterm timeout 120 mono PimToolsRunner.exe " + string.Join(" ", args.Select(a => "'" + a + "'"));
+                var line = "stty cols 120 rows 40; TERM=xterm timeout --foreground 120 mono PimToolsRunner.exe " + string.Join(" ", args.Select(a => "'" + a + "'"));
                 var info = new ProcessStartInfo("script", "-qec \"" + line + "\" /dev/null")
                 {
                     WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
