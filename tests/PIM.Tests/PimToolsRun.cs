@@ -10,7 +10,7 @@ namespace de.BrileTia.PIM.Tests
     /// <summary>Runs PIMtools' dispatch in its own Mono process (PimToolsRunner.exe), as a user starts a tool with command=NAME.</summary>
     public static class PimToolsRun
     {
-        /// <summary>The tool with its input redirected; at most 300 s.</summary>
+        /// <summary>The tool with its input redirected; at most 300 s. Its text is UTF-8 (LANG), whatever the test's own environment.</summary>
         public static (int ExitCode, string Output) RunWithInput(string input, params string[] args)
         {
             var info = new ProcessStartInfo("timeout", "300 mono PimToolsRunner.exe " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
@@ -20,7 +20,10 @@ namespace de.BrileTia.PIM.Tests
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
+                StandardOutputEncoding = Encoding.UTF8,
+                StandardErrorEncoding = Encoding.UTF8,
             };
+            info.EnvironmentVariables["LANG"] = "C.UTF-8";
             using (var p = Process.Start(info))
             {
                 p.StandardInput.Write(input ?? string.Empty);
@@ -62,7 +65,9 @@ namespace de.BrileTia.PIM.Tests
                     UseShellExecute = false,
                     RedirectStandardInput = true,
                     RedirectStandardOutput = true,
+                    StandardOutputEncoding = Encoding.UTF8,
                 };
+                info.EnvironmentVariables["LANG"] = "C.UTF-8";
                 if (display != null)
                 {
                     info.EnvironmentVariables["DISPLAY"] = display;
