@@ -36,8 +36,6 @@ namespace de.BrileTia.Metro.Dialogs
         /// <summary>Shows the dialog; the chosen item, or null when it was cancelled.</summary>
         public T ShowAndGetResult() => ShowDialog() == true ? SelectedItem : null;
 
-        public System.Collections.IList SelectedItems => grid?.SelectedItems;
-
         private void Build()
         {
             var infos = AuswahlInfos;

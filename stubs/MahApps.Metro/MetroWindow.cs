@@ -11,9 +11,6 @@ namespace MahApps.Metro.Controls
         public static readonly DependencyProperty FlyoutsProperty =
             DependencyProperty.Register(nameof(Flyouts), typeof(FlyoutsControl), typeof(MetroWindow));
 
-        public static readonly DependencyProperty LeftWindowCommandsProperty =
-            DependencyProperty.Register(nameof(LeftWindowCommands), typeof(WindowCommands), typeof(MetroWindow));
-
         public static readonly DependencyProperty RightWindowCommandsProperty =
             DependencyProperty.Register(nameof(RightWindowCommands), typeof(WindowCommands), typeof(MetroWindow));
 
@@ -21,12 +18,6 @@ namespace MahApps.Metro.Controls
         {
             get => (FlyoutsControl)GetValue(FlyoutsProperty);
             set => SetValue(FlyoutsProperty, value);
-        }
-
-        public WindowCommands LeftWindowCommands
-        {
-            get => (WindowCommands)GetValue(LeftWindowCommandsProperty);
-            set => SetValue(LeftWindowCommandsProperty, value);
         }
 
         public WindowCommands RightWindowCommands
@@ -39,7 +30,7 @@ namespace MahApps.Metro.Controls
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);
-            if (LeftWindowCommands == null && RightWindowCommands == null && Flyouts == null)
+            if (RightWindowCommands == null && Flyouts == null)
             {
                 return;
             }
@@ -48,11 +39,6 @@ namespace MahApps.Metro.Controls
             Content = null;
 
             var bar = new DockPanel { LastChildFill = false };
-            if (LeftWindowCommands != null)
-            {
-                DockPanel.SetDock(LeftWindowCommands, Dock.Left);
-                bar.Children.Add(LeftWindowCommands);
-            }
             if (RightWindowCommands != null)
             {
                 DockPanel.SetDock(RightWindowCommands, Dock.Right);

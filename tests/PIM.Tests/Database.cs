@@ -1,5 +1,8 @@
+using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.PIM.Data;
+using de.BrileTia.PIM.Objects;
 using Xunit;
+using ConnectionHandler = de.BrileTia.Data.ConnectionHandler<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction, MySqlConnector.MySqlConnectionStringBuilder>;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -19,6 +22,25 @@ namespace de.BrileTia.PIM.Tests
                 handler.Connect();
             }
             return handler;
+        }
+
+        /// <summary>An active user with the password "geheim".</summary>
+        public static User AddUser(string name)
+        {
+            Connect();
+            var user = new User { Username = name, PasswordSalt = "salz", UserRole = UserRole.Normal, IsActive = true };
+            user.Passwort = User.GenerateUserPasswordHash("geheim", user.PasswordSalt);
+            user.ID = ConnectionHandler.SqlExecuteNonQuery(user.ToInsertBuilder(false));
+            return user;
+        }
+
+        public static void DeleteUser(User user)
+        {
+            ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder
+            {
+                TableName = TableName.FromMappableObject<User>(),
+                Where = FieldValueComparer.FromMappableObject<User>(nameof(User.ID), Operator.Equal, user.ID),
+            });
         }
     }
 }

@@ -20,19 +20,12 @@ namespace de.BrileTia.PIM.Tests
 
         public EditorTests()
         {
-            Database.Connect();
-            user = new User { Username = prefix, PasswordSalt = "salz", UserRole = UserRole.Normal, IsActive = true };
-            user.Passwort = User.GenerateUserPasswordHash("geheim", user.PasswordSalt);
-            user.ID = ConnectionHandler.SqlExecuteNonQuery(user.ToInsertBuilder(false));
+            user = Database.AddUser(prefix);
         }
 
         public void Dispose()
         {
-            ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder
-            {
-                TableName = TableName.FromMappableObject<User>(),
-                Where = FieldValueComparer.FromMappableObject<User>(nameof(User.ID), Operator.Equal, user.ID),
-            });
+            Database.DeleteUser(user);
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder
             {
                 TableName = TableName.FromMappableObject<Artikel>(),
@@ -124,7 +117,16 @@ namespace de.BrileTia.PIM.Tests
 
             Assert.True(run.ExitCode == 0, run.Output);
             Assert.Contains("Gestartet von PIM-Editor", run.Output);
-            Assert.True(File.Exists(Path.Combine(dir, "PIMStructs.h")), run.Output);
+            var structs = File.ReadAllText(Path.Combine(dir, "PIMStructs.h"));
+            Assert.Contains("struct tagPIM_GLN\n\t{\n\t\t__int64 id;\n\t\t__int64 glnnummer;\n\t\tchar labelName[256];", structs.Replace("\r", ""));
+            Assert.Contains("\t\tLPPIM_ARTIKELVARIATION_LIST variations;", structs);
+            Assert.Contains("PIM_URL_GENERATOR_COUNTRIES(char* buffer, int bufferLength);", File.ReadAllText(Path.Combine(dir, "URLGenerator.h")));
+
+            // a tool whose name has a space: its quoted value arrives as one word
+            var password = PimToolsRun.RunWithInput("geheim\n\n", "editor=BANANE!!", "command=Passwort verschlüsseler");
+            Assert.True(password.ExitCode == 0, password.Output);
+            var secret = password.Output.Substring(password.Output.IndexOf("Passwort: ") + 10).Split('\r', '\n')[0];
+            Assert.Equal("geheim", PasswortTool.Decrypt(secret));
         }
     }
 }

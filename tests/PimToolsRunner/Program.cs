@@ -3,7 +3,10 @@ using System.Reflection;
 
 namespace de.BrileTia.PIM.Tests
 {
-    /// <summary>mono PimToolsRunner.exe command=NAME key=value ...: PimTools.ExecuteCommandLineTool with the tools of GetTools(true); exit 0 on success.</summary>
+    /// <summary>
+    /// mono PimToolsRunner.exe [command=NAME] key=value ...: PimTools' Main after its init checks: ExecuteCommandLineTool with the tools of
+    /// GetTools(true), without command= the menu (SelectTool, then PrepareAndExecuteTool); exit 0 on success.
+    /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
@@ -21,6 +24,10 @@ namespace de.BrileTia.PIM.Tests
             try
             {
                 var result = (bool?)pimTools.GetMethod("ExecuteCommandLineTool", flags).Invoke(null, call);
+                if (result == null && pimTools.GetMethod("SelectTool", flags).Invoke(null, new[] { tools }) is object tool)
+                {
+                    result = (bool)pimTools.GetMethod("PrepareAndExecuteTool", flags).Invoke(null, new[] { tool, false, args });
+                }
                 return result == true ? 0 : 1;
             }
             catch (TargetInvocationException ex)

@@ -4,5 +4,4 @@ namespace de.BrileTia.PIM.Data.Extensions { }
 namespace de.BrileTia.PIM.Logic.Extensions { }
 namespace de.BrileTia.PIM.Logic.Filter { }
 namespace de.BrileTia.Core.DesignPatterns { }
-namespace de.BrileTia.UI.Dialogs { }
 namespace MahApps.Metro.Controls { }

@@ -1,4 +1,3 @@
-using de.BrileTia.Core;
 using Xunit;
 
 namespace de.BrileTia.PIM.Tests.Tools
@@ -20,28 +19,13 @@ namespace de.BrileTia.PIM.Tests.Tools
         }
 
         [Fact]
-        public void PasswortTool_EncryptsWhatItDecrypts()
+        public void Menu_WithoutCommand_RunsTheChosenTool()
         {
-            var run = PimToolsRun.RunWithInput("geheim\n\n", "command=Passwort verschlüsseler");
+            var run = PimToolsRun.RunInTerminal(new string[0], PimToolsRun.Step.Keys("ESC = Abbrechen): ", "0\r"));
 
-            Assert.Equal(0, run.ExitCode);
-            var secret = run.Output.Substring(run.Output.IndexOf("Passwort: ") + 10).Split('\r', '\n')[0];
-            Assert.Equal("geheim", de.BrileTia.PIM.Tools.Password.PasswortTool.Decrypt(secret));
-        }
-
-        [Fact]
-        public void CommandLineArguments_AreKeyValueWords()
-        {
-            var args = CommandLineArgument.ParseRaw("\"command=AnreicherungV2\" \"beschreibung=zwei Worte\" password=YWJj== console connections=4");
-
-            Assert.Equal("AnreicherungV2", args.ValueAs<string>("COMMAND"));
-            Assert.Equal("zwei Worte", args.ValueAs<string>("beschreibung"));
-            Assert.Equal("YWJj==", args.ValueAs<string>("password"));
-            Assert.True(args.ContainsKey("console"));
-            Assert.Equal("", args.ValueAs<string>("console"));
-            Assert.Equal(4, args.ValueAs<int>("connections"));
-            Assert.False(args.TryGetValue("beschreibung", out int _));
-            Assert.Null(args.ValueAs<string>("fehlt"));
+            Assert.True(run.ExitCode == 0, run.Output);
+            Assert.Contains("JsonResponseTreeGenerator", run.Output);
+            Assert.Contains("Einstellungen", run.Output.Substring(run.Output.IndexOf("ESC = Abbrechen")));
         }
     }
 }

@@ -62,7 +62,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                 ret.Where = new AndWhere()
                 {
                     ret.Where,
-                    InBuilder<long>.CreateFromMappableObject<Land>(nameof(Land.ID), BlackListIDs, true, isNot: true) //trilean not
+                    InBuilder<long>.CreateFromMappableObject<Land>(nameof(Land.ID), BlackListIDs, true).IsNot() //trilean not
                 };
             }
             return ret;

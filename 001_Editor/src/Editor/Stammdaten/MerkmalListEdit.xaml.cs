@@ -104,7 +104,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 
             if (!Blacklist.IsEmpty())
             {
-                where.Add(InBuilder<long>.CreateFromMappableObject<Merkmal>(nameof(Merkmal.ID), Blacklist, true, isNot: true));
+                where.Add(InBuilder<long>.CreateFromMappableObject<Merkmal>(nameof(Merkmal.ID), Blacklist, true).IsNot());
             }
 
             if(TypeFilter!=null)

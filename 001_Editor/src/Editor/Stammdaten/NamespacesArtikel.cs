@@ -13,7 +13,6 @@ namespace de.BrileTia.PIM.Data.XmlImport { }
 namespace de.BrileTia.PIM.Data.SQLBuilderHelper { }
 namespace de.BrileTia.PIM.Objects.Artikelexport { }
 namespace de.BrileTia.PIM.Tools.XmlImport { }
-namespace de.BrileTia.PIM.Tools.Export { }
 namespace de.BrileTia.Core.Information { }
 namespace de.BrileTia.Core.DependencyInjection { }
 namespace de.BrileTia.Core.Extension { }

@@ -1,11 +1,6 @@
 // Namespaces that the master-data list files import although nothing of them is used (empty namespaces of this compilation):
-// the maker's de.BrileTia.UI.Dialogs, .AppHandling,
+// the maker's de.BrileTia.UI.AppHandling,
 // .Toolkit.Controls.DataGrids, de.BrileTia.MySql.SQL.Builder.Extensions and MahApps.Metro.Controls.Dialogs (stand-ins).
-namespace de.BrileTia.UI.Dialogs
-{
-}
-
-
 namespace de.BrileTia.UI.Toolkit.Controls.DataGrids
 {
 }

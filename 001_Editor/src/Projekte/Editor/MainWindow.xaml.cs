@@ -54,7 +54,7 @@ namespace de.BrileTia.PIM.Editor
 
         private void Import_Click(object sender, RoutedEventArgs e)
         {
-            LaunchPimTools(new ImportTool().Name, new KeyValuePair<string, object>("format", LineFormat.Default.ToString()));
+            LaunchPimTools(new ImportTool().Name, new KeyValuePair<string, object>("format", LineFormat.ImportUI.ToString()));
         }
 
         private void LaunchPimTools(string toolName, params KeyValuePair<string, object>[] additionalParams)
@@ -87,7 +87,7 @@ namespace de.BrileTia.PIM.Editor
             }
 
             var sb = new System.Text.StringBuilder();
-            parameters.Join(() => sb.Append(" "), o => sb.Append($"{o.Key}={o.Value}"));
+            parameters.Join(() => sb.Append(" "), o => sb.Append($"{o.Key}=\"{o.Value}\""));
             try
             {
                 var path = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), "PIMtools.exe");

@@ -62,7 +62,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten {
                 whereClause.Add(FieldValueComparer.FromMappableObject<Lieferant>(nameof(Lieferant.ID), Operator.Equals, LieferantFilter.ID));
             }
             if (!Blacklist.IsEmpty()) {
-                whereClause.Add(InBuilder<long>.CreateFromMappableObject<Artikel>(nameof(Artikel.ID), Blacklist, isNot: true));
+                whereClause.Add(InBuilder<long>.CreateFromMappableObject<Artikel>(nameof(Artikel.ID), Blacklist).IsNot());
             }
             return whereClause;
         }

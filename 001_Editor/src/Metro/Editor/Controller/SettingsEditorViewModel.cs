@@ -194,7 +194,7 @@ namespace de.BrileTia.PIM.Editor
             {
                 get
                 {
-                    if (_SelectedSerienMerkmalType == null && Zuweisung.TypeID != null)
+                    if (_SelectedSerienMerkmalType == null)
                     {
                         _SelectedSerienMerkmalType = new MerkmalType();
                         Task.Run(() =>

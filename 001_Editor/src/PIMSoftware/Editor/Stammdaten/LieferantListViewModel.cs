@@ -28,7 +28,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 
             if (!BlacklistIDs.IsEmpty())
             {
-                whereBuilder.Add(InBuilder<long>.CreateFromMappableObject<Lieferant>("ID", BlacklistIDs, isNot: true));
+                whereBuilder.Add(InBuilder<long>.CreateFromMappableObject<Lieferant>("ID", BlacklistIDs).IsNot());
             }
 
             if (FreigegebenFilter.HasValue)

@@ -90,7 +90,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 
             if (SelectedLieferant != null) filter.Add(FieldValueComparer.FromMappableObject<Lieferant>(nameof(Lieferant.ID), Operator.Equals, SelectedLieferant.ID));
 
-            if (!Blacklist.IsEmpty()) filter.Add(InBuilder<long>.CreateFromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.ID), Blacklist, isNot: true));
+            if (!Blacklist.IsEmpty()) filter.Add(InBuilder<long>.CreateFromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.ID), Blacklist).IsNot());
 
             return select;
         }

@@ -158,7 +158,6 @@ namespace de.BrileTia.PIM.Tools.Import.VariationSearch
 
         public override ArtikelVariation Search(DataSet set, Artikel artikel, List<string> importLogMessages, Merkmal farbe, Merkmal groesse)
         {
-            if (set.SKU == null || set.SKU2 == null) return null; // "= NULL" matches no row (the SQL stand-in writes IS NULL for null values)
             return
                 ConnectionHandler.SqlExecuteMapSingle<ArtikelVariation>(
                     new SelectBuilder

@@ -34,7 +34,7 @@ namespace de.BrileTia.Data.SQL.Builder
         };
     }
 
-    /// <summary>field op value; a null value compares with IS (NOT) NULL.</summary>
+    /// <summary>field op value (a parameter; a null value equals no row).</summary>
     public class FieldValueComparer : IWhereBuilder
     {
         public FieldValueComparer(string fieldName, Operator op, object value)
@@ -86,11 +86,6 @@ namespace de.BrileTia.Data.SQL.Builder
                 return;
             }
             Field.BuildField(context, false);
-            if (Value == null && (Operator == Operator.Equal || Operator == Operator.NotEquals))
-            {
-                context.Append(Operator == Operator.Equal ? " IS NULL" : " IS NOT NULL");
-                return;
-            }
             context.Append(OperatorSql.ToSql(Operator)).AppendValue(Value);
         }
     }
@@ -274,6 +269,16 @@ namespace de.BrileTia.Data.SQL.Builder
 
 namespace de.BrileTia.Data.SQL.Builder
 {
+    public static class InBuilderExtension
+    {
+        /// <summary>Turns it into NOT IN.</summary>
+        public static InBuilder<T> IsNot<T>(this InBuilder<T> inBuilder)
+        {
+            inBuilder.IsNot = true;
+            return inBuilder;
+        }
+    }
+
     /// <summary>field LIKE '%search%': the search text, trimmed, may stand anywhere; inner whitespace matches anything.</summary>
     public static class LikeWhereFrontBackWhitespaceBuilder
     {
