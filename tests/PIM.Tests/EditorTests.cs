@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using de.BrileTia.Data.SQL.Builder;
+using de.BrileTia.Infoman.DBA;
 using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Editor;
 using de.BrileTia.PIM.Objects;
@@ -17,6 +18,12 @@ namespace de.BrileTia.PIM.Tests
     {
         private readonly string prefix = "editor-" + Guid.NewGuid().ToString("N").Substring(0, 12);
         private readonly User user;
+
+        static EditorTests()
+        {
+            // App derives from a WPF class: its type loads with the runner's WPF type names, nothing of WPF runs
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationFramework,") ? System.Reflection.Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PimToolsRunner.exe")) : null;
+        }
 
         public EditorTests()
         {
@@ -91,6 +98,29 @@ namespace de.BrileTia.PIM.Tests
             // Gesamt, then A..G: two rated A, one G
             var added = after.Zip(before, (a, b) => a - b).ToArray();
             Assert.Equal(new int?[] { 3, 2, 0, 0, 0, 0, 0, 1 }, added);
+        }
+
+        [Fact]
+        public void DBInfo_CountsTheMerkmalePerSettingsType_AndTheSettingsCloneAfterThem()
+        {
+            var settings = new Settings { ServerEndpointName = PimServerConnectionpoints.LocalServerAndDBName };
+            typeof(App).GetProperty(nameof(App.CurrentSettings)).SetValue(null, settings);
+            int? HauptgruppeCount() => Load(new DBInfoControlViewModel().Merkmale.Single(m => m.Type == MERKMALTYPE.HAUPTGRUPPE));
+            var before = HauptgruppeCount();
+
+            var merkmal = new Merkmal { MerkmalTypeID = MerkmalTypeMap.Hauptgruppe, ShortCutIM32 = prefix };
+            merkmal.ID = ConnectionHandler.SqlExecuteNonQuery(merkmal.ToInsertBuilder(false));
+            try
+            {
+                Assert.Equal(before + 1, HauptgruppeCount());
+                Assert.Equal(Settings.SupportedMMTypes.Length, new DBInfoControlViewModel().Merkmale.Count(m => Load(m) != null));
+                var clone = App.CurrentSettings.Clone();
+                Assert.Equal(settings.MerkmalZuweisungen.Select(z => z.TypeID), clone.MerkmalZuweisungen.Select(z => z.TypeID));
+            }
+            finally
+            {
+                ConnectionHandler.SqlExecuteNonQuery(merkmal.ToDeleteBuilder());
+            }
         }
 
         private static int? Load(DBInfoControlViewModel.ICount count)
