@@ -2,9 +2,9 @@
 // formats of 002_PIMData's FileFormatInfos (Upload, LanravelBestand) from the database, row by row by the EAN (GTIN)
 // of the row: supplier, product name, article extra text, guarantee, weight, laptop compartment, dimensions, supplier
 // color, SKU, SKU2 and the picture URLs. Descriptions and Merkmale are not filled. A row without a numeric EAN (e.g. a
-// header) and a row whose EAN is not in the database come back as they were sent.
-// The picture upload to FTP that a v1 request asks for (form fields Server/Path/User/Password) is a server task; its
-// state is kept in memory for /api/v1/ServerTaskStates.
+// header, or the first row of a file with a header) and a row whose EAN is not in the database come back as they were sent.
+// The uploads to FTP that a v1 request asks for (the pictures to Server/Path, the enriched CSV to RemoteAnereicherungServer/
+// Path) are server tasks; their states are kept in memory for /api/v1/ServerTaskStates.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -55,15 +55,15 @@ namespace PimServer
 
         public static bool IsFormat(string name) => name != null && Formats.ContainsKey(name);
 
-        /// <summary>The rows of the CSV (';'), each enriched; pictureUrlRoot + file id is a picture's URL.</summary>
-        public List<List<string>> Enrich(string format, TextReader csv, string pictureUrlRoot)
+        /// <summary>The rows of the CSV (';'), each but a header enriched; pictureUrlRoot + file id is a picture's URL.</summary>
+        public List<List<string>> Enrich(string format, TextReader csv, string pictureUrlRoot, bool hasHeader = false)
         {
             var columns = Formats[format].ToDictionary(c => c.Key, c => ColumnIndex(c.Value));
             var rows = new List<List<string>>();
             for (var row = ReadRow(csv); row != null; row = ReadRow(csv))
             {
                 rows.Add(row);
-                if (!(columns["EAN"] < row.Count && long.TryParse(row[columns["EAN"]].Trim(), out var gtin)))
+                if (hasHeader && rows.Count == 1 || !(columns["EAN"] < row.Count && long.TryParse(row[columns["EAN"]].Trim(), out var gtin)))
                     continue;
                 var values = db.Row("SELECT " + string.Join(", ", Fields.Select(f => f.Sql)) + ", v.`ID` FROM `ArtikelVariation` v " +
                     "JOIN `Artikel` a ON a.`ID`=v.`IDArtikel` LEFT JOIN `Lieferant` l ON l.`ID`=a.`LieferantID` WHERE v.`GTIN`=@gtin ORDER BY v.`ID` LIMIT 1", ("@gtin", gtin));
@@ -100,11 +100,9 @@ namespace PimServer
         /// <summary>A server task: uploads the stored pictures to ftp://server/path/ now and keeps its state; returns its ID.</summary>
         public long UploadPicturesTask(IEnumerable<string> files, string server, string path, string user, string password)
         {
-            var id = Interlocked.Increment(ref lastTaskId);
-            int done = 0, missing = 0;
-            string result = "Success", info;
-            try
+            return ServerTask("FTPBilder", id =>
             {
+                int done = 0, missing = 0;
                 foreach (var file in files.Distinct())
                 {
                     var source = pictures.Find(PictureFiles.ToSqlId(file));
@@ -113,24 +111,50 @@ namespace PimServer
                         missing++;
                         continue;
                     }
-                    var ftp = (FtpWebRequest)WebRequest.Create($"ftp://{server}/{(path ?? "").Trim('/')}/{file}");
-                    ftp.Method = WebRequestMethods.Ftp.UploadFile;
-                    ftp.Credentials = new NetworkCredential(user, password);
-                    using (var stream = ftp.GetRequestStream())
-                        stream.Write(File.ReadAllBytes(source));
-                    using (ftp.GetResponse()) { }
+                    FtpUpload(server, path, user, password, file, File.ReadAllBytes(source));
                     done++;
                 }
-                if (missing > 0)
-                    result = "Warning";
-                info = $"{done} Bilder hochgeladen, {missing} nicht gefunden";
+                return (missing > 0, $"{done} Bilder hochgeladen, {missing} nicht gefunden");
+            });
+        }
+
+        /// <summary>A server task: puts the enriched CSV of the input file (UTF-8) on ftp://server/path/ as NAME_angereichert_ID.csv.</summary>
+        public long UploadCsvTask(string csv, string inputFile, string server, string path, string user, string password)
+        {
+            return ServerTask("RemoteAnereicherung", id =>
+            {
+                var file = Path.GetFileNameWithoutExtension(inputFile?.Replace('\\', '/')) + "_angereichert_" + id + ".csv";
+                FtpUpload(server, path, user, password, file, Encoding.UTF8.GetBytes("\uFEFF" + csv));
+                return (false, file + " hochgeladen");
+            });
+        }
+
+        /// <summary>Uploads the data as ftp://server/path/file.</summary>
+        public static void FtpUpload(string server, string path, string user, string password, string file, byte[] data)
+        {
+            var ftp = (FtpWebRequest)WebRequest.Create($"ftp://{server}/{(path ?? "").Trim('/')}/{file}");
+            ftp.Method = WebRequestMethods.Ftp.UploadFile;
+            ftp.Credentials = new NetworkCredential(user, password);
+            using (var stream = ftp.GetRequestStream())
+                stream.Write(data);
+            using (ftp.GetResponse()) { }
+        }
+
+        /// <summary>Runs the work (its result: a warning?, the info) now as the task of the type and keeps its state; returns its ID.</summary>
+        private long ServerTask(string type, Func<long, (bool Warning, string Info)> work)
+        {
+            var id = Interlocked.Increment(ref lastTaskId);
+            string result = "Error", info;
+            try
+            {
+                var (warning, text) = work(id);
+                (result, info) = (warning ? "Warning" : "Success", text);
             }
             catch (Exception ex)
             {
-                result = "Error";
-                info = $"{done} Bilder hochgeladen, dann: {ex.Message}";
+                info = ex.Message;
             }
-            tasks[id] = new { TaskID = id, Type = "FTPBilder", Result = result, ProgressInfo = info };
+            tasks[id] = new { TaskID = id, Type = type, Result = result, ProgressInfo = info };
             return id;
         }
 

@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -82,8 +81,6 @@ app.MapPost("/api/v1/pictures", async (HttpRequest request, long gtin, string fi
 app.MapPost("/api/v1/ReuploadImages", async (HttpRequest request) =>
 {
     var form = await request.ReadFormAsync();
-    var target = $"ftp://{form["Server"]}/{form["Path"].ToString().Trim('/')}/";
-    var credentials = new NetworkCredential(form["User"], form["Password"]);
     using var reader = new StreamReader(form.Files[0].OpenReadStream());
     int done = 0, missing = 0;
     for (var line = await reader.ReadLineAsync(); line != null; line = await reader.ReadLineAsync())
@@ -94,12 +91,7 @@ app.MapPost("/api/v1/ReuploadImages", async (HttpRequest request) =>
             missing++;
             continue;
         }
-        var ftp = (FtpWebRequest)WebRequest.Create(target + line.Trim() + Path.GetExtension(path));
-        ftp.Method = WebRequestMethods.Ftp.UploadFile;
-        ftp.Credentials = credentials;
-        using (var stream = ftp.GetRequestStream())
-            await stream.WriteAsync(File.ReadAllBytes(path));
-        using (ftp.GetResponse()) { }
+        Anreicherung.FtpUpload(form["Server"], form["Path"], form["User"], form["Password"], line.Trim() + Path.GetExtension(path), File.ReadAllBytes(path));
         done++;
     }
     return Results.Json(new { data = new { uploaded = done, notFound = missing } });
@@ -107,7 +99,8 @@ app.MapPost("/api/v1/ReuploadImages", async (HttpRequest request) =>
 
 // Enrichment (see Anreicherung.cs). v1 (AnreicherungTool): one block of CSV rows in the format type=; answers the
 // enriched rows as CSV; with the form fields Server/Path (FTPBilder) their pictures go to that FTP folder as a server
-// task, whose ID is in the answer's header PIM-Servertasks.
+// task, with RemoteAnereicherungServer/Path/User/Password the enriched rows go as a CSV file to that FTP folder as
+// another; the tasks' IDs are in the answer's header PIM-Servertasks.
 var anreicherung = new Anreicherung(db, pictures);
 app.MapPost("/api/v1/Anreicherung", async (HttpRequest request, HttpResponse response, string type) =>
 {
@@ -116,22 +109,33 @@ app.MapPost("/api/v1/Anreicherung", async (HttpRequest request, HttpResponse res
         return Results.Text("type= (ein Format) und eine Datei werden gebraucht", statusCode: 400);
     using var reader = new StreamReader(form.Files[0].OpenReadStream(), System.Text.Encoding.UTF8);
     var rows = anreicherung.Enrich(type, reader, $"{request.Scheme}://{request.Host}/api/v1/Picture?file=");
+    var taskIds = new System.Collections.Generic.List<string>();
     if (!string.IsNullOrWhiteSpace(form["Server"]))
-        response.Headers["PIM-Servertasks"] = anreicherung.UploadPicturesTask(Anreicherung.PictureFileNames(type, rows), form["Server"], form["Path"], form["User"], form["Password"]).ToString();
+        taskIds.Add(anreicherung.UploadPicturesTask(Anreicherung.PictureFileNames(type, rows), form["Server"], form["Path"], form["User"], form["Password"]).ToString());
+    if (!string.IsNullOrWhiteSpace(form["RemoteAnereicherungServer"]))
+        taskIds.Add(anreicherung.UploadCsvTask(Anreicherung.ToCsv(rows), form["InputFile"], form["RemoteAnereicherungServer"], form["RemoteAnereicherungPath"],
+            form["RemoteAnereicherungUser"], form["RemoteAnereicherungPassword"]).ToString());
+    response.Headers["PIM-Servertasks"] = taskIds.ToArray();
     return Results.Text(Anreicherung.ToCsv(rows), "text/csv", System.Text.Encoding.UTF8);
 });
 app.MapGet("/api/v1/ServerTaskStates", (string ids) =>
     Results.Json(new { data = anreicherung.TaskStates(ids.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(long.Parse)) }));
 
 // v2 (AnreicherungV2Tool): the file of the enrichment configuration token= (and the caller's environment), enriched in the
-// PIM's upload format (the default of the configurations; there is no configuration table to look the token up in).
+// configuration's InputFormat (AnreicherungConfig, as the Editor writes it), its first row kept as the header if InputHasHeader.
+// An unknown token or format is an error, answered as JSON {data: message}, which the tool prints.
 app.MapPost("/api/v2/Anreicherung", async (HttpRequest request, string token) =>
 {
     var form = await request.ReadFormAsync();
     if (string.IsNullOrWhiteSpace(token) || form.Files.Count == 0)
         return Results.Json(new { data = "token= und eine Datei werden gebraucht" }, statusCode: 400);
+    var config = db.Row("SELECT `InputFormat`, `InputHasHeader` FROM `AnreicherungConfig` WHERE `Token`=@t", ("@t", token));
+    if (config == null)
+        return Results.Json(new { data = $"Keine Anreicherung mit dem Token '{token}'" }, statusCode: 404);
+    if (!Anreicherung.IsFormat(config[0] as string))
+        return Results.Json(new { data = $"Das Format '{config[0]}' der Anreicherung ist unbekannt" }, statusCode: 400);
     using var reader = new StreamReader(form.Files[0].OpenReadStream(), System.Text.Encoding.UTF8);
-    var rows = anreicherung.Enrich("Upload", reader, $"{request.Scheme}://{request.Host}/api/v1/Picture?file=");
+    var rows = anreicherung.Enrich((string)config[0], reader, $"{request.Scheme}://{request.Host}/api/v1/Picture?file=", Convert.ToBoolean(config[1]));
     return Results.Text(Anreicherung.ToCsv(rows), "text/csv", System.Text.Encoding.UTF8);
 });
 

@@ -1,15 +1,15 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
-using de.BrileTia.Core.Web;
 using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Objects;
+using de.BrileTia.PIM.Objects.Anreicherung;
 using MySqlConnector;
 using Xunit;
+using static de.BrileTia.PIM.Tests.Tools.PictureTestData;
 using ConnectionHandler = de.BrileTia.Data.ConnectionHandler<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction, MySqlConnector.MySqlConnectionStringBuilder>;
 
 namespace de.BrileTia.PIM.Tests.Tools
@@ -20,40 +20,52 @@ namespace de.BrileTia.PIM.Tests.Tools
     /// </summary>
     public class AnreicherungToolsTests
     {
-        private const string Server = "https://localhost:44399";
         private readonly string tag = Guid.NewGuid().ToString("N").Substring(0, 10);
-        private readonly Random random = new Random(Guid.NewGuid().GetHashCode());
+        private readonly long userID;
 
         public AnreicherungToolsTests()
         {
-            Database.Connect();
-            var user = new User { Username = "anr" + tag, PasswordSalt = "salt", UserRole = UserRole.Admin, IsActive = true };
-            user.Passwort = User.GenerateUserPasswordHash("pw", user.PasswordSalt);
-            ConnectionHandler.SqlExecuteNonQuery(user.ToInsertBuilder());
+            userID = AddUser("anr" + tag);
         }
 
-        [Fact]
-        public void AnreicherungV2_SendsTheFileAndPrintsTheEnrichedRows()
+        [Theory]
+        [InlineData("Upload", false)]
+        [InlineData("LanravelBestand", true)]
+        public void AnreicherungV2_EnrichesTheFileInTheFormatOfTheTokensConfig(string formatName, bool hasHeader)
         {
+            var format = FileFormatInfos.FindByName(formatName);
+            ConnectionHandler.SqlExecuteNonQuery(new AnreicherungConfig { UserID = userID, Token = "t" + tag, InputFormat = formatName, InputHasHeader = hasHeader }.ToInsertBuilder());
             var gtin = NewGTIN();
-            var picture = AddPicture(AddVariation(gtin, "V2"), Jpeg("v2"));
+            var picture = AddPicture(Variation(gtin, "V2"), null, true, Jpeg("v2"));
             var file = Path.Combine(PimToolsRun.NewFolder(), "in.csv");
-            File.WriteAllText(file, gtin + ";;\r\n");
+            File.WriteAllText(file, (hasHeader ? "Kopf\r\n" : "") + new string(';', format.EANColumn) + gtin + "\r\n");
 
             var run = PimToolsRun.Run("command=AnreicherungV2", "token=t" + tag, "file=" + file);
 
             Assert.True(run.ExitCode == 0, run.Output);
-            Assert.Contains(Enriched(gtin, "", "V2", Server + "/api/v1/Picture?file=" + Images.SQLIDToID(picture) + ".jpg"), run.Output);
+            Assert.Contains(Enriched(format, gtin, "V2", Server + "/api/v1/Picture?file=" + Images.SQLIDToID(picture) + ".jpg"), run.Output);
+        }
+
+        [Fact]
+        public void AnreicherungV2_AnUnknownTokenIsAnError()
+        {
+            var file = Path.Combine(PimToolsRun.NewFolder(), "in.csv");
+            File.WriteAllText(file, NewGTIN() + "\r\n");
+
+            var run = PimToolsRun.Run("command=AnreicherungV2", "token=unbekannt" + tag, "file=" + file);
+
+            Assert.NotEqual(0, run.ExitCode);
+            Assert.Contains("Keine Anreicherung mit dem Token 'unbekannt" + tag + "'", run.Output);
         }
 
         [Fact]
         public void Anreicherung_WritesTheResultCSVWithPictureFileNamesAndLoadsThePictures()
         {
             var gtin = NewGTIN();
-            var picture = AddPicture(AddVariation(gtin, "R"), Jpeg("r"));
+            var picture = AddPicture(Variation(gtin, "R"), null, true, Jpeg("r"));
             var unknown = NewGTIN();
             var dir = PimToolsRun.NewFolder();
-            File.WriteAllText(Path.Combine(dir, "in.csv"), "EAN;GLN\r\n" + gtin + ";1\r\n" + unknown + ";2\r\n");
+            File.WriteAllText(Path.Combine(dir, "in.csv"), "EAN;GLN\r\n" + gtin + ";\r\n" + unknown + ";2\r\n");
 
             var run = Run("command=Anreicherung", "format=Upload", "InputFile=" + Path.Combine(dir, "in.csv"), "InputHasHeader",
                 "PictureDirectory=" + Path.Combine(dir, "bilder"));
@@ -63,7 +75,7 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.Equal(new[]
             {
                 "EAN;GLN",
-                Enriched(gtin, "1", "R", file),
+                Enriched(new FileFormatInfos.Upload(), gtin, "R", file),
                 unknown + ";2",
             }, File.ReadAllLines(Path.Combine(dir, "in_angereichert.csv"), Encoding.UTF8));
             Assert.Equal(Jpeg("r"), File.ReadAllBytes(Path.Combine(dir, "bilder", file)));
@@ -75,15 +87,11 @@ namespace de.BrileTia.PIM.Tests.Tools
             var gtins = Enumerable.Range(0, 3).Select(i => NewGTIN()).ToArray();
             foreach (var gtin in gtins)
             {
-                AddPicture(AddVariation(gtin, "B"), Jpeg("b"));
+                AddPicture(Variation(gtin, "B"), null, true, Jpeg("b"));
             }
             var dir = PimToolsRun.NewFolder();
             File.WriteAllLines(Path.Combine(dir, "in.csv"), new[] { gtins[0], gtins[1], gtins[0], gtins[2] }.Select(g => g + ";"));
-            var ftpFolder = "b" + tag;
-            var make = (FtpWebRequest)WebRequest.Create("ftp://localhost/" + ftpFolder + "/");
-            make.Method = WebRequestMethods.Ftp.MakeDirectory;
-            make.Credentials = FtpLogin;
-            make.GetResponse().Close();
+            var ftpFolder = MakeFtpFolder("b" + tag);
 
             var run = Run("command=Anreicherung", "format=Upload", "InputFile=" + Path.Combine(dir, "in.csv"), "Blocksize=2", "RemoveDuplicateEANs",
                 "server=localhost", "path=" + ftpFolder, "ftpuser=pimftp", "ftppassword=pimftp-local", "WaitForRemoteServerTasks");
@@ -97,19 +105,60 @@ namespace de.BrileTia.PIM.Tests.Tools
         }
 
         [Fact]
-        public void AnreicherungUploadedImages_StopsAtAFormatWithoutFTPInfo()
+        public void Anreicherung_PutsTheResultOnTheRemoteFTPFolder()
         {
-            // The format menu reads keys from a terminal (EnterNumber refuses redirected output).
-            var (_, output) = PimToolsRun.RunInTerminal(new[] { "command=AnreicherungUploadedImages", "user=anr" + tag, "password=pw" }, PimToolsRun.Step.Keys("Abbrechen", "0\r"));
+            var gtin = NewGTIN();
+            var picture = AddPicture(Variation(gtin, "F"), null, true, Jpeg("f"));
+            var dir = PimToolsRun.NewFolder();
+            File.WriteAllText(Path.Combine(dir, "in.csv"), "EAN\r\n" + gtin + "\r\n");
+            var ftpFolder = MakeFtpFolder("r" + tag);
 
-            Assert.Contains("Upload hat keine FTP-Infos!", output);
+            var run = Run("command=Anreicherung", "format=Upload", "InputFile=" + Path.Combine(dir, "in.csv"), "InputHasHeader", "WaitForRemoteServerTasks",
+                "RemoteAnereicherungServer=localhost", "RemoteAnereicherungPath=" + ftpFolder, "RemoteAnereicherungUser=pimftp", "RemoteAnereicherungPassword=pimftp-local");
+
+            Assert.True(run.ExitCode == 0, run.Output);
+            Assert.False(File.Exists(Path.Combine(dir, "in_angereichert.csv")));
+            var file = Regex.Match(run.Output, "RemoteAnereicherung: Success (\\S+) hochgeladen").Groups[1].Value;
+            using (var ftp = new WebClient { Credentials = FtpLogin, Encoding = Encoding.UTF8 })
+            {
+                Assert.Equal("EAN\r\n" + Enriched(new FileFormatInfos.Upload(), gtin, "F", Server + "/api/v1/Picture?file=" + Images.SQLIDToID(picture) + ".jpg") + "\r\n",
+                    ftp.DownloadString("ftp://localhost/" + ftpFolder + "/" + file));
+            }
+        }
+
+        [Fact]
+        public void AnreicherungUploadedImages_ListsThePicturesOfTheFileMissingOnTheFTPFolder()
+        {
+            var ftpFolder = MakeFtpFolder("u" + tag);
+            using (var ftp = new WebClient { Credentials = FtpLogin })
+            {
+                ftp.UploadData("ftp://localhost/" + ftpFolder + "/DA.jpg", Jpeg("da"));
+            }
+            var csv = Path.Combine(PimToolsRun.NewFolder(), "angereichert.csv");
+            File.WriteAllText(csv, "EAN\r\n" + NewGTIN() + new string(';', 27) + "\"DA.jpg;FEHLT.jpg\"\r\n");
+
+            // The format menu reads keys from a terminal (EnterNumber refuses redirected output); 0 is Upload.
+            var (_, output) = PimToolsRun.RunInTerminal(new[] { "command=AnreicherungUploadedImages", "user=anr" + tag, "password=pw", "server=localhost", "path=" + ftpFolder,
+                "ftpuser=pimftp", "ftppassword=pimftp-local" }, PimToolsRun.Step.Keys("Abbrechen", "0\r"), PimToolsRun.Step.Dialog("Angereicherte Datei", csv));
+
+            Assert.Contains("Fehlende Bilder", output);
+            Assert.Contains("\nFEHLT.jpg\r\n1 Bilder gefunden.\r\n1 Bilder fehlen.", output);
+        }
+
+        [Fact]
+        public void AnreicherungUploadedImages_EscInTheFormatMenuEndsTheTool()
+        {
+            var (exitCode, output) = PimToolsRun.RunInTerminal(new[] { "command=AnreicherungUploadedImages", "user=anr" + tag, "password=pw" }, PimToolsRun.Step.Keys("Abbrechen", "\x1b"));
+
+            Assert.True(exitCode == 1, output);
+            Assert.DoesNotContain("Exception", output);
         }
 
         [Fact]
         public void PullRemotePimserver_CopiesTheTablesAndPicturesToTheTargetEndpoint()
         {
             var gtin = NewGTIN();
-            var picture = AddPicture(AddVariation(gtin, "P"), Jpeg("p"));
+            var picture = AddPicture(Variation(gtin, "P"), null, true, Jpeg("p"));
 
             var run = Run("command=PullRemotePimserver", "localEPName=Testdatenbank");
 
@@ -132,42 +181,22 @@ namespace de.BrileTia.PIM.Tests.Tools
             }
         }
 
-        private static NetworkCredential FtpLogin => new NetworkCredential("pimftp", "pimftp-local");
-
         private (int ExitCode, string Output) Run(params string[] args) => PimToolsRun.Run(args.Concat(new[] { "user=anr" + tag, "password=pw" }).ToArray());
 
-        private static byte[] Jpeg(string content) => new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 }.Concat(Encoding.ASCII.GetBytes(content)).ToArray();
-
-        private long NewGTIN() => 4000000000000L + random.Next(1, int.MaxValue) * 1000L + random.Next(1000);
-
-        /// <summary>A row of the format Upload as the enrichment fills it for a variation of AddVariation: A EAN, B GLN, C supplier, D article, Y color, Z SKU, AB pictures.</summary>
-        private string Enriched(long gtin, string gln, string name, string pictures)
+        /// <summary>A row of the format as the enrichment fills it for a Variation: EAN, supplier, article, color, SKU, pictures.</summary>
+        private string Enriched(FileFormatInfos format, long gtin, string name, string pictures)
         {
-            var row = new string[28];
-            row[0] = gtin.ToString();
-            row[1] = gln;
-            row[2] = "Lieferant " + tag;
-            row[3] = "Artikel " + name + tag;
-            row[24] = "schwarz";
-            row[25] = "SKU" + tag;
-            row[27] = pictures;
+            var row = new string[format.PictureLinkColumn + 1];
+            row[format.EANColumn] = gtin.ToString();
+            row[format.LieferantColumn] = "Lieferant " + tag;
+            row[format.ProduktnameColumn] = "Artikel " + name + tag;
+            row[format.LieferantenfarbeColumn] = "schwarz";
+            row[format.SKUColumn] = "SKU" + tag;
+            row[format.PictureLinkColumn] = pictures;
             return string.Join(";", row);
         }
 
         /// <summary>A variation with the GTIN, of an article "Artikel NAMEtag" of the supplier "Lieferant tag", color schwarz, SKU "SKUtag".</summary>
-        private long AddVariation(long gtin, string name)
-        {
-            var lieferant = ConnectionHandler.SqlExecuteNonQuery(new Lieferant { ShortCutIM32 = "A" + tag, Description = "Lieferant " + tag }.ToInsertBuilder());
-            var artikel = ConnectionHandler.SqlExecuteNonQuery(new Artikel { Name = "Artikel " + name + tag, LieferantID = lieferant }.ToInsertBuilder());
-            return ConnectionHandler.SqlExecuteNonQuery(new ArtikelVariation { IDArtikel = artikel, GTIN = gtin, Lieferantfarbe = "schwarz", SKU = "SKU" + tag }.ToInsertBuilder());
-        }
-
-        /// <summary>The main picture row of the variation and its file sent to the server.</summary>
-        private static long AddPicture(long variation, byte[] file)
-        {
-            var id = ConnectionHandler.SqlExecuteNonQuery(new VariationPicture { ForeignKey = variation, IstHauptbild = true }.ToInsertBuilder());
-            Upload.UploadMultipartFormData(Server + "/api/v1/Picture?file=" + Images.SQLIDToID(id), null, null, new FileUploadInfo("p.jpg", new MemoryStream(file))).Close();
-            return id;
-        }
+        private long Variation(long gtin, string name) => AddVariation(AddLieferant("A" + tag, "Lieferant " + tag), "Artikel " + name + tag, "schwarz", gtin, "SKU" + tag);
     }
 }

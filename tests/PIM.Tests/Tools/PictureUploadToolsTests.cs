@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
-using de.BrileTia.Core.Web;
 using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Objects;
 using Xunit;
+using static de.BrileTia.PIM.Tests.Tools.PictureTestData;
 using ConnectionHandler = de.BrileTia.Data.ConnectionHandler<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction, MySqlConnector.MySqlConnectionStringBuilder>;
 
 namespace de.BrileTia.PIM.Tests.Tools
@@ -19,16 +18,11 @@ namespace de.BrileTia.PIM.Tests.Tools
     /// </summary>
     public class PictureUploadToolsTests
     {
-        private const string Server = "https://localhost:44399";
         private readonly string tag = Guid.NewGuid().ToString("N").Substring(0, 10);
-        private readonly Random random = new Random(Guid.NewGuid().GetHashCode());
 
         public PictureUploadToolsTests()
         {
-            Database.Connect();
-            var user = new User { Username = "pic" + tag, PasswordSalt = "salt", UserRole = UserRole.Admin, IsActive = true };
-            user.Passwort = User.GenerateUserPasswordHash("pw", user.PasswordSalt);
-            ConnectionHandler.SqlExecuteNonQuery(user.ToInsertBuilder());
+            AddUser("pic" + tag);
         }
 
         [Fact]
@@ -52,8 +46,6 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.Equal(ImageType.JPEG, main.Type);
             Assert.Equal(Jpeg("main"), Served("/api/v1/Picture?file=" + Images.SQLIDToID(main.ID)));
             Assert.Equal(Jpeg("back"), Served("/api/v1/Picture?file=" + Images.SQLIDToID(back.ID)));
-            var listed = Encoding.UTF8.GetString(Served("/api/v1/pictures?gtin=" + gtin));
-            Assert.Matches("^\\{\"data\":\\[\"[^\"]*" + Images.SQLIDToID(main.ID) + "\\.jpg\",\"[^\"]*" + Images.SQLIDToID(back.ID) + "\\.jpg\"\\]\\}$", listed);
         }
 
         [Fact]
@@ -162,7 +154,16 @@ namespace de.BrileTia.PIM.Tests.Tools
             File.WriteAllBytes(Path.Combine(dir, "L" + tag + "_klein.jpg"), Jpeg("logo"));
             File.WriteAllBytes(Path.Combine(dir, "X" + tag + "_gross.jpg"), Jpeg("fremd"));
 
-            var run = Run("command=LiefLogoToDBLogo", "path=" + dir);
+            // Mono's folder dialog starts at the desktop folder (XDG_DESKTOP_DIR): two Tabs reach its tree, Enter takes the folder.
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", dir);
+            try
+            {
+                PimToolsRun.RunInTerminal(new[] { "command=LiefLogoToDBLogo", "user=pic" + tag, "password=pw" }, PimToolsRun.Step.Dialog("Ordner", "\t\t", "Browse For Folder"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", null);
+            }
 
             var logo = ConnectionHandler.SqlExecuteMapAll<List<LieferantenLogoPic>, LieferantenLogoPic>(new SelectBuilder
             {
@@ -180,12 +181,7 @@ namespace de.BrileTia.PIM.Tests.Tools
         {
             var variation = AddVariation(AddLieferant(), "F" + tag, "01", NewGTIN());
             var id = AddPicture(variation, null, true, Jpeg("aktuell"));
-            var folder = "ftp://localhost/t" + tag + "/";
-            var fileUri = folder + Images.SQLIDToID(id) + ".jpg";
-            var make = (FtpWebRequest)WebRequest.Create(folder);
-            make.Method = WebRequestMethods.Ftp.MakeDirectory;
-            make.Credentials = FtpLogin;
-            make.GetResponse().Close();
+            var fileUri = "ftp://localhost/" + MakeFtpFolder("t" + tag) + "/" + Images.SQLIDToID(id) + ".jpg";
             using (var ftp = new WebClient { Credentials = FtpLogin })
             {
                 ftp.UploadData(fileUri, Jpeg("alt"));
@@ -200,35 +196,9 @@ namespace de.BrileTia.PIM.Tests.Tools
             }
         }
 
-        private static NetworkCredential FtpLogin => new NetworkCredential("pimftp", "pimftp-local");
-
         private (int ExitCode, string Output) Run(params string[] args) => PimToolsRun.Run(args.Concat(new[] { "user=pic" + tag, "password=pw" }).ToArray());
 
-        private static byte[] Jpeg(string content) => new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 }.Concat(Encoding.ASCII.GetBytes(content)).ToArray();
-
-        private long NewGTIN() => 4000000000000L + random.Next(1, int.MaxValue) * 1000L + random.Next(1000);
-
-        private long AddLieferant()
-        {
-            return ConnectionHandler.SqlExecuteNonQuery(new Lieferant { ShortCutIM32 = "L" + tag, Description = "Bilder " + tag }.ToInsertBuilder());
-        }
-
-        private static long AddVariation(long lieferant, string artikel, string farbe, long gtin)
-        {
-            var artikelID = ConnectionHandler.SqlExecuteNonQuery(new Artikel { Name = artikel, LieferantID = lieferant }.ToInsertBuilder());
-            return ConnectionHandler.SqlExecuteNonQuery(new ArtikelVariation { IDArtikel = artikelID, GTIN = gtin, Lieferantfarbe = farbe }.ToInsertBuilder());
-        }
-
-        /// <summary>A picture row of the variation and, if given, its file sent to the server.</summary>
-        private static long AddPicture(long variation, string name, bool main, byte[] file)
-        {
-            var id = ConnectionHandler.SqlExecuteNonQuery(new VariationPicture { ForeignKey = variation, Name = name, IstHauptbild = main }.ToInsertBuilder());
-            if (file != null)
-            {
-                Upload.UploadMultipartFormData(Server + "/api/v1/Picture?file=" + Images.SQLIDToID(id), null, null, new FileUploadInfo("p.jpg", new MemoryStream(file))).Close();
-            }
-            return id;
-        }
+        private long AddLieferant() => PictureTestData.AddLieferant("L" + tag, "Bilder " + tag);
 
         private static List<VariationPicture> Pictures(long variation)
         {

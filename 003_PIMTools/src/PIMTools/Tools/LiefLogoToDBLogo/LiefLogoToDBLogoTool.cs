@@ -30,7 +30,7 @@ namespace de.BrileTia.PIM.Tools.LiefLogoToDBLogo
 		public override bool Execute(bool isCommandLineStart, string[] args)
 		{
 			Console.WriteLine("Ordner wählen");
-			string picPath = CommandLineHelper.TryGetParam("path", out string pathParam) ? pathParam : TaskHelper.ExecuteInSTAThread(() =>
+			string picPath = TaskHelper.ExecuteInSTAThread(() =>
 			{
 				var fbd = new FolderBrowserDialog();
 				if (fbd.ShowDialog() != DialogResult.OK)
