@@ -232,7 +232,7 @@ namespace de.BrileTia.PIM.Tools.ImageSortingFixer
                     {
                         names,
                         FieldValueComparer.FromMappableObject<VariationPicture>(nameof(VariationPicture.IstHauptbild), Operator.Equal, false),
-                        FieldValueComparer.FromMappableObject<VariationPicture>(nameof(VariationPicture.Index), Operator.Is, i)
+                        FieldValueComparer.FromMappableObject<VariationPicture>(nameof(VariationPicture.Index), Operator.NotEquals, i)
                     }
                 };
 
@@ -248,7 +248,7 @@ namespace de.BrileTia.PIM.Tools.ImageSortingFixer
                 {
                     notName,
                     FieldValueComparer.FromMappableObject<VariationPicture>(nameof(VariationPicture.IstHauptbild), Operator.Equal, false),
-                    FieldValueComparer.FromMappableObject<VariationPicture>(nameof(VariationPicture.Index), Operator.Is, namen.Length)
+                    FieldValueComparer.FromMappableObject<VariationPicture>(nameof(VariationPicture.Index), Operator.NotEquals, namen.Length)
                 }
             };
 

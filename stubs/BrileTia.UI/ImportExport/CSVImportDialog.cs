@@ -92,21 +92,26 @@ namespace de.BrileTia.Metro.Dialogs.ImportExport
                 count = 0;
                 return new List<string> { "Spalten fehlen: " + string.Join(", ", missing) };
             }
+            return ImportRows(file, ParallelImport, row => ImportRow(targetFields.ToDictionary(f => f.Name, f => ToFieldType(row[f.Name], f.Type)), targetFields), out count);
+        }
+
+        /// <summary>Each row of the file to importRow (in parallel when asked); the errors with their line.</summary>
+        internal static List<string> ImportRows(CSVDataSourceReader file, bool parallel, Action<Dictionary<string, object>> importRow, out int count)
+        {
             var errors = new ConcurrentBag<string>();
             var rows = file.ReadRows().Select((row, i) => (row, line: i + 2)).ToList();
             void Row((Dictionary<string, object> row, int line) item)
             {
                 try
                 {
-                    var values = targetFields.ToDictionary(f => f.Name, f => ToFieldType(item.row[f.Name], f.Type));
-                    ImportRow(values, targetFields);
+                    importRow(item.row);
                 }
                 catch (Exception ex)
                 {
                     errors.Add($"Zeile {item.line}: {ex.Message}");
                 }
             }
-            if (ParallelImport)
+            if (parallel)
             {
                 Parallel.ForEach(rows, Row);
             }

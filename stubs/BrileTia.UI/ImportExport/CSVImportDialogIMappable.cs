@@ -1,12 +1,11 @@
 // Stand-in for de.BrileTia.Metro.Dialogs.ImportExport.CSVImportDialogIMappable<T> (the maker's WPF framework, not available):
 // a plain WPF window that asks for a CSV file whose first line names T's mapped properties, reads each row into a T
-// and hands it to ImportMappableRow. The class is no Window itself (the window is made in ShowDialog), so that an
-// assembly holding subclasses still loads its types where WPF is missing (Mono's Assembly.GetTypes).
+// and hands it to ImportMappableRow; each field's settings object is shown with its edit template. The class is no Window
+// itself (the window is made in ShowDialog), so that an assembly holding subclasses still loads its types where WPF is
+// missing (Mono's Assembly.GetTypes).
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -85,6 +84,19 @@ namespace de.BrileTia.Metro.Dialogs.ImportExport
             {
                 panel.Children.Add(new ContentControl { Content = CustomSettings, ContentTemplate = CustomSettingsDataTemplate.ToDataTemplate(), Margin = new Thickness(0, 8, 0, 0) });
             }
+            // each field's own settings, with the template the importing code gives it
+            var fieldSettings = new StackPanel();
+            foreach (var field in TargetFields.Where(f => f.AdditionalSettingsObjectEditTemplate is DataTemplate))
+            {
+                var row = new DockPanel { Margin = new Thickness(0, 2, 0, 0) };
+                row.Children.Add(new TextBlock { Text = field.Name, MinWidth = 200 });
+                row.Children.Add(new ContentControl { Content = field.AdditionalSettingsObject, ContentTemplate = (DataTemplate)field.AdditionalSettingsObjectEditTemplate });
+                fieldSettings.Children.Add(row);
+            }
+            if (fieldSettings.Children.Count > 0)
+            {
+                panel.Children.Add(new ScrollViewer { Content = fieldSettings, MaxHeight = 300, Margin = new Thickness(0, 8, 0, 0) });
+            }
             panel.Children.Add(status);
             panel.Children.Add(import);
             var window = new Window { Title = Title, Content = panel, SizeToContent = SizeToContent.WidthAndHeight, WindowStartupLocation = WindowStartupLocation.CenterScreen };
@@ -135,9 +147,7 @@ namespace de.BrileTia.Metro.Dialogs.ImportExport
         /// <summary>Each row into a T and to ImportMappableRow (in parallel when ParallelImport); the errors with their line.</summary>
         private List<string> ImportRows(CSVDataSourceReader file, TargetFieldCollection targetFields, Dictionary<TargetField, FieldSourceBase> assigned, out int count)
         {
-            var errors = new ConcurrentBag<string>();
-            var rows = file.ReadRows().Select((row, i) => (row, line: i + 2)).ToList();
-            void Row((Dictionary<string, object> row, int line) item)
+            return CSVImportDialog.ImportRows(file, ParallelImport, row =>
             {
                 var values = new Dictionary<string, object>();
                 TargetField current = null;
@@ -146,7 +156,7 @@ namespace de.BrileTia.Metro.Dialogs.ImportExport
                     foreach (var field in targetFields)
                     {
                         current = field;
-                        values[field.Name] = ConvertCellValue(assigned[field].GetValue(item.row), field);
+                        values[field.Name] = ConvertCellValue(assigned[field].GetValue(row), field);
                     }
                     current = null;
                     var obj = new T();
@@ -155,22 +165,12 @@ namespace de.BrileTia.Metro.Dialogs.ImportExport
                 }
                 catch (Exception ex)
                 {
-                    if (!HandleRowException(ex, item.row.Values.Select(v => v?.ToString()).ToList(), current, values, targetFields))
+                    if (!HandleRowException(ex, row.Values.Select(v => v?.ToString()).ToList(), current, values, targetFields))
                     {
-                        errors.Add($"Zeile {item.line}: {ex.Message}");
+                        throw;
                     }
                 }
-            }
-            if (ParallelImport)
-            {
-                Parallel.ForEach(rows, Row);
-            }
-            else
-            {
-                rows.ForEach(Row);
-            }
-            count = rows.Count;
-            return errors.OrderBy(e => e).ToList();
+            }, out count);
         }
     }
 }

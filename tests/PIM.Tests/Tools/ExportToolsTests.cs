@@ -79,9 +79,10 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.Equal(0, Load(nameless).Index);
             Assert.Equal(int.MaxValue, Load(nameless2).Index);
             Assert.Equal("D1", Load(d1).Name);
-            // a GTIN as name is dropped; a nameless picture that is no main picture gets "OHNE NAME!" and goes last
+            // a GTIN as name is dropped; a nameless picture that is no main picture gets "OHNE NAME!"
             Assert.Equal("OHNE NAME!", Load(gtinName).Name);
-            Assert.Equal(int.MinValue, Load(gtinName).Index);
+            // the other pictures by name: D to index 6, H to 1, any other name last (7)
+            Assert.Equal(new[] { 6, 1, 7, 7 }, new[] { d1, h1, x9, gtinName }.Select(p => Load(p).Index));
         }
 
         [Fact]
@@ -189,23 +190,27 @@ namespace de.BrileTia.PIM.Tests.Tools
         {
             Picture(v1, "H1", 0, true);
             Picture(v1, "D1", 1, false);
-            Picture(v2, "H1", 0, true);
-            var file = Path.Combine(PimToolsRun.NewFolder(), "gtin.csv");
+            var folder = PimToolsRun.NewFolder();
+            string file = Path.Combine(folder, "gtin.csv"), ohne = Path.Combine(folder, "ohne.csv");
 
-            var run = RunAnswering(new[] { Step.Keys("(J/N): ", "n"), Step.Dialog("", file), Step.Keys("(J/N): ", "n"), Step.Dialog("", null) },
+            // all GTINs, then only those without pictures
+            var run = RunAnswering(new[] { Step.Keys("(J/N): ", "n"), Step.Dialog("", file), Step.Keys("(J/N): ", "j"), Step.Dialog("", ohne), Step.Keys("(J/N): ", "n"), Step.Dialog("", null) },
                 Login("command=Export", "export=GTIN mit Anzahl von Bildern", "supplier=" + lieferant.Description));
 
             Assert.Contains("Fertig!", run.Output);
             var lines = File.ReadAllLines(file);
             Assert.StartsWith("GTIN;Anzahl;Lieferant.ShortCutIM32;Lieferant.ShortCutIM64;Lieferant.Description;Artikel.Name;Artikel.AlternativName;", lines[0]);
-            Assert.Equal(new[] { $"{v1.GTIN};2;{lieferant.ShortCutIM32};;{lieferant.Description};Art{key};", $"{v2.GTIN};1;{lieferant.ShortCutIM32};;{lieferant.Description};Art{key};" },
+            Assert.Equal(new[] { $"{v1.GTIN};2;{lieferant.ShortCutIM32};;{lieferant.Description};Art{key};", $"{v2.GTIN};0;{lieferant.ShortCutIM32};;{lieferant.Description};Art{key};" },
                 lines.Skip(1).Select(l => string.Join(";", l.Split(';').Take(6)) + ";").OrderBy(l => l));
+            Assert.Equal(new[] { v2.GTIN + ";0" }, File.ReadAllLines(ohne).Skip(1).Select(l => string.Join(";", l.Split(';').Take(2))));
         }
 
         [Fact]
         public void Export_VariationenMitAllenDetails_OfOneSupplier()
         {
             AddMerkmal<ArtikelMerkmal>(artikel.ID, 2, "HG");
+            AddMerkmal<ArtikelMerkmal>(artikel.ID, 1, "SE");
+            AddMerkmal<ArtikelMerkmal>(artikel.ID, 4, "LL");
             Picture(v1, "H1", 0, true);
             var file = Path.Combine(PimToolsRun.NewFolder(), "variationen.csv");
 
@@ -221,6 +226,8 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.Equal(new[] { "1", "0" }, rows.Select(r => r[Array.IndexOf(header, "Anzahl Variationsbilder")]));
             Assert.Equal("HG" + key, rows[1][Array.IndexOf(header, "Hauptgruppe")]);
             Assert.Equal("Merkmal HG", rows[1][Array.IndexOf(header, "Hauptgruppe Kurztext")]);
+            Assert.Equal("HG" + key + "-Merkmal HG", rows[1][Array.IndexOf(header, "Hauptgruppe Langtext")]);
+            Assert.Equal(new[] { "SE" + key, "LL" + key }, new[] { "Serie", "Label" }.Select(c => rows[1][Array.IndexOf(header, c)]));
         }
 
         private void AddMerkmal<T>(long foreignKey, long typeID, string kurz) where T : HasMerkmalBase, new()

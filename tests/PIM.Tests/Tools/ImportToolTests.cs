@@ -2,9 +2,14 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
+using de.BrileTia.Metro.Dialogs.ImportExport;
 using de.BrileTia.PIM.Objects;
+using de.BrileTia.PIM.Tools;
+using de.BrileTia.PIM.Tools.Import;
 using Xunit;
 using ConnectionHandler = de.BrileTia.Data.ConnectionHandler<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction, MySqlConnector.MySqlConnectionStringBuilder>;
 
@@ -35,7 +40,7 @@ namespace de.BrileTia.PIM.Tests.Tools
         private static string Row(string format, params (string Field, object Value)[] values)
         {
             var columns = format == "Workertool"
-                ? new[] { "", "", "LieferantnameKurz", "LieferantnameLang", "Artikelname", "Artikelzusatztext", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "Lieferantenfarbe", "EANGTIN", "", "EKCent", "VKCent", "", "", "", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang" }
+                ? new[] { "", "", "LieferantnameKurz", "LieferantnameLang", "Artikelname", "Artikelzusatztext", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "Merkmal4Kurz", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "Lieferantenfarbe", "EANGTIN", "", "EKCent", "VKCent", "", "", "", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang" }
                 : new[] { "LieferantnameKurz", "LieferantnameLang", "Artikelname", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "Merkmal4Kurz", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "SaisonKurz", "Lieferantenfarbe", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang", "SaisonLang", "", "EANGTIN", "Artikelzusatztext", "", "", "", "", "", "EKCent", "", "VKCent", "", "LieferantGLN01" };
             return string.Join(";", columns.Select(c => c == "" ? "" : values.FirstOrDefault(v => v.Field == c).Value?.ToString() ?? ""));
         }
@@ -45,7 +50,7 @@ namespace de.BrileTia.PIM.Tests.Tools
             var lief = "L" + suffix;
             var art = "Art " + suffix;
             var file = Path.Combine(folder, "import" + format + ".csv");
-            var common = new (string, object)[] { ("LieferantnameKurz", lief), ("LieferantnameLang", "Lieferant " + suffix), ("Artikelname", art), ("HauptgruppeKurz", "HG" + suffix), ("HauptgruppeLang", "Hauptgruppe " + suffix), ("WarengruppeKurz", "WG" + suffix), ("WarengruppeLang", "Warengruppe " + suffix), ("Merkmal3Kurz", "SE" + suffix), ("Merkmal3Lang", "Serie " + suffix), ("EKCent", 1250), ("VKCent", 2999), ("LieferantGLN01", gtin + 7) };
+            var common = new (string, object)[] { ("LieferantnameKurz", lief), ("LieferantnameLang", "Lieferant " + suffix), ("Artikelname", art), ("HauptgruppeKurz", "HG" + suffix), ("HauptgruppeLang", "Hauptgruppe " + suffix), ("WarengruppeKurz", "WG" + suffix), ("WarengruppeLang", "Warengruppe " + suffix), ("Merkmal3Kurz", "SE" + suffix), ("Merkmal3Lang", "Serie " + suffix), ("Merkmal4Kurz", "LL" + suffix), ("Merkmal4Lang", "Label " + suffix), ("EKCent", 1250), ("VKCent", 2999), ("LieferantGLN01", gtin + 7) };
             File.WriteAllLines(file, new[] { "Kopfzeile" }.Concat(rows.Select(r => Row(format, common.Concat(r).ToArray()))), Encoding.Default);
             return (file, lief, art);
         }
@@ -73,7 +78,7 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.Equal(1, Count($"FROM ArtikelVariation v JOIN Artikel a ON a.ID = v.IDArtikel WHERE a.Name = '{art}' AND v.GTIN = {gtin} AND v.Lieferantfarbe = 'rot'"));
             Assert.Equal(0, Count($"FROM ArtikelVariation WHERE GTIN = {gtin + 1}"));
             Assert.Equal(2, Count($"FROM VariationsMerkmal vm JOIN ArtikelVariation v ON v.ID = vm.ForeignKey JOIN Merkmal m ON m.ID = vm.MerkmalID WHERE v.GTIN = {gtin} AND m.ShortCutIM32 IN ('FR{suffix}', 'GM{suffix}')"));
-            Assert.Equal(3, Count($"FROM ArtikelMerkmal am JOIN Artikel a ON a.ID = am.ForeignKey JOIN Merkmal m ON m.ID = am.MerkmalID WHERE a.Name = '{art}' AND m.ShortCutIM32 IN ('HG{suffix}', 'WG{suffix}', 'SE{suffix}')"));
+            Assert.Equal(4, Count($"FROM ArtikelMerkmal am JOIN Artikel a ON a.ID = am.ForeignKey JOIN Merkmal m ON m.ID = am.MerkmalID WHERE a.Name = '{art}' AND m.ShortCutIM32 IN ('HG{suffix}', 'WG{suffix}', 'SE{suffix}', 'LL{suffix}')"));
             Assert.Equal(1, Count($"FROM Lieferantenserien ls JOIN Merkmal m ON m.ID = ls.MerkmalID WHERE m.ShortCutIM32 = 'SE{suffix}'"));
             Assert.Equal(format == "Workertool" ? 0 : 1, Count($"FROM GLN g JOIN Lieferant l ON l.ID = g.LieferantID WHERE g.ID = {gtin + 7} AND l.ShortCutIM32 = '{lief}'"));
 
@@ -99,6 +104,29 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.Equal(2, Count($"FROM ArtikelVariation WHERE IDArtikel = {artikelID}"));
             Assert.Equal(1, Count($"FROM VariationsMerkmal vm JOIN ArtikelVariation v ON v.ID = vm.ForeignKey JOIN Merkmal m ON m.ID = vm.MerkmalID WHERE v.GTIN = {gtin + 1} AND v.Lieferantfarbe = 'blau' AND m.ShortCutIM32 = 'FG{suffix}'"));
             Assert.Equal(0, Count($"FROM VariationsMerkmal vm JOIN ArtikelVariation v ON v.ID = vm.ForeignKey JOIN Merkmal m ON m.ID = vm.MerkmalID WHERE v.GTIN = {gtin} AND m.ShortCutIM32 = 'FG{suffix}'"));
+        }
+
+        [Fact]
+        public void BeschreibungenImportUi_AlwaysOverwriteReplacesTheDescription()
+        {
+            var set = ConnectionHandler.SqlExecuteNonQuery(new StringSet().ToInsertBuilder(false));
+            var artikel = ConnectionHandler.SqlExecuteNonQuery(new Artikel { Name = "Art " + suffix, BeschreibungStringID = set }.ToInsertBuilder());
+            ConnectionHandler.SqlExecuteNonQuery(new ArtikelVariation { IDArtikel = artikel, GTIN = gtin }.ToInsertBuilder());
+            ConnectionHandler.SqlExecuteNonQuery(new PIMString { IDStringSet = set, IDLand = 1, Value = "alt" }.ToInsertBuilder());
+            // the dialog's row import, as its window hands it a row with the field's "Immer überschreiben" set (the window is WPF;
+            // the dialog's type loads with the runner's WPF type names, nothing of WPF runs)
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationFramework,") ? Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PimToolsRunner.exe")) : null;
+            var type = typeof(PimTools).Assembly.GetType("de.BrileTia.PIM.Tools.Import.ImportTool+BeschreibungenImportDialog", true);
+            var dialog = FormatterServices.GetUninitializedObject(type);
+            type.GetField("<Land>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dialog, new Land { ID = 1 });
+            var row = Activator.CreateInstance(type.BaseType.GetGenericArguments()[0], true);
+            row.GetType().GetProperty("GTIN").SetValue(row, gtin);
+            row.GetType().GetProperty("Beschreibung").SetValue(row, "Neu 'mit' \\ " + suffix);
+            var field = new TargetField("Beschreibung", typeof(string)) { AdditionalSettingsObject = new ImportTool.CSVImportMetadata { AlwaysOverrideField = true } };
+
+            type.GetMethod("ImportMappableRow", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new[] { row, new TargetFieldCollection(new[] { field }) });
+
+            Assert.Equal("Neu 'mit' \\ " + suffix, ConnectionHandler.SqlExecuteScalar<string>($"SELECT Value FROM PIMString WHERE IDStringSet = {set} AND IDLand = 1"));
         }
 
         /// <summary>Runs command=Import and types the file into the WinForms file dialog, as a user does.</summary>

@@ -12,10 +12,10 @@ namespace de.BrileTia.PIM.Objects
         /// <summary>Der Text (erste Sprache bzw. Bezeichnung), sonst das Kürzel.</summary>
         FirstLocaleOrBaseText = 1,
         KT = FirstLocaleOrBaseText,
-        LT = FirstLocaleOrBaseText,
 
-        /// <summary>Kürzel und Text: "Kürzel-Text".</summary>
+        /// <summary>Kürzel und Text: "Kürzel-Text" (der Langtext, wie ihn der WorkerTool-Export schreibt).</summary>
         MultipleStringSet = 2,
+        LT = MultipleStringSet,
         COMPOSED = MultipleStringSet,
         DescriptionWithID = MultipleStringSet,
     }

@@ -23,7 +23,7 @@ namespace de.BrileTia.PIM.Tools.ImportFormatGenerator
 
 			foreach (LineFormat item in Enum.GetValues(typeof(LineFormat)))
 			{
-				if (item == LineFormat.Unknown || item == LineFormat.ImportUI || item == LineFormat.MerkmalImportUI || item == LineFormat.BeschreibungenImportUi)
+				if (item == LineFormat.Invalid || item == LineFormat.ImportUI || item == LineFormat.MerkmalImportUI || item == LineFormat.BeschreibungenImportUi)
 				{
 					continue;
 				}

@@ -209,6 +209,7 @@ namespace de.BrileTia.PIM.Tools.Import
 		[Mappable]
 		public string Merkmal3Lang { get; set; }
 		[CSVColumn(LineFormat.LS_ARTIKEL_DATEN_EXPORT, 6)]
+		[CSVColumn(LineFormat.Workertool, 9)]
 		[Mappable]
 		public string Merkmal4Kurz { get; set; }
 		[CSVColumn(LineFormat.LS_ARTIKEL_DATEN_EXPORT, 15)]

@@ -64,7 +64,7 @@ public class ImportTool : ToolBase
         Console.WriteLine();
 
         var format = SelectLineFormat();
-        if (format == LineFormat.None)
+        if (format == LineFormat.Invalid)
         {
             return false;
         }

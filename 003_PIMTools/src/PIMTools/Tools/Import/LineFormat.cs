@@ -7,9 +7,6 @@ namespace de.BrileTia.PIM.Tools.Import
         LS_ARTIKEL_DATEN_EXPORT,
         Workertool,
         MerkmalImportUI,
-        BeschreibungenImportUi,
-        None = Invalid,
-        Unknown = Invalid,
-        Default = ImportUI
+        BeschreibungenImportUi
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the SQL builder of de.BrileTia.Data.SQL.Builder (the maker's framework, not available):
-// every part writes MariaDB SQL into a context that also collects the parameter values.
+// every part writes MariaDB SQL into a context that also collects the parameter values (or, for ToString, writes them in).
 using System.Collections.Generic;
 using System.Text;
+using de.BrileTia.Data.SQL;
 using de.BrileTia.Data.SQL.Builder.Definition;
 
 namespace de.BrileTia.Data.SQL.Builder.Definition
@@ -11,13 +12,16 @@ namespace de.BrileTia.Data.SQL.Builder.Definition
         public List<KeyValuePair<string, object>> Parameters { get; } = new List<KeyValuePair<string, object>>();
         public StringBuilder Sql { get; } = new StringBuilder();
 
+        /// <summary>Values go into the SQL as escaped literals instead of parameters.</summary>
+        public bool WithLiterals { get; set; }
+
         public SqlContext Append(string text)
         {
             Sql.Append(text);
             return this;
         }
 
-        /// <summary>Writes a value: a field/function as SQL, anything else as a new parameter.</summary>
+        /// <summary>Writes a value: a field/function as SQL, anything else as a new parameter (or a literal).</summary>
         public SqlContext AppendValue(object value)
         {
             if (value is ISelectField field)
@@ -28,6 +32,10 @@ namespace de.BrileTia.Data.SQL.Builder.Definition
             if (value is System.Enum e)
             {
                 value = System.Convert.ToInt64(e);
+            }
+            if (WithLiterals)
+            {
+                return Append(value.ToSQLValueString());
             }
             var name = "@p" + Parameters.Count;
             Parameters.Add(new KeyValuePair<string, object>(name, value));
@@ -83,14 +91,15 @@ namespace de.BrileTia.Data.SQL.Builder
     {
         public abstract void Build(SqlContext context);
 
-        public SqlContext ToSql()
+        public SqlContext ToSql(bool withLiterals = false)
         {
-            var context = new SqlContext();
+            var context = new SqlContext { WithLiterals = withLiterals };
             Build(context);
             return context;
         }
 
-        public override string ToString() => ToSql().Sql.ToString();
+        /// <summary>SQL that runs as it is: the values written in as literals.</summary>
+        public override string ToString() => ToSql(true).Sql.ToString();
 
         /// <summary>SQL text as a command (<see cref="RawCommand"/>).</summary>
         public static implicit operator Command(string sql) => new RawCommand(sql);

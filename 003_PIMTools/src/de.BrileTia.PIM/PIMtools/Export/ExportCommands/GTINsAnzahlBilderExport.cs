@@ -47,7 +47,7 @@ namespace de.BrileTia.PIM.Tools.Export.ExportCommands
                             },
                             From = new JoinBuilder
                             {
-                                Left = JoinBuilder.FromMappableRelation<ArtikelVariation, VariationPicture>(Join.Right),
+                                Left = JoinBuilder.FromMappableRelation<ArtikelVariation, VariationPicture>(Join.Left),
                                 Join = Join.Left,
                                 Right = TableName.FromMappableObject<Artikel>(),
                                 On = FieldComparer.FromMappableRelation<Artikel, ArtikelVariation>()
