@@ -44,6 +44,7 @@ namespace de.BrileTia.PIM.Tests
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<VerkauferFileBase>(), Where = Like.FromMappableObject<VerkauferFileBase>(nameof(VerkauferFileBase.FileName), prefix + "%") });
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<Lieferant>(), Where = Like.FromMappableObject<Lieferant>(nameof(Lieferant.Description), prefix + "%") });
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungFehlendeGTIN>(), Where = FieldValueComparer.FromMappableObject<AnreicherungFehlendeGTIN>(nameof(AnreicherungFehlendeGTIN.GTIN), Operator.Equal, gtin) });
+            ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungFehlendeGTINDaten>(), Where = Like.FromMappableObject<AnreicherungFehlendeGTINDaten>(nameof(AnreicherungFehlendeGTINDaten.Daten), prefix + "%") });
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungResult>(), Where = InBuilder<long>.CreateFromMappableObject<AnreicherungResult>(nameof(AnreicherungResult.ID), results) });
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungEndpoint>(), Where = Like.FromMappableObject<AnreicherungEndpoint>(nameof(AnreicherungEndpoint.Server), prefix + "%") });
             Directory.Delete(folder, true);
@@ -160,6 +161,21 @@ namespace de.BrileTia.PIM.Tests
         }
 
         [Fact]
+        public void MissingGTINsOfAResult_ShowTheUploadedInputLine()
+        {
+            var result = new AnreicherungResult { FormatName = "Upload", Date = DateTime.Now, UserID = 0 };
+            result.ID = ConnectionHandler.SqlExecuteNonQuery(result.ToInsertBuilder(false));
+            results.Add(result.ID);
+            var daten = new AnreicherungFehlendeGTINDaten { Daten = prefix + ";Jacke;rot" };
+            daten.ID = ConnectionHandler.SqlExecuteNonQuery(daten.ToInsertBuilder(false));
+            ConnectionHandler.SqlExecuteNonQuery(new AnreicherungFehlendeGTIN { AnreicherungID = result.ID, GTIN = gtin, AnreicherungFehlendeGTINData = daten.ID }.ToInsertBuilder(true));
+
+            var rows = ConnectionHandler.SqlExecuteMapAll<List<EditorAnreicherungFehlendeGTIN>, EditorAnreicherungFehlendeGTIN>(new MissingGTINsProbe(result).Select());
+
+            Assert.Equal(new[] { (gtin, prefix + ";Jacke;rot") }, rows.Select(r => (r.GTIN, r.Daten)));
+        }
+
+        [Fact]
         public void V1CommandLine_CreatesTheEndpointOnce_WithTheDecryptedPassword_AndTheConfigWritesTheV2CommandLine()
         {
             var args = CommandLineArgument.ParseRaw($"PimTools.exe \"RemoteAnreicherungServer={prefix}.example\" RemoteAnreicherungUser=ftpuser RemoteAnreicherungPath=out " +
@@ -187,6 +203,13 @@ namespace de.BrileTia.PIM.Tests
             Assert.Equal($"PimTools.exe ^{nl}\t\"command=AnreicherungV2\" ^{nl}\t\"beschreibung=Shop\" ^{nl}\t\"token=tok1\" ^{nl}\t\"file=C:\\in.csv\"", config.CommandLine);
             config.Token = "tok2";
             Assert.Contains("\"token=tok2\"", config.CommandLine);
+        }
+
+        private class MissingGTINsProbe : Editor.Anreicherung.AnreicherungErgebnisseMissingGTINsViewModel
+        {
+            public MissingGTINsProbe(AnreicherungResult result) : base(result) { }
+
+            public SelectBuilder Select() => GetSelelectBuilder();
         }
 
         private class DataGroupProbe : AnreicherungenAnzeigenMissingGTINsViewModel.DataGroupView

@@ -111,6 +111,12 @@ namespace de.BrileTia.PIM.Tests
             Assert.Equal(new[] { $"{prefix}-alpha 2 1", $"{prefix}-beta 1 0" }, rows.Select(m => $"{m.NameString} {m.UsedInArtikelCount} {m.UsedInVariationCount}"));
             Assert.All(rows, m => Assert.Equal(prefix + "-typ", m.TypeString));
 
+            // the search: a row matches when one of its fields (name, shortcut, non-localised name, type) holds the text
+            string[] Found(string search) => ConnectionHandler.SqlExecuteMapAll<List<EditorMerkmal>, EditorMerkmal>(new MerkmalListProbe(type.ID, new[] { hidden.ID }) { SearchText = search }.Select())
+                .Select(m => m.NameString).ToArray();
+            Assert.Equal(new[] { prefix + "-alpha" }, Found(prefix + "-alpha"));
+            Assert.Equal(new[] { prefix + "-beta" }, Found(beta.ShortCutIM32));
+
             var zuweisung = new MerkmalZuweisung { Type = MERKMALTYPE.MERKMAL1, TypeID = type.ID };
             SelectBuilder Artikel() => new SelectBuilder
             {
@@ -124,6 +130,29 @@ namespace de.BrileTia.PIM.Tests
             Assert.Equal(new[] { "x", "y" }, Names(Artikel().AddMerkmalFilter<ArtikelMerkmal, Artikel>(zuweisung, "alpha")));
             Assert.Equal(new[] { "y" }, Names(Artikel().AddMerkmalFilter<ArtikelMerkmal, Artikel>(zuweisung, "!alpha")));
             Assert.Equal(new[] { "y" }, Names(Artikel().AddHasMerkmalFilter<ArtikelMerkmal, Artikel>(beta.ID)));
+        }
+
+        [Fact]
+        public void DocumentList_ShowsTheNameOfItsDocumentType()
+        {
+            var lieferant = Supplier("doc", false, false);
+            var type = new DocumentType();
+            ConnectionHandler.SqlUseTransaction(t =>
+            {
+                // as the document type list adds one: a new StringSet with the name, then the type
+                type.BezeichnungStringID = Editor.PimStringHelper.CreateNewSet(t).ID;
+                t.ExecuteNonQuery(new PIMString { IDStringSet = type.BezeichnungStringID, IDLand = 1, Value = prefix + "-Preisliste" }.ToInsertBuilder(true));
+                new DocumentTypeProbe().Insert(type, t);
+            });
+            cleanup.Add(() => ConnectionHandler.SqlExecuteNonQuery(type.ToDeleteBuilder()));
+            cleanup.Add(() => ConnectionHandler.SqlExecuteNonQuery(new StringSet { ID = type.BezeichnungStringID }.ToDeleteBuilder()));
+            var document = new Document { Bezeichnung = "Liste", Lieferant = lieferant.ID, DokumentType = type.ID };
+            document.ID = (int)ConnectionHandler.SqlExecuteNonQuery(document.ToInsertBuilder(false));
+            cleanup.Add(() => ConnectionHandler.SqlExecuteNonQuery(document.ToDeleteBuilder()));
+
+            var documents = ConnectionHandler.SqlExecuteMapAll<List<Document>, Document>(new DocumentListProbe(lieferant).Select());
+
+            Assert.Equal(new[] { ("Liste", prefix + "-Preisliste") }, documents.Select(d => (d.Bezeichnung, d.TypeNameString)));
         }
 
         private Lieferant Supplier(string name, bool freigegeben, bool aktivGepflegt, DateTime? lastProductUpdate = null)
@@ -172,6 +201,18 @@ namespace de.BrileTia.PIM.Tests
             public LieferantListProbe(IEnumerable<long> blacklist) : base(blacklist) { }
 
             public IWhereBuilder Where() => GetAdditionalWhere();
+        }
+
+        private class DocumentTypeProbe : DocumentTypeListEditViewModel
+        {
+            public void Insert(DocumentType item, ITransactionCommandExecutor<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction> t) => InsertItem(item, t);
+        }
+
+        private class DocumentListProbe : LieferantDocumentListEditViewModel
+        {
+            public DocumentListProbe(Lieferant lieferant) : base(lieferant) { }
+
+            public SelectBuilder Select() => GetSelelectBuilder();
         }
 
         private class MerkmalListProbe : MerkmalListEditViewModel

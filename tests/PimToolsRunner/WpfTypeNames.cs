@@ -4,7 +4,12 @@
 // in when Mono asks for PresentationFramework; nothing of WPF runs.
 namespace System.Windows
 {
-    public class Application { protected virtual void OnStartup(StartupEventArgs e) { } }
+    public class Application
+    {
+        public static Application Current => null;
+        public object TryFindResource(object key) => null;
+        protected virtual void OnStartup(StartupEventArgs e) { }
+    }
     public class StartupEventArgs { }
     public class DataTemplate { }
     public class ResourceDictionary { }

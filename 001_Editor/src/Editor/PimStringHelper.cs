@@ -5,6 +5,7 @@ using de.BrileTia.Metro.Dialogs;
 using de.BrileTia.PIM.Objects;
 using de.BrileTia.UI;
 using MySqlConnector;
+using System.Linq;
 using DataPimStringHelper = de.BrileTia.PIM.Data.PimStringHelper;
 
 namespace de.BrileTia.PIM.Editor
@@ -18,8 +19,19 @@ namespace de.BrileTia.PIM.Editor
         public static SelectBuilder AddPimStringSelect<TSetIDAlias>(this SelectBuilder sb, string nameofTSetIDProperty, string nameofTAliasProperty, long? langID = null) where TSetIDAlias : MappableObject
             => DataPimStringHelper.AddPimStringSelect<TSetIDAlias>(sb, nameofTSetIDProperty, nameofTAliasProperty, langID);
 
+        /// <summary>
+        /// Sucht den Text in der Spalte (auch einem Alias von AddPimStringSelect, daher im HAVING); die Spalten einer Suche
+        /// bilden eine ODER-Gruppe: eine Zeile passt, wenn eine von ihnen den Text enthält.
+        /// </summary>
         public static SelectBuilder AddStringValueSearch<T>(this SelectBuilder sb, string nameofAliasProperty, string search) where T : MappableObject
-            => DataPimStringHelper.AddStringValueSearch<T>(sb, nameofAliasProperty, search);
+        {
+            if (string.IsNullOrWhiteSpace(search)) return sb;
+            var having = sb.GetHavingAsAnd();
+            var or = having.OfType<OrWhere>().FirstOrDefault();
+            if (or == null) having.Add(or = new OrWhere());
+            or.Add(new FieldValueComparer(new Field(MappableObject.GetFieldByPropertyName<T>(nameofAliasProperty)), Operator.Like, "%" + search.Trim() + "%"));
+            return sb;
+        }
 
         public static SelectBuilder AddPimStringSelect<TSetID, TAlias>(this SelectBuilder sb, string nameofTSetIDProperty, string nameofTAliasProperty, long? langID = null) where TSetID : MappableObject where TAlias : MappableObject
             => DataPimStringHelper.AddPimStringSelect<TSetID, TAlias>(sb, nameofTSetIDProperty, nameofTAliasProperty, langID);

@@ -11,14 +11,6 @@ public static class PimStringHelper
         return AddPimStringSelect<TSetIDAlias, TSetIDAlias>(sb, nameofTSetIDProperty, nameofTAliasProperty, langID);
     }
 
-    /// <summary>Keeps the rows whose PIM string (read by AddPimStringSelect under the property's alias) contains the search text; HAVING, as it is an alias.</summary>
-    public static SelectBuilder AddStringValueSearch<T>(this SelectBuilder sb, string nameofAliasProperty, string search) where T : MappableObject
-    {
-        if (string.IsNullOrWhiteSpace(search)) return sb;
-        sb.GetHavingAsAnd().Add(new FieldValueComparer(new Field(MappableObject.GetFieldByPropertyName<T>(nameofAliasProperty)), Operator.Like, "%" + search.Trim() + "%"));
-        return sb;
-    }
-
     public static SelectBuilder AddPimStringSelect<TSetID, TAlias>(this SelectBuilder sb, string nameofTSetIDProperty, string nameofTAliasProperty, long? langID) where TSetID : MappableObject where TAlias : MappableObject
     {
         IWhereBuilder langIDComparer = null;

@@ -109,7 +109,10 @@ namespace de.BrileTia.Core.Mapper
         public void Map(IDataRecord record) => Map(new ColumnValueSource(record), MapConversionFlags.Convert);
         public void Map(Dictionary<string, object> values) => Map(new ColumnValueSource(values), MapConversionFlags.Convert);
 
-        /// <summary>Sets every readable mapped property whose column is in the row; `table.column` aliases come first.</summary>
+        /// <summary>
+        /// Sets every readable mapped property whose column is in the row; `table.column` aliases come first,
+        /// but a NULL there gives way to a column selected under the plain name (a joined table's value aliased to the property).
+        /// </summary>
         public virtual void Map(ColumnValueSource source, MapConversionFlags flags)
         {
             var map = GetMap();
@@ -119,7 +122,13 @@ namespace de.BrileTia.Core.Mapper
                 {
                     continue;
                 }
-                if (source.TryGetValue(map.TableName + "." + field.Name, out var value) || source.TryGetValue(field.Name, out value))
+                var found = source.TryGetValue(map.TableName + "." + field.Name, out var value);
+                if ((!found || value is DBNull) && source.TryGetValue(field.Name, out var plain))
+                {
+                    found = true;
+                    value = plain;
+                }
+                if (found)
                 {
                     field.Property.SetValue(this, ConvertValue(value, field.Property.PropertyType));
                 }
@@ -245,10 +254,14 @@ namespace de.BrileTia.Core.Mapper
             return new DeleteBuilder { TableName = new TableName(GetTableName()), Where = PrimaryKeyWhere() };
         }
 
-        /// <summary>A new object of the same type with the same mapped values.</summary>
+        /// <summary>A new object of the same type with the same mapped values; one without mapped members of its own (a container mapping through another object's GetValues/Map) takes its values as a row.</summary>
         public MappableObject CloneProperties()
         {
             var copy = (MappableObject)Activator.CreateInstance(GetType());
+            if (GetMap().Fields.Count == 0)
+            {
+                copy.Map(new ColumnValueSource(GetValues(MapConversionFlags.Convert, true)), MapConversionFlags.Convert);
+            }
             foreach (var field in GetMap().Fields.Where(f => f.Property.CanRead && f.Property.CanWrite))
             {
                 field.Property.SetValue(copy, field.Property.GetValue(this));

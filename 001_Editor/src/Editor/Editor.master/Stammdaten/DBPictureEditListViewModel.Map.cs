@@ -1,5 +1,8 @@
 using System.IO;
+using de.BrileTia.Core.Mapper;
+using de.BrileTia.Data;
 using de.BrileTia.PIM.Objects;
+using MySqlConnector;
 
 namespace de.BrileTia.PIM.Editor.Stammdaten
 {
@@ -19,6 +22,18 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
             {
                 picture.ForeignKey = ParentElement.ID;
             }
+        }
+
+        /// <summary>Löscht das Bild (der Container selbst hat keine Tabelle).</summary>
+        protected override void DeleteItem(Container selectedItem, ITransactionCommandExecutor<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction> ctpair)
+        {
+            ctpair.ExecuteNonQuery(selectedItem.Picture.ToDeleteBuilder());
+        }
+
+        /// <summary>Übernimmt die geänderten Werte in das Bild der Liste (der Container hat keine eigenen).</summary>
+        protected override void UpdateOldItemAfterUpdate(Container old, Container copy)
+        {
+            old.Picture.UpdateProperties(copy.Picture);
         }
     }
 }
