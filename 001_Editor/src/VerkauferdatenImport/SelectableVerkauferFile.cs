@@ -5,7 +5,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
     /// <summary>
     /// A <see cref="VerkauferFile"/> the user can select for loading its rows.
     /// </summary>
-    class SelectableVerkauferFile : VerkauferFile
+    class SelectableVerkauferFile : VerkauferFile, ISelectableIDObject
     {
         private bool _IsSelected;
 
