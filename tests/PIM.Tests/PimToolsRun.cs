@@ -112,11 +112,11 @@ namespace de.BrileTia.PIM.Tests
             }
         }
 
-        /// <summary>Waits for the file dialog, then types the path and Enter (or Escape).</summary>
+        /// <summary>Waits for the file dialog (at most 60 s; a search that fails while other windows close is tried again), then types the path and Enter (or Escape).</summary>
         private static void AnswerDialog(string display, Step step)
         {
             var keys = step.File == null ? "xdotool key Escape" : "xdotool type --delay 20 '" + step.File + "' && xdotool key Return";
-            var info = new ProcessStartInfo("bash", "-c \"timeout 60 xdotool search --sync --onlyvisible --name '" + step.Window + "' >/dev/null && sleep 1 && " + keys + "\"")
+            var info = new ProcessStartInfo("bash", "-c \"for i in $(seq 120); do xdotool search --onlyvisible --name '" + step.Window + "' >/dev/null 2>&1 && sleep 1 && " + keys + " && exit; sleep 0.5; done\"")
             {
                 UseShellExecute = false,
             };
