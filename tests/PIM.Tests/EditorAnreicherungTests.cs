@@ -45,6 +45,9 @@ namespace de.BrileTia.PIM.Tests
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<Lieferant>(), Where = Like.FromMappableObject<Lieferant>(nameof(Lieferant.Description), prefix + "%") });
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungFehlendeGTIN>(), Where = FieldValueComparer.FromMappableObject<AnreicherungFehlendeGTIN>(nameof(AnreicherungFehlendeGTIN.GTIN), Operator.Equal, gtin) });
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungFehlendeGTINDaten>(), Where = Like.FromMappableObject<AnreicherungFehlendeGTINDaten>(nameof(AnreicherungFehlendeGTINDaten.Daten), prefix + "%") });
+            ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungVariationsResultBase>(), Where = InBuilder<long>.CreateFromMappableObject<AnreicherungVariationsResultBase>(nameof(AnreicherungVariationsResultBase.AnreicherungID), results) });
+            ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<ArtikelVariation>(), Where = Like.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.SKU), prefix + "%") });
+            ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<Artikel>(), Where = Like.FromMappableObject<Artikel>(nameof(Artikel.Name), prefix + "%") });
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungResult>(), Where = InBuilder<long>.CreateFromMappableObject<AnreicherungResult>(nameof(AnreicherungResult.ID), results) });
             ConnectionHandler.SqlExecuteNonQuery(new DeleteBuilder { TableName = TableName.FromMappableObject<AnreicherungEndpoint>(), Where = Like.FromMappableObject<AnreicherungEndpoint>(nameof(AnreicherungEndpoint.Server), prefix + "%") });
             Directory.Delete(folder, true);
@@ -55,7 +58,7 @@ namespace de.BrileTia.PIM.Tests
         {
             // columns A..W of a seller file: B GTIN, C Zusatztext, D ArtikelName, E..V MM1..MM9 (KT, LT), W Lieferantenfarbe
             string Line(string gtin, string zusatz, string name, string mm1kt, string farbe)
-                => string.Join(";", new[] { "x", gtin, zusatz, name, mm1kt, "Hauptgruppe" }.Concat(Enumerable.Range(0, 16).Select(i => "m" + i)).Concat(new[] { farbe }));
+                => string.Join(";", new[] { "x", gtin, zusatz, name, mm1kt, "Hauptgruppe" }.Concat(Enumerable.Range(0, 15).Select(i => "m" + i)).Concat(new[] { "Herbst/Winter", farbe }));
             var csv = Path.Combine(folder, prefix + "-a.csv");
             File.WriteAllText(csv, string.Join("\r\n",
                 Line("GTIN", "Zusatz", "Name", "KT", "Farbe"),
@@ -90,7 +93,7 @@ namespace de.BrileTia.PIM.Tests
                     while ((cells = reader.ReadNextLine(out progress)) != null)
                     {
                         if (cells.TryGet(ColumnIndex.GTIN, out string gtinText) && long.TryParse(gtinText, out long gtin))
-                            rows.Add(new VerkauferFileRow { FileID = file.ID, LineNumber = rows.Count, GTIN = gtin, ArtikelName = cells[ColumnIndex.ArtikelName], Zusatztext = cells[ColumnIndex.Zusatztext], MM1KT = cells[ColumnIndex.MM1HauptgruppeKT], MM1LT = cells[ColumnIndex.MM1HauptgruppeLT], Lieferantenfarbe = cells[ColumnIndex.LieferantenFarbe] });
+                            rows.Add(new VerkauferFileRow { FileID = file.ID, LineNumber = rows.Count, GTIN = gtin, ArtikelName = cells[ColumnIndex.ArtikelName], Zusatztext = cells[ColumnIndex.Zusatztext], MM1KT = cells[ColumnIndex.MM1HauptgruppeKT], MM1LT = cells[ColumnIndex.MM1HauptgruppeLT], MM9LT = cells[ColumnIndex.MM9SaisonLT], Lieferantenfarbe = cells[ColumnIndex.LieferantenFarbe] });
                     }
                     Assert.Equal(max, progress);
                     ConnectionHandler.SqlExecuteNonQuery(rows.ToInsertBuilder(isMultipleInsert: true));
@@ -112,6 +115,7 @@ namespace de.BrileTia.PIM.Tests
             Assert.Equal(new[] { 4001234567890L, 4009876543210L }, stored.Select(r => r.GTIN));
             Assert.Equal(new string('N', 64), stored[0].ArtikelName);
             Assert.Equal("HG123456", stored[0].MM1KT);
+            Assert.Equal("Herbst/Winter", stored[0].MM9LT);
             Assert.Equal(new[] { "Größe L", "Zusatz B" }, stored.Select(r => r.Zusatztext));
             Assert.Equal(new[] { "rot", "blau" }, stored.Select(r => r.Lieferantenfarbe));
         }
@@ -176,6 +180,26 @@ namespace de.BrileTia.PIM.Tests
         }
 
         [Fact]
+        public void FailedVariationsOfARun_ListedOnceWithTheirArtikelAndSupplier()
+        {
+            var lieferant = new Lieferant { Description = prefix + "Lieferant" };
+            lieferant.ID = ConnectionHandler.SqlExecuteNonQuery(lieferant.ToInsertBuilder(false));
+            var artikel = new Artikel { Name = prefix + "Jacke", LieferantID = lieferant.ID };
+            artikel.ID = ConnectionHandler.SqlExecuteNonQuery(artikel.ToInsertBuilder(false));
+            ConnectionHandler.SqlExecuteNonQuery(new Artikel { Name = prefix + "Hose", LieferantID = lieferant.ID }.ToInsertBuilder(false));
+            var variation = new ArtikelVariation { IDArtikel = artikel.ID, SKU = prefix + "-1" };
+            variation.ID = ConnectionHandler.SqlExecuteNonQuery(variation.ToInsertBuilder(false));
+            var result = new AnreicherungResult { FormatName = "Upload", Date = DateTime.Now, UserID = 0 };
+            result.ID = ConnectionHandler.SqlExecuteNonQuery(result.ToInsertBuilder(false));
+            results.Add(result.ID);
+            ConnectionHandler.SqlExecuteNonQuery(new AnreicherungVariationsResultBase { AnreicherungID = result.ID, ArtikelVariationID = variation.ID }.ToInsertBuilder(true));
+
+            var rows = ConnectionHandler.SqlExecuteMapAll<List<AnreicherungVariationsResult>, AnreicherungVariationsResult>(new FailedProbe(new EditorAnreicherungResult { ID = result.ID }).Select());
+
+            Assert.Equal(new[] { (prefix + "Jacke", prefix + "-1", prefix + "Lieferant") }, rows.Select(r => (r.Artikelname, r.SKU, r.LieferantName)));
+        }
+
+        [Fact]
         public void V1CommandLine_CreatesTheEndpointOnce_WithTheDecryptedPassword_AndTheConfigWritesTheV2CommandLine()
         {
             var args = CommandLineArgument.ParseRaw($"PimTools.exe \"RemoteAnreicherungServer={prefix}.example\" RemoteAnreicherungUser=ftpuser RemoteAnreicherungPath=out " +
@@ -208,6 +232,13 @@ namespace de.BrileTia.PIM.Tests
         private class MissingGTINsProbe : Editor.Anreicherung.AnreicherungErgebnisseMissingGTINsViewModel
         {
             public MissingGTINsProbe(AnreicherungResult result) : base(result) { }
+
+            public SelectBuilder Select() => GetSelelectBuilder();
+        }
+
+        private class FailedProbe : Editor.Anreicherung.AnreicherungenAnzeigenViewModelFehler
+        {
+            public FailedProbe(EditorAnreicherungResult result) : base(result) { }
 
             public SelectBuilder Select() => GetSelelectBuilder();
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using de.BrileTia.Data;
 using de.BrileTia.Data.SQL.Builder;
@@ -155,6 +156,46 @@ namespace de.BrileTia.PIM.Tests
             Assert.Equal(new[] { ("Liste", prefix + "-Preisliste") }, documents.Select(d => (d.Bezeichnung, d.TypeNameString)));
         }
 
+        [Fact]
+        public void List_LoadTaskAfterALoadOfNoRows_Completes()
+        {
+            // what a load that found no rows leaves: an empty list, not loading
+            var list = new LieferantListProbe(new long[0]) { Items = new ObservableCollection<Lieferant>() };
+
+            Assert.True(list.LoadTask().Wait(2000), "LoadTask did not complete");
+        }
+
+        [Fact]
+        public void List_CanLoadOffWhileLoading_EndsTheLoadingState()
+        {
+            // IsLoading as the Items getter sets it when it starts a load; the cancelled load leaves the flag as it is
+            var list = new LieferantListProbe(new long[0]) { IsLoading = true };
+
+            list.CanLoad = false;
+
+            Assert.False(list.IsLoading);
+        }
+
+        [Fact]
+        public void StringList_AllLanguagesWithoutSet_EditingAnEmptyRow_SavesInANewSet()
+        {
+            var list = new StringListProbe();
+            cleanup.Add(() => Delete<PIMString>(FieldValueComparer.FromMappableObject<PIMString>(nameof(PIMString.Value), Operator.Equal, prefix)));
+            cleanup.Add(() => ConnectionHandler.SqlExecuteNonQuery(new StringSet { ID = list.SetID ?? 0 }.ToDeleteBuilder()));
+
+            // a language row without text (no set: IDStringSet 0) after ModifyItem set its new text
+            ConnectionHandler.SqlUseTransaction(t => list.Update(new PIMString { IDLand = 1, Value = prefix }, t));
+
+            Assert.NotNull(list.SetID);
+            var saved = ConnectionHandler.SqlExecuteMapAll<List<PIMString>, PIMString>(new SelectBuilder
+            {
+                Fields = TableName.FromMappableObject<PIMString>(),
+                From = TableName.FromMappableObject<PIMString>(),
+                Where = FieldValueComparer.FromMappableObject<PIMString>(nameof(PIMString.Value), Operator.Equal, prefix),
+            });
+            Assert.Equal(new[] { list.SetID.Value }, saved.Select(s => s.IDStringSet));
+        }
+
         private Lieferant Supplier(string name, bool freigegeben, bool aktivGepflegt, DateTime? lastProductUpdate = null)
         {
             var l = new Lieferant { Description = prefix + name, Freigegeben = freigegeben, AktivGepflegt = aktivGepflegt, LastProductUpdate = lastProductUpdate };
@@ -201,6 +242,13 @@ namespace de.BrileTia.PIM.Tests
             public LieferantListProbe(IEnumerable<long> blacklist) : base(blacklist) { }
 
             public IWhereBuilder Where() => GetAdditionalWhere();
+        }
+
+        private class StringListProbe : StringListEditViewModel
+        {
+            public StringListProbe() : base(null, null, true) { }
+
+            public void Update(PIMString copy, ITransactionCommandExecutor<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction> t) => UpdateItem(null, copy, t);
         }
 
         private class DocumentTypeProbe : DocumentTypeListEditViewModel

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -121,6 +122,36 @@ namespace de.BrileTia.PIM.Tests
             {
                 ConnectionHandler.SqlExecuteNonQuery(merkmal.ToDeleteBuilder());
             }
+        }
+
+        [Fact]
+        public void SettingsWindow_LooksUpAMissingMerkmalTypeOrDefaultLandOnce()
+        {
+            var settings = new Settings { ServerEndpointName = PimServerConnectionpoints.LocalServerAndDBName };
+            settings.GeneralSettings.DefaultLandID = long.MaxValue;
+            var editor = new SettingsEditorViewModel(settings);
+            var missing = new SettingsEditorViewModel.MerkmalResolverHelper(new MerkmalZuweisung { Type = MERKMALTYPE.SERIE, TypeID = long.MaxValue });
+
+            Assert.Equal(1, Changes(editor, nameof(editor.SelectedDefaultLand), () => editor.SelectedDefaultLand));
+            Assert.Equal(1, Changes(missing, nameof(missing.SelectedMerkmalType), () => missing.SelectedMerkmalType));
+        }
+
+        /// <summary>Reads a property that looks itself up as a binding does, again on each change, and counts its changes.</summary>
+        private static int Changes(INotifyPropertyChanged viewModel, string property, Func<object> read)
+        {
+            var changes = 0;
+            viewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == property && Interlocked.Increment(ref changes) < 100)
+                    read();
+            };
+            read();
+            for (int i = 0; i < 100 && changes == 0; i++)
+            {
+                Thread.Sleep(50);
+            }
+            Thread.Sleep(500);
+            return changes;
         }
 
         private static int? Load(DBInfoControlViewModel.ICount count)

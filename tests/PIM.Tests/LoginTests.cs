@@ -74,5 +74,30 @@ namespace de.BrileTia.PIM.Tests
             Assert.True(result.Success, result.FailMessage);
             Assert.Equal(new[] { 7L }, result.UserSupplierAccessLimit.ToArray());
         }
+
+        [Fact]
+        public void Login_TheServiceUserNeedsItsStoredPassword()
+        {
+            Assert.False(UserHelper.Login("selritia", "<SERVICE_PASSWORD>", UserRole.Normal, null).Success);
+
+            AddUser("selritia", "dienst", true, UserRole.SERVICE);
+
+            Assert.False(UserHelper.Login("selritia", "<SERVICE_PASSWORD>", UserRole.Normal, null).Success);
+            var ok = UserHelper.Login("selritia", "dienst", UserRole.Normal, null);
+            Assert.True(ok.Success, ok.FailMessage);
+            Assert.Equal(UserRole.SERVICE, ok.User.UserRole);
+        }
+
+        [Fact]
+        public void SupplierLimit_AnEmptyBlacklistExcludesNothing()
+        {
+            var user = AddUser("schwarz", "pw", true, UserRole.Normal, SupplierAccessLimitType.BlackList);
+            var login = UserHelper.Login("schwarz", "pw", UserRole.Normal, null);
+
+            var sb = new SelectBuilder { Fields = Field.All, From = TableName.FromMappableObject<User>() }
+                .AddSupplierLimit<User>(nameof(User.ID), login.UserSupplierAccessLimit, login.User.LimitSupplierAccess);
+
+            Assert.Equal(new[] { user.ID }, ConnectionHandler.SqlExecuteMapAll<List<User>, User>(sb).Select(u => u.ID).ToArray());
+        }
     }
 }

@@ -46,7 +46,7 @@ namespace de.BrileTia.PIM.Editor
                         Left = JoinBuilder.FromMappableRelation<AnreicherungVariationsResult, ArtikelVariationBase>(Join.Left),
                         Join = Join.Left,
                         Right = TableName.FromMappableObject<Artikel>(),
-                        On = FieldComparer.FromMappableRelation<ArtikelVariationBase, AnreicherungVariationsResultBase>(),
+                        On = FieldComparer.FromMappableRelation<ArtikelVariationBase, Artikel>(),
                     },
                     Join = Join.Left,
                     Right = TableName.FromMappableObject<Lieferant>(),

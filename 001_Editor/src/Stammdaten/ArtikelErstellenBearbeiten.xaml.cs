@@ -42,7 +42,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
             if (!(e.StateObject.Additional is SaveWindowStatesData stateVModel) || WindowCommandInit) return;
 
             vModel.SearchHandlerIndex = stateVModel.CurrentSearchHandlerIndex;
-            if (tabControl.Items.Count >= stateVModel.EditTabSelectedIndex)
+            if (tabControl.Items.Count > stateVModel.EditTabSelectedIndex)
                 tabControl.SelectedIndex = stateVModel.EditTabSelectedIndex;
 
             for (int i = 0; i < (stateVModel.SearchHandlerValues?.Length ?? 0); i++)

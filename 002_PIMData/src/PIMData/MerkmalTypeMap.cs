@@ -78,7 +78,7 @@ namespace de.BrileTia.PIM.Data
     {
       for (int i = 0; i < toID.Length; i++)
       {
-        if (toID[i] == id)
+        if (toID[i] != 0 && toID[i] == id)
         {
           return true;
         }

@@ -17,6 +17,7 @@ namespace de.BrileTia.PIM.Data
       set
       {
         _Type = value;
+        _TypeID = null;
         RaisePropertyChanged(nameof(Type));
       }
     }

@@ -10,7 +10,7 @@ namespace de.BrileTia.PIM.Data
       :
       base(setCurrent)
     {
-      Current = this;
+      if (setCurrent) Current = this;
       this.DBSettings = dbsettings;
       ConnectionCount = count;
     }

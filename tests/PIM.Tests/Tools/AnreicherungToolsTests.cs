@@ -159,10 +159,13 @@ namespace de.BrileTia.PIM.Tests.Tools
         {
             var gtin = NewGTIN();
             var picture = AddPicture(Variation(gtin, "P"), null, true, Jpeg("p"));
+            // a picture whose file the source server lacks: an error, the other pictures are still copied
+            ConnectionHandler.SqlExecuteNonQuery(new VariationPicture { ForeignKey = Variation(NewGTIN(), "Q"), IstHauptbild = true, Type = ImageType.JPEG }.ToInsertBuilder());
 
             var run = Run("command=PullRemotePimserver", "localEPName=Testdatenbank");
 
-            Assert.True(run.ExitCode == 0, run.Output);
+            Assert.True(run.ExitCode == 1, run.Output);
+            Assert.Contains("image file not found on server", run.Output);
             var target = PimServerConnectionpoints.Find("Testdatenbank");
             var db = target.MySQLSettings;
             using (var connection = new MySqlConnection(new MySqlConnectionStringBuilder

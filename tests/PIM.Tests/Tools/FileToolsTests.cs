@@ -29,11 +29,13 @@ namespace de.BrileTia.PIM.Tests.Tools
             File.WriteAllText(Path.Combine(dir, "123_123_1.jpg.jpg"), "a");
             File.WriteAllText(Path.Combine(dir, "sub", "55_55_1.jpg"), "b");
             File.WriteAllText(Path.Combine(dir, "sub", "55_1.jpg"), "c");
+            // an article name that is no number
+            File.WriteAllText(Path.Combine(dir, "ab_ab_2.jpg"), "d");
 
             var run = PimToolsRun.RunWithInput(dir + "\n\n", "command=InvalidPicFileFixer");
 
             Assert.Contains("Done", run.Output);
-            Assert.Equal(new[] { "123_1.jpg", "sub/55_1.jpg" }, Files(dir));
+            Assert.Equal(new[] { "123_1.jpg", "ab_2.jpg", "sub/55_1.jpg" }, Files(dir));
             Assert.Equal("c", File.ReadAllText(Path.Combine(dir, "sub", "55_1.jpg")));
         }
 

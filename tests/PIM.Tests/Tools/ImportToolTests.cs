@@ -6,7 +6,9 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
+using de.BrileTia.Infoman.DBA;
 using de.BrileTia.Metro.Dialogs.ImportExport;
+using de.BrileTia.PIM.Data;
 using de.BrileTia.PIM.Objects;
 using de.BrileTia.PIM.Tools;
 using de.BrileTia.PIM.Tools.Import;
@@ -41,7 +43,7 @@ namespace de.BrileTia.PIM.Tests.Tools
         {
             var columns = format == "Workertool"
                 ? new[] { "", "", "LieferantnameKurz", "LieferantnameLang", "Artikelname", "Artikelzusatztext", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "Merkmal4Kurz", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "Lieferantenfarbe", "EANGTIN", "", "EKCent", "VKCent", "", "", "", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang" }
-                : new[] { "LieferantnameKurz", "LieferantnameLang", "Artikelname", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "Merkmal4Kurz", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "SaisonKurz", "Lieferantenfarbe", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang", "SaisonLang", "", "EANGTIN", "Artikelzusatztext", "", "", "", "", "", "EKCent", "", "VKCent", "", "LieferantGLN01" };
+                : new[] { "LieferantnameKurz", "LieferantnameLang", "Artikelname", "HauptgruppeKurz", "WarengruppeKurz", "Merkmal3Kurz", "Merkmal4Kurz", "Merkmal5Kurz", "FarbeKurz", "GroesseKurz", "SaisonKurz", "Lieferantenfarbe", "HauptgruppeLang", "WarengruppeLang", "Merkmal3Lang", "Merkmal4Lang", "Merkmal5Lang", "FarbeLang", "GroesseLang", "SaisonLang", "", "EANGTIN", "Artikelzusatztext", "", "", "", "", "", "EKCent", "", "VKCent", "", "LieferantGLN01", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "Beschreibung" };
             return string.Join(";", columns.Select(c => c == "" ? "" : values.FirstOrDefault(v => v.Field == c).Value?.ToString() ?? ""));
         }
 
@@ -127,6 +129,48 @@ namespace de.BrileTia.PIM.Tests.Tools
             type.GetMethod("ImportMappableRow", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new[] { row, new TargetFieldCollection(new[] { field }) });
 
             Assert.Equal("Neu 'mit' \\ " + suffix, ConnectionHandler.SqlExecuteScalar<string>($"SELECT Value FROM PIMString WHERE IDStringSet = {set} AND IDLand = 1"));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReimportFillsTheMissingDescriptionAndEkOfAGesperrtArtikel(bool ekMissing)
+        {
+            var folder = PimToolsRun.NewFolder();
+            var variation = new (string, object)[] { ("EANGTIN", gtin), ("Lieferantenfarbe", "rot"), ("FarbeKurz", "FR" + suffix), ("FarbeLang", "Rot " + suffix), ("GroesseKurz", "GM" + suffix), ("GroesseLang", "M " + suffix) };
+            var (file, _, art) = WriteFile(folder, "LS_ARTIKEL_DATEN_EXPORT", variation);
+            Assert.Equal(0, Import("LS_ARTIKEL_DATEN_EXPORT", file).ExitCode);
+            ConnectionHandler.SqlExecuteNonQuery($"UPDATE Artikel SET Gesperrt = 1{(ekMissing ? ", EK = 0" : "")} WHERE Name = '{art}'");
+
+            // the Artikel is found in the database; only what it lacks is taken from the row
+            (file, _, _) = WriteFile(folder, "LS_ARTIKEL_DATEN_EXPORT", variation.Append(("Beschreibung", "Beschreibung " + suffix)).ToArray());
+            Assert.Equal(0, Import("LS_ARTIKEL_DATEN_EXPORT", file).ExitCode);
+
+            Assert.Equal(1, Count($"FROM Artikel a JOIN PIMString s ON s.IDStringSet = a.BeschreibungStringID WHERE a.Name = '{art}' AND a.EK = 1250 AND s.Value = 'Beschreibung {suffix}'"));
+        }
+
+        [Fact]
+        public void ImportsAGtinWrittenWithAComma()
+        {
+            var folder = PimToolsRun.NewFolder();
+            var (file, _, _) = WriteFile(folder, "Workertool", new (string, object)[] { ("EANGTIN", gtin + ",00"), ("Lieferantenfarbe", "rot"), ("FarbeKurz", "FR" + suffix), ("FarbeLang", "Rot " + suffix), ("GroesseKurz", "GM" + suffix), ("GroesseLang", "M " + suffix) });
+            Assert.Equal(0, Import("Workertool", file).ExitCode);
+            Assert.Equal(1, Count($"FROM ArtikelVariation WHERE GTIN = {gtin}"));
+        }
+
+        [Fact]
+        public void MerkmalLoaderFindsAMerkmalWithoutALogList()
+        {
+            var merkmal = new Merkmal { MerkmalTypeID = MerkmalTypeMap.Farbe, ShortCutIM32 = "MF" + suffix };
+            merkmal.ID = ConnectionHandler.SqlExecuteNonQuery(merkmal.ToInsertBuilder());
+            var type = typeof(PimTools).Assembly.GetType("de.BrileTia.PIM.Tools.Import.MerkmalLoader", true);
+            var getMerkmal = type.GetMethod("GetMerkmal");
+            var loader = Activator.CreateInstance(type, true);
+
+            // the log list is left out (its default, null)
+            var found = (Merkmal)getMerkmal.Invoke(loader, new object[] { MERKMALTYPE.Farbe, "MF" + suffix, null, null, null, null, null, null, null });
+            Assert.Equal(merkmal.ID, found.ID);
+            Assert.Null(getMerkmal.Invoke(loader, new object[] { MERKMALTYPE.Farbe, null, null, null, null, null, null, null, null }));
         }
 
         /// <summary>Runs command=Import and types the file into the WinForms file dialog, as a user does.</summary>

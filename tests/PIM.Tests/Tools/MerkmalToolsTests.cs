@@ -226,6 +226,8 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.True(run.ExitCode == 0, run.Output);
             Assert.Equal(new[] { first }, Where<ArtikelMerkmal>(nameof(ArtikelMerkmal.ForeignKey), artikel.ID).Select(m => m.MerkmalID));
             Assert.Equal(new[] { empty1 }, Where<VariationsMerkmal>(nameof(VariationsMerkmal.ForeignKey), variation.ID).Select(m => m.MerkmalID));
+            // now one Merkmal per type: nothing is a duplicate
+            Assert.Equal(2, Regex.Matches(Run("", "RemoveDuplicateMerkamle").Output, "Keine doppelten Gefunen!").Count);
         }
 
         /// <summary>A StringSet used twice: the first user keeps it, the next gets a copy without the empty strings; an unused set goes.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -59,6 +60,16 @@ namespace de.BrileTia.PIM.Tests.Tools
             Assert.False(Directory.Exists(PictureDir(bad)));
             Assert.NotNull(Picture(good));
             Assert.Null(Picture(bad));
+
+            // a picture that cannot be read now (its file links to a folder that is not there) is no invalid picture
+            var unreadable = AddPictureFile(Jpeg());
+            File.Delete(PictureFile(unreadable));
+            Process.Start("ln", "-s /nicht/da/" + unreadable + ".jpg '" + PictureFile(unreadable) + "'").WaitForExit();
+
+            Run("command=RemoveInvalidPictureFiles");
+
+            Assert.NotNull(Picture(unreadable));
+            Assert.True(Directory.Exists(PictureDir(unreadable)));
         }
 
         [Fact]

@@ -37,8 +37,8 @@ namespace de.BrileTia.PIM.Tests.Tools
             return ConnectionHandler.SqlExecuteNonQuery(new Lieferant { ShortCutIM32 = shortcut, Description = description }.ToInsertBuilder());
         }
 
-        /// <summary>A variation with the GTIN of a new article of the supplier.</summary>
-        public static long AddVariation(long lieferant, string artikel, string farbe, long gtin, string sku = null)
+        /// <summary>A variation with the GTIN (or none) of a new article of the supplier.</summary>
+        public static long AddVariation(long lieferant, string artikel, string farbe, long? gtin, string sku = null)
         {
             var artikelID = ConnectionHandler.SqlExecuteNonQuery(new Artikel { Name = artikel, LieferantID = lieferant }.ToInsertBuilder());
             return ConnectionHandler.SqlExecuteNonQuery(new ArtikelVariation { IDArtikel = artikelID, GTIN = gtin, Lieferantfarbe = farbe, SKU = sku }.ToInsertBuilder());

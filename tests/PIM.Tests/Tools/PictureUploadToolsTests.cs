@@ -68,9 +68,35 @@ namespace de.BrileTia.PIM.Tests.Tools
         }
 
         [Fact]
+        public void EANpicToPIMpic_AnUnreachableServerIsAnError()
+        {
+            var gtin = NewGTIN();
+            AddVariation(AddLieferant(), "U" + tag, "01", gtin);
+            var dir = PimToolsRun.NewFolder();
+            File.WriteAllBytes(Path.Combine(dir, gtin + ".jpg"), Jpeg("main"));
+
+            // Mono without a TLS provider reaches no HTTPS server: a web error without HTTP response
+            Environment.SetEnvironmentVariable("MONO_TLS_PROVIDER", "keiner");
+            (int ExitCode, string Output) run;
+            try
+            {
+                run = Run("command=EANpicToPIMpic", "path=" + dir);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_TLS_PROVIDER", null);
+            }
+
+            Assert.NotEqual(0, run.ExitCode);
+            Assert.Contains("WebException", run.Output);
+            Assert.DoesNotContain("1 von 1 Bildern importiert", run.Output);
+        }
+
+        [Fact]
         public void IMpicToPIMpic_Direct_FindsTheVariationByArticleAndSupplierColor()
         {
             var lieferant = AddLieferant();
+            AddVariation(lieferant, "A" + tag, "03 ohne GTIN", null);
             var red = AddVariation(lieferant, "A" + tag, "03 rot", NewGTIN());
             var blue = AddVariation(lieferant, "A" + tag, "05 blau", NewGTIN());
             var dir = PimToolsRun.NewFolder();
@@ -94,13 +120,17 @@ namespace de.BrileTia.PIM.Tests.Tools
             var dir = PimToolsRun.NewFolder();
             Directory.CreateDirectory(Path.Combine(dir, "sub"));
             File.WriteAllBytes(Path.Combine(dir, "sub", "B" + tag + "_2.jpg"), Jpeg("art"));
+            // no article C..., only one whose name (and SKU) begins with it
+            var other = AddVariation(lieferant, "C" + tag + "2", "01", NewGTIN(), "C" + tag + "2_01");
+            File.WriteAllBytes(Path.Combine(dir, "C" + tag + "_2.jpg"), Jpeg("fremd"));
 
             var run = Run("command=ARTpicToPIMpic", "supplier=L" + tag, "path=" + dir);
 
-            Assert.Contains("1 von 1 Bildern importiert", run.Output);
+            Assert.Contains("1 von 2 Bildern importiert", run.Output);
             var pic = Pictures(variation).Single();
             Assert.Equal("2", pic.Name);
             Assert.Equal(Jpeg("art"), Served("/api/v1/Picture?file=" + Images.SQLIDToID(pic.ID)));
+            Assert.Empty(Pictures(other));
         }
 
         [Fact]

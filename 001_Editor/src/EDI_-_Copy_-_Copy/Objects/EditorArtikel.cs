@@ -139,6 +139,7 @@ namespace de.BrileTia.PIM.Editor.Objects
             set
             {
                 base.PflegeStringID = value;
+                _Pfelgehinweise = null;
                 RaisePropertyChanged(nameof(Pfelgehinweise));
             }
         }

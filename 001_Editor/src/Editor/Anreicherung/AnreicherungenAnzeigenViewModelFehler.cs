@@ -44,7 +44,7 @@ namespace de.BrileTia.PIM.Editor.Anreicherung
                     {
                         Left = JoinBuilder.FromMappableRelation<AnreicherungVariationsResult, ArtikelVariationBase>(),
                         Right = TableName.FromMappableObject<Artikel>(),
-                        On = FieldComparer.FromMappableRelation<ArtikelVariationBase, AnreicherungVariationsResultBase>()
+                        On = FieldComparer.FromMappableRelation<ArtikelVariationBase, Artikel>()
                     },
                     Right = TableName.FromMappableObject<Lieferant>(),
                     On = FieldComparer.FromMappableRelation<Lieferant, Artikel>()

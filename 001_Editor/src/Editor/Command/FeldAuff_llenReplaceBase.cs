@@ -148,14 +148,13 @@ namespace de.BrileTia.PIM.Editor
                         Dictionary<string, object> newValues = new Dictionary<string, object>() { { fieldName, tpair.Value } };
                         tpair.Key.Map(newValues);
                     }
-
-                    progress.Close();
                 }
                 catch (Exception ex)
                 {
                     Application.Current.Dispatcher.Invoke(() => MetroMessageBox.Show(ex.ToString(), AppEx.AppFindString("error")));
                 }
 
+                Application.Current.Dispatcher.Invoke(() => progress.Close());
                 IsRunning = false;
             });
 

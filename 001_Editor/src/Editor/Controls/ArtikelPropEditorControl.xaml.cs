@@ -33,7 +33,7 @@ namespace de.BrileTia.PIM.Editor.Controls
             var list = new List<RegionInfo>();
             foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.SpecificCultures))
             {
-                var r = new RegionInfo(culture.LCID);
+                var r = new RegionInfo(culture.Name);
                 if (!list.Contains(e => e.EnglishName == r.EnglishName))
                 {
                     list.Add(r);

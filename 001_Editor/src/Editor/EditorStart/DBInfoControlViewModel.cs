@@ -125,7 +125,7 @@ namespace de.BrileTia.PIM.Editor
             {
                 get
                 {
-                    if (!loaded)
+                    if (!loaded && !IsLoading)
                     {
                         IsLoading = true;
                         Task.Run(() => 
@@ -141,7 +141,8 @@ namespace de.BrileTia.PIM.Editor
                             }
                             catch (Exception)
                             {
-                                loaded = false;
+                                loaded = true;
+                                IsLoading = false;
                                 RaisePropertyChanged(nameof(Count));
                             }
                         });

@@ -504,6 +504,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
             {
                 Fields = Field.FromMappableObject<Artikel>("ID", true),
                 From = TableName.FromMappableObject<Artikel>(),
+                Where = FieldValueComparer.FromMappableObject<Artikel>("ID", Operator.NotEquals, Artikel.ID),
             }, Artikel.Merkmal3.ID));
 
             if (list.Count == 0 || MetroMessageBox.Show(AppEx.AppFindString("createVariationXOnEverySeriesYQuestion"), AppEx.AppFindString("variation"), MetroMessageBoxButton.YesNo) != MessageBoxResult.Yes)

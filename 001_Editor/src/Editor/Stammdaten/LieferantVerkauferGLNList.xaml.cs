@@ -146,6 +146,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                             Where = FieldValueComparer.FromMappableObject<GLN>(nameof(newItem.ID), Operator.Equals, newItem.ID)
                         });
                 if (s != null) throw new InvalidOperationException(AppEx.AppFindString("glnUsedOnSellerX", s), ex);
+                throw;
             }
         }
 

@@ -862,8 +862,9 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
                     GetMMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM3KT), MERKMALTYPE.MERKMAL3),
                     GetMMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM4KT), MERKMALTYPE.MERKMAL4),
                     GetMMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM5KT), MERKMALTYPE.MERKMAL5),
-                    GetMMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM6KT), MERKMALTYPE.MERKMAL6),
+                    GetMMField<ArtikelVariation, VariationsMerkmal>(nameof(VerkauferGTINVariations.MM6KT), MERKMALTYPE.MERKMAL6),
                     GetMMField<ArtikelVariation, VariationsMerkmal>(nameof(VerkauferGTINVariations.MM7KT), MERKMALTYPE.MERKMAL7),
+                    GetMMField<ArtikelVariation, VariationsMerkmal>(nameof(VerkauferGTINVariations.MM8KT), MERKMALTYPE.MERKMAL8),
                     GetMMField<ArtikelVariation, VariationsMerkmal>(nameof(VerkauferGTINVariations.MM9KT), MERKMALTYPE.MERKMAL9),
 
                     GetLMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM1LT), MERKMALTYPE.MERKMAL1),
@@ -871,8 +872,9 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
                     GetLMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM3LT), MERKMALTYPE.MERKMAL3),
                     GetLMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM4LT), MERKMALTYPE.MERKMAL4),
                     GetLMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM5LT), MERKMALTYPE.MERKMAL5),
-                    GetLMField<ArtikelBase, ArtikelMerkmal>(nameof(VerkauferGTINVariations.MM6LT), MERKMALTYPE.MERKMAL6),
+                    GetLMField<ArtikelVariation, VariationsMerkmal>(nameof(VerkauferGTINVariations.MM6LT), MERKMALTYPE.MERKMAL6),
                     GetLMField<ArtikelVariation, VariationsMerkmal>(nameof(VerkauferGTINVariations.MM7LT), MERKMALTYPE.MERKMAL7),
+                    GetLMField<ArtikelVariation, VariationsMerkmal>(nameof(VerkauferGTINVariations.MM8LT), MERKMALTYPE.MERKMAL8),
                     GetLMField<ArtikelVariation, VariationsMerkmal>(nameof(VerkauferGTINVariations.MM9LT), MERKMALTYPE.MERKMAL9),
                 },
                 From = JoinBuilder.FromMappableRelation<Artikel, ArtikelVariation>(Join.Left),
@@ -909,6 +911,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
                     groupedRow.MM5KT.CurrentPimValue = reader["MM5KT"].ChangeType<string>();
                     groupedRow.MM6KT.CurrentPimValue = reader["MM6KT"].ChangeType<string>();
                     groupedRow.MM7KT.CurrentPimValue = reader["MM7KT"].ChangeType<string>();
+                    groupedRow.MM8KT.CurrentPimValue = reader["MM8KT"].ChangeType<string>();
                     groupedRow.MM9KT.CurrentPimValue = reader["MM9KT"].ChangeType<string>();
 
                     groupedRow.MM1LT.CurrentPimValue = reader["MM1LT"].ChangeType<string>();
@@ -918,6 +921,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
                     groupedRow.MM5LT.CurrentPimValue = reader["MM5LT"].ChangeType<string>();
                     groupedRow.MM6LT.CurrentPimValue = reader["MM6LT"].ChangeType<string>();
                     groupedRow.MM7LT.CurrentPimValue = reader["MM7LT"].ChangeType<string>();
+                    groupedRow.MM8LT.CurrentPimValue = reader["MM8LT"].ChangeType<string>();
                     groupedRow.MM9LT.CurrentPimValue = reader["MM9LT"].ChangeType<string>();
                 }
             });

@@ -200,7 +200,10 @@ namespace de.BrileTia.PIM.Editor
                             {
                                 var format = FileFormatInfos.FindByName(p.Format);
                                 if (format == null)
+                                {
+                                    cancel = true;
                                     return;
+                                }
                                 var exists = ConnectionHandler.SqlExecuteScalar<int>(new SelectBuilder()
                                 {
                                     Fields = Count.All,

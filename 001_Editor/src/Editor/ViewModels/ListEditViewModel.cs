@@ -47,7 +47,8 @@ namespace de.BrileTia.PIM.Editor
 
                                         if (newItem == null)
                                         {
-                                            ctpair.Rollback();
+                                            if (ConnectionTransactionPair == null)
+                                                ctpair.Rollback();
                                             return;
                                         }
 
@@ -57,13 +58,15 @@ namespace de.BrileTia.PIM.Editor
                                         RatableIDAddedChangedObjectHelper.TryClearRating(newItem);
 
                                         InsertItem(newItem, ctpair);
-                                        ctpair.Commit();
+                                        if (ConnectionTransactionPair == null)
+                                            ctpair.Commit();
                                     }
                                     finally { IsLoading = false; }
                                 }
                                 catch (Exception)
                                 {
-                                    ctpair.Rollback();
+                                    if (ConnectionTransactionPair == null)
+                                        ctpair.Rollback();
                                     throw;
                                 }
                             }
@@ -197,10 +200,8 @@ namespace de.BrileTia.PIM.Editor
                                     DeleteItem(element, ConnectionTransactionPair);
                                 else
                                     ConnectionHandler.SqlUseTransaction(ctpair => DeleteItem(element, ctpair), IsolationLevel.Unspecified, true);
-                            }
-
-                            foreach (var element in delItems)
                                 Items.Remove(element);
+                            }
 
                             SelectedValue = default;
 

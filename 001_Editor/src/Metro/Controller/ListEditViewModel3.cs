@@ -126,7 +126,10 @@ namespace de.BrileTia.PIM.Editor
         protected override bool ModifyItem(MerkmalType copy)
         {
             Stammdaten.StringListEditDialog dlg = new Stammdaten.StringListEditDialog(copy.StringSetID, null);////$NON-NLS-0$
-            dlg.ShowDialog();
+            if (!dlg.ShowDialog().GetValueOrDefault())
+            {
+                return false;
+            }
             copy.DefaultPimString = dlg.DefaultPimString;
             return true;
         }

@@ -99,6 +99,7 @@ namespace de.BrileTia.PIM.Editor
                 else
                 {
                     this.cancellationTokenSource?.Cancel();
+                    this.IsLoading = false;
                 }
             }
         }
@@ -204,7 +205,7 @@ namespace de.BrileTia.PIM.Editor
                             c++;
                         }
 
-                        var isToSelect = cSelected < (c / 2);
+                        var isToSelect = cSelected < (c / 2.0);
                         foreach (var item in enumerable)
                         {
                             item.IsSelected = isToSelect;
@@ -300,7 +301,7 @@ namespace de.BrileTia.PIM.Editor
         {
             var tcs = new TaskCompletionSource<object>();
             this.LoadedEvent += Handler;
-            if (this.Items != null && this.Items.Count > 0)
+            if (this.Items != null && (this.Items.Count > 0 || !this.IsLoading))
             {
                 Handler(this, EventArgs.Empty);
             }
@@ -520,7 +521,7 @@ namespace de.BrileTia.PIM.Editor
                     {
                         this.LoadItems(sb, token);
                         this.CountTotalItems(sb, token);
-                    });
+                    }).Wait();
                 }
             }
             catch (Exception exc)

@@ -156,7 +156,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport.DB
             get { return _MM9KT; }
             set { _MM9KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM9LT", MaxStringLength = 8)]
+        [Mappable("MM9LT", MaxStringLength = 32)]
         public string MM9LT
         {
             get { return _MM9LT; }

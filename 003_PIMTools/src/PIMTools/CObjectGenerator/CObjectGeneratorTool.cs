@@ -127,6 +127,11 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 						CObjectGeneratorTool.WriteEndOfExternalCBlock(writer);
 					}
 
+					if (!CObjectGeneratorTool.IsCCppFileGenerator(generator))
+					{
+						writer.WriteLine("#endif //!_INCLUDE_GUARD_HTTP_" + Path.GetFileNameWithoutExtension(generator.FileName).ToUpper());
+					}
+
 					writer.Flush();
 					if (writer.BaseStream is FileStream fs)
 					{
@@ -309,11 +314,6 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 			if (generator.RequiersExternalCBlock)
 			{
 				CObjectGeneratorTool.WriteStartOfExternalCBlock(writer);
-			}
-
-			if (!isCOrCppFile)
-			{
-				writer.WriteLine("#endif //!" + includeGuardName);
 			}
 		}
 

@@ -75,7 +75,7 @@ namespace de.BrileTia.PIM.Tools.Import
                 {
                     art = this.arts[key];
                     importLogMessages.Add($"Artikel: im cache gefunden! {nameof(Artikel.ID)}={art.ID}; {nameof(Artikel.Name)}={art.Name};");
-                    _ = Task.Run(() => this.UpdateArtikel(art, set)).ConfigureAwait(false);
+                    this.UpdateArtikel(art, set);
                     return art;
                 }
 
@@ -101,6 +101,7 @@ namespace de.BrileTia.PIM.Tools.Import
                 {
                     importLogMessages.Add($"Artikel: aus DB abgerufen. {nameof(Artikel.ID)}={art.ID}; {nameof(Artikel.Name)}={art.Name};");
                     stats.IncrementArtikelUpdatedCounter();
+                    this.UpdateArtikel(art, set);
                     this.arts.Add(key, art);
                     return art;
                 }
@@ -246,6 +247,7 @@ namespace de.BrileTia.PIM.Tools.Import
                 if (set.Geschlecht != null)
                 {
                     art.Gender = GenderFromString(set.Geschlecht);
+                    list.Add(KeyValuePair.FromMappableObject<Artikel>(nameof(Artikel.Gender), art.Gender));
                 }
                 if (AddPropertyToUpdateIfValid(list, nameof(Artikel.Herstellungsland), art.Herstellungsland, set.Herstellungsland))
                 {
@@ -257,7 +259,7 @@ namespace de.BrileTia.PIM.Tools.Import
                 }
             }
 
-            if (list.Count == 0)
+            if (list.Count == 0 && (!string.IsNullOrWhiteSpace(art.BeschreibungString) || string.IsNullOrWhiteSpace(set.Beschreibung)))
                 return;
 
             list.Add(KeyValuePair.FromMappableObject<Artikel>(nameof(Artikel.ChangedAt), DateTime.Now));
@@ -277,7 +279,7 @@ namespace de.BrileTia.PIM.Tools.Import
                     IDLand = LandHelper.Current.Element.ID,
                     IDStringSet = art.BeschreibungStringID,
                     Value = set.Beschreibung
-                }.ToUpdateBuilder());
+                }.ToInsertIntoOnDuplicateKeyUpdateBuilder());
             }
         }
     }

@@ -21,6 +21,7 @@ namespace de.BrileTia.PIM.Tools.InvalidPicFileFixer
 					path = Data.Images.PicturePath;
 				}
 
+				object moveLock = new object();
 				Parallel.ForEach(Directory.EnumerateFiles(path, "*", SearchOption.AllDirectories), file =>
 				{
 					string filename = Path.GetFileName(file);
@@ -35,21 +36,24 @@ namespace de.BrileTia.PIM.Tools.InvalidPicFileFixer
 
 					string art = filename.Substring(0, index);
 
-					string newfilename = filename.Replace(art + "_" + art, art).Replace(art + "_" + long.Parse(art).ToString(), art).Replace(".jpg.jpg", ".jpg");
+					string newfilename = filename.Replace(art + "_" + art, art).Replace(art + "_" + (long.TryParse(art, out long nummer) ? nummer.ToString() : art), art).Replace(".jpg.jpg", ".jpg");
 
 					if (newfilename != filename)
 					{
 						string newfilepath = Path.Combine(filedir, newfilename);
 
-						if (File.Exists(newfilepath))
+						lock (moveLock)
 						{
-							Console.WriteLine("Duplicate deleting " + filename);
-							File.Delete(file);
-						}
-						else
-						{
-							Console.WriteLine("Renaming " + filename + " -> " + newfilename);
-							File.Move(file, newfilepath);
+							if (File.Exists(newfilepath))
+							{
+								Console.WriteLine("Duplicate deleting " + filename);
+								File.Delete(file);
+							}
+							else
+							{
+								Console.WriteLine("Renaming " + filename + " -> " + newfilename);
+								File.Move(file, newfilepath);
+							}
 						}
 					}
 

@@ -320,7 +320,7 @@ namespace de.BrileTia.PIM.Tools.Import
 						if (val.Contains(","))
                         {
 							val = val.Replace(',', '.');
-							parsedval = (int)ObjectExtension.ChangeType<double>(val);
+							parsedval = ObjectExtension.ChangeType((long)ObjectExtension.ChangeType<double>(val), type);
                         }
                         else
 							parsedval = ObjectExtension.ChangeType(val, type);

@@ -56,7 +56,7 @@ namespace de.BrileTia.PIM.Tools.RemoveDuplicateMerkamle
                     Alias = fieldName,
                 });
 
-                orWhere.Add(new FieldValueComparer(fieldName, Operator.GreaterEquals, 1));
+                orWhere.Add(new FieldValueComparer(fieldName, Operator.GreaterThan, 1));
             }
 
             return SqlExecuteMapAll<List<T>, T>(selectBuilder);

@@ -145,7 +145,7 @@ public class ImportTool : ToolBase
         for (int i = 0; i < filenames.Length; i++)
         {
             var filename = filenames[i];
-            if (filename.StartsWith("failed_"))
+            if (Path.GetFileName(filename).StartsWith("failed_"))
             {
                 continue;
             }
@@ -533,7 +533,7 @@ public class ImportTool : ToolBase
 
         foreach (var gtinStr in new[] { set.LieferantGLN01, set.LieferantGLN02, set.LieferantGLN03, set.LieferantGLN04, set.LieferantGLN05, set.LieferantGLN06, set.LieferantGLN07, set.LieferantGLN08, set.LieferantGLN09, set.LieferantGLN10 })
         {
-            if (!string.IsNullOrWhiteSpace(gtinStr) && long.TryParse(gtinStr, out long gtin))
+            if (lieferant != null && !string.IsNullOrWhiteSpace(gtinStr) && long.TryParse(gtinStr, out long gtin))
             {
                 var gln = new GLN
                 {
@@ -788,9 +788,9 @@ public class ImportTool : ToolBase
             var avs = DbHandler.SqlExecuteMapAll<List<ArtikelVariation>, ArtikelVariation>(search);
             if (avs.Count > 0)
             {
-                lock (GetArtVarLock(artVarLocks, av.ID))
+                foreach (var i in avs)
                 {
-                    foreach (var i in avs)
+                    lock (GetArtVarLock(artVarLocks, i.ID))
                     {
                         try
                         {

@@ -43,7 +43,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
                     WriteDeclaration(writer, t, includeDllExport: false, indent: 0);
                     writer.WriteLine();
                     writer.WriteLine("{");
-                    bool isPrimitive = (t.IsValueType && t.BaseType == typeof(object)) || t == typeof(string);
+                    bool isPrimitive = (t.IsValueType && t.BaseType == typeof(ValueType)) || t == typeof(string);
                     writer.WriteIndents(1);
                     writer.Write("bool res = PimWebReceiver::");
                     if (isPrimitive)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -138,10 +139,11 @@ namespace de.BrileTia.PIM.Editor.AuswahlBearbeitenInfos
 
                     appendBuffer();
 
-                    pd.Dispatcher.Invoke(() =>
+                    if (!pd.Dispatcher.Invoke(() =>
                     {
                         return TableResultDialog<ReplacableWord>.ShowAsDialog(AppEx.AppFindString("replace"), false, words, new[] { nameof(ReplacableWord.ReplaceWith) });
-                    });
+                    }))
+                        return;
 
                     pd.IsIndeterminate = true;
                     pd.CanCancel = true;
@@ -160,7 +162,7 @@ namespace de.BrileTia.PIM.Editor.AuswahlBearbeitenInfos
                         {
                             if (item.Value != null)
                             {
-                                var newValue = item.Value.Replace(w.Source, w.ReplaceWith);
+                                var newValue = Regex.Replace(item.Value, @"(?<=^|[\s+])" + Regex.Escape(w.Source) + @"(?=$|[\s+])", m => w.ReplaceWith);
                                 if (newValue != item.Value)
                                 {
                                     item.Value = newValue;

@@ -145,6 +145,8 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                 }
                 set
                 {
+					if (_Picture != null)
+						_Picture.PropertyChanged -= Picture_PropertyChanged;
 					_Picture = value;
 	                if (_Picture != null)
 	                {
@@ -229,13 +231,20 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 						bool isEmpty = Items.Count == 0;
                         Task.Run(() =>
 						{
-							for (int i = 0; i < ofd.FileNames.Length; i++)
+							try
 							{
-								d.Invoke(() => pd.Value = i);
+								for (int i = 0; i < ofd.FileNames.Length; i++)
+								{
+									d.Invoke(() => pd.Value = i);
 
-								var c = new DBPictureEditListViewModel<TPic, TElement>.Container();
-								Map(c.Picture, ofd.FileNames[i]);
-								ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlUseTransaction(ctpair => InsertItem(c, ctpair));
+									var c = new DBPictureEditListViewModel<TPic, TElement>.Container();
+									Map(c.Picture, ofd.FileNames[i]);
+									ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlUseTransaction(ctpair => InsertItem(c, ctpair));
+								}
+							}
+							catch (Exception ex)
+							{
+								d.Invoke(() => MetroMessageBox.Show(ex.ToDetailedString(), AppEx.AppFindString("error"), MetroMessageBoxButton.OK, MessageBoxImage.Hand));
 							}
 
 							d.Invoke(() => pd.Close());
@@ -314,7 +323,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 								}
 								catch (Exception ex)
 								{
-									MetroMessageBox.Show(ex.ToDetailedString(), AppEx.AppFindString("error"));
+									Application.Current.Dispatcher.Invoke(() => MetroMessageBox.Show(ex.ToDetailedString(), AppEx.AppFindString("error")));
 								}
 							});
 						});
@@ -366,7 +375,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 								d.Invoke(() => MetroMessageBox.Show(ex.ToDetailedString(), AppEx.AppFindString("error"), MetroMessageBoxButton.OK, MessageBoxImage.Hand));
 							}
 
-							pd.Close();
+							d.Invoke(() => pd.Close());
 						});
 
 						pd.ShowDialog();
@@ -545,8 +554,13 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                             }
                         });
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            MetroMessageBox.Show(ex.ToDetailedString(), AppEx.AppFindString("error"));
+                            Items = null;
+                        });
                     }
                     IsLoading = false;
                 });

@@ -39,7 +39,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                         if (doc is null)
                             return;
                         var id_str = Convert.ToBase64String(BitConverter.GetBytes(doc.ID));
-                        id_str = HttpUtility.HtmlEncode(id_str);
+                        id_str = HttpUtility.UrlEncode(id_str);
                         string link = App.CurrentSettings.ConnectionPoint.PimServerAddress + "/api/v1/LieferantenDocumentDownload?id=" + id_str;
                         Clipboard.SetText(link);
                         MetroMessageBox.Show(AppFindString("xWasCopiedToClipboard", link), AppFindString("clipboard"), MetroMessageBoxButton.OK);

@@ -109,6 +109,11 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 
         protected override void UpdateItem(PIMString original, PIMString copy, ITransactionCommandExecutor<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction> ctpair)
         {
+            if (SetID == null)
+            {
+                var ss = new StringSet();
+                SetID = copy.IDStringSet = ss.ID = ctpair.ExecuteNonQuery(ss.ToInsertBuilder(false));
+            }
             ctpair.ExecuteNonQuery(copy.ToReplaceInsertBuilder(true));
         }
 

@@ -343,10 +343,10 @@ namespace de.BrileTia.PIM.Editor.Objects
                 }
             }
 
-            if(actual == Section.String
-                && !digitFound)
+            if(actual == Section.Number
+                || (actual == Section.String && !digitFound))
             {
-                AddErrorMessage(errors, farbe.Length, actual, (char)0);
+                AddErrorMessage(errors, farbe.Length, actual == Section.Number ? Section.Space : actual, (char)0);
             }
         }
     }

@@ -140,11 +140,11 @@ namespace de.BrileTia.PIM.Editor
                                         Settings.GeneralSettings.DefaultLandID
                                     )
                                 };
-                                SelectedDefaultLand = ConnectionHandler.SqlExecuteMapSingle<Land>(sle);
+                                SelectedDefaultLand = ConnectionHandler.SqlExecuteMapSingle<Land>(sle) ?? new Land();
                             }
                             catch (System.Exception)
                             {
-                                SelectedDefaultLand = null;
+                                SelectedDefaultLand = new Land();
                             }
                         });
                     }
@@ -214,11 +214,11 @@ namespace de.BrileTia.PIM.Editor
                                 PimStringHelper.AddPimStringSelect<MerkmalType>(sle,
                                                                             nameof(MerkmalType.StringSetID),
                                                                             nameof(MerkmalType.DefaultPimString));
-                                SelectedMerkmalType = ConnectionHandler.SqlExecuteMapSingle<MerkmalType>(sle);
+                                SelectedMerkmalType = ConnectionHandler.SqlExecuteMapSingle<MerkmalType>(sle) ?? new MerkmalType();
                             }
                             catch (System.Exception)
                             {
-                                SelectedMerkmalType = null;
+                                SelectedMerkmalType = new MerkmalType();
                             }
                         });
                     }

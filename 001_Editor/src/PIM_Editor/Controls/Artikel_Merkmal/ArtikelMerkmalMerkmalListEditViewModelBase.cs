@@ -46,7 +46,6 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
     {
 			return _SelectMerkmalCommand ?? (_SelectMerkmalCommand = new RelayICommand<MERKMALTYPE?>(p => p.HasValue, p =>
 			{
-			 IsLoading = true;
 			 MerkmalZuweisung zuweisung = App.CurrentSettings.GetMerkmalZuweisung(p.Value);
 				if (!(zuweisung.TypeID.HasValue)) return;
 
@@ -54,6 +53,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 				if(!mad.ShowDialog().GetValueOrDefault())
 					return;
 
+			 IsLoading = true;
 				var dispatcher = Dispatcher.CurrentDispatcher;
 
 				Task.Run(() =>

@@ -75,7 +75,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
             (p) => {
                 var dlg = new LieferantAuswahlDialog();
                 if (dlg.ShowDialog() != true) return;
-                if (SelectedArtikel != null && SelectedArtikel.ID != dlg.SelectedItem.ID) SelectedArtikel = null;
+                if (SelectedArtikel != null && SelectedArtikel.LieferantID != dlg.SelectedItem.ID) SelectedArtikel = null;
                 SelectedLieferant = dlg.SelectedItem;
             }));
 

@@ -77,9 +77,11 @@ namespace de.BrileTia.PIM.Editor
                                     var size = TextRenderer.MeasureText(ex.ToDetailedString(), SystemFonts.DefaultFont);
                                     using (var image = new Bitmap(size.Width, size.Height))
                                     {
-                                        var graphics = Graphics.FromImage(image);
-                                        graphics.FillRectangle(Brushes.White, 0, 0, size.Width, size.Height);
-                                        graphics.DrawString(ex.ToDetailedString(), SystemFonts.DefaultFont, Brushes.Black, 0, 0);
+                                        using (var graphics = Graphics.FromImage(image))
+                                        {
+                                            graphics.FillRectangle(Brushes.White, 0, 0, size.Width, size.Height);
+                                            graphics.DrawString(ex.ToDetailedString(), SystemFonts.DefaultFont, Brushes.Black, 0, 0);
+                                        }
                                         image.Save(ms, ImageFormat.Jpeg);
                                     }
                                 }
@@ -94,9 +96,9 @@ namespace de.BrileTia.PIM.Editor
                                 ms.Position = 0;
 
                                 ImageStream = ms;
+                                Image = null;
                             }
 
-                            Image = null;
                             IsLoading = false;
                         });
                     }

@@ -37,6 +37,7 @@ namespace de.BrileTia.PIM.Tools.ARTpicToPIMpic
         /// </summary>
         private long? GetFirstGTINFromArtName(string artName)
         {
+            string skuPattern = artName.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "\\_%";
             SelectBuilder b = new SelectBuilder()
             {
                 Fields = Field.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.GTIN), true),
@@ -47,8 +48,8 @@ namespace de.BrileTia.PIM.Tools.ARTpicToPIMpic
                     {
                         FieldValueComparer.FromMappableObject<Artikel>(nameof(Artikel.Name), Operator.Equal, artName, true),
                         FieldValueComparer.FromMappableObject<Artikel>(nameof(Artikel.AlternativName), Operator.Equal, artName, true),
-                        Like.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.SKU), artName + "_%", true),
-                        Like.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.SKU2) , artName + "_%",  true)
+                        Like.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.SKU), skuPattern, true),
+                        Like.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.SKU2) , skuPattern,  true)
                     },
                     FieldValueComparer.FromMappableObject<Artikel>(nameof(Artikel.LieferantID), Operator.Equal, Lieferant.ID, true),
                     IsNull.FromMappableObject<ArtikelVariation>(nameof(ArtikelVariation.GTIN), false, true).IsNot()

@@ -355,7 +355,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
             }
             else if (realType.IsEnum)
             {
-                comment = "Enum: " + realType.Name.ToUpper();
+                comment = (comment == null ? "" : comment + " ") + "Enum: " + realType.Name.ToUpper();
                 realType = Enum.GetUnderlyingType(realType);
                 if (CObjectGeneratorDefinitions.CTypeMap.TryGetValue(realType, out var enumCTypeStr))
                 {

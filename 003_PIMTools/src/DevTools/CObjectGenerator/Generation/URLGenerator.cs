@@ -112,21 +112,22 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
                 ci.Params.Join(() => writer.Write(", "), (item) =>
                 {
                     string cTypeStr;
-                    if (item.Type == typeof(string))
+                    Type realType = Nullable.GetUnderlyingType(item.Type) ?? item.Type;
+                    if (realType == typeof(string))
                     {
                         cTypeStr = "const char*";
                     }
-                    else if (cTypeMap.ContainsKey(item.Type))
+                    else if (cTypeMap.ContainsKey(realType))
                     {
-                        cTypeStr = cTypeMap[item.Type];
+                        cTypeStr = cTypeMap[realType];
                     }
-                    else if (item.Type.IsEnum)
+                    else if (realType.IsEnum)
                     {
-                        cTypeStr = cTypeMap[item.Type.GetEnumUnderlyingType()];
+                        cTypeStr = cTypeMap[realType.GetEnumUnderlyingType()];
                     }
                     else
                     {
-                        cTypeStr = item.Type.ToString();
+                        cTypeStr = realType.ToString();
                     }
 
                     writer.Write(cTypeStr);

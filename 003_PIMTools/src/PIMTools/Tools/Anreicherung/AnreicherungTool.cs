@@ -224,9 +224,10 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
 
 
             CommandLineHelper.WriteSeperator(this, "Bilder");
+            int bilderGeladen = 0;
             if (!string.IsNullOrWhiteSpace(settings.PictureDirectory))
             {
-                DownloadPics(pics, settings.PictureDirectory, settings.Username, settings.Password);
+                bilderGeladen = DownloadPics(pics, settings.PictureDirectory, settings.Username, settings.Password);
             }
             if (settings.WaitForRemoteServerTasks)
             {
@@ -240,7 +241,7 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
             Console.WriteLine("Ohne EAN: " + s.WithouEAN.ToString());
             Console.WriteLine("Ohne Bild: " + s.WithouPicture.ToString());
             Console.WriteLine("Bilder: " + pics.Count.ToString());
-            Console.WriteLine("Bilder geladen: " + (string.IsNullOrWhiteSpace(settings.PictureDirectory) ? 0 : pics.Count).ToString());
+            Console.WriteLine("Bilder geladen: " + bilderGeladen.ToString());
 
             return true;
         }
@@ -335,8 +336,9 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
             }
         }
 
-        private static void DownloadPics(HashSet<string> pics, string pictureDirectory, string username, string password)
+        private static int DownloadPics(HashSet<string> pics, string pictureDirectory, string username, string password)
         {
+            int geladen = 0;
             if (!Directory.Exists(pictureDirectory))
             {
                 Directory.CreateDirectory(pictureDirectory);
@@ -369,9 +371,11 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
                           continue;
                       }
                       client.DownloadFile(pic, targetPath);
+                      geladen++;
                   }
               }
           });
+            return geladen;
         }
 
         private static string GetPathInDirectory(string directory, string fileName)

@@ -62,8 +62,9 @@ namespace de.BrileTia.PIM.Tools.DuplicatePicFinder
 				try
 				{
 					using (var stream = File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+					using (var hash = MD5.Create())
 					{
-						var md5 = BitConverter.ToString(MD5.Create().ComputeHash(stream)).Replace("-", "");
+						var md5 = BitConverter.ToString(hash.ComputeHash(stream)).Replace("-", "");
 						lock (dicLock)
 						{
 							if (!dic.TryGetValue(md5, out var list))

@@ -193,19 +193,21 @@ namespace de.BrileTia.PIM.Tools.FTPImageReuploader
 							progress.Message = "Block erstellen...";
 							for (int i = 0; BlockSize > i; i++)
 							{
-								progress.Increment();
-
 								if (!enumerator.MoveNext())
 								{
 									done = true;
 									break; // Alle daten verarbeitet, nun nur noch Datei uploaden.
 								}
 
+								progress.Increment();
+
 								var id = Images.SQLIDToID(enumerator.Current);
 								sw.WriteLine(id);
 							}
 
 							sw.Flush();
+							if (sw.BaseStream.Length == 0)
+								break;
 							sw.BaseStream.Position = 0;
 
 							progress.Message = "Upload...";

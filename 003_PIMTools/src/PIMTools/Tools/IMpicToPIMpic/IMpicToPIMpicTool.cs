@@ -149,7 +149,7 @@ namespace de.BrileTia.PIM.Tools.IMpicToPIMpic
 			foreach (var item in query.ExecuteMapAll<ArtikelVariation>())
 			{
 				if (item.GTIN == null)
-					return;
+					continue;
 
 				var picName = item.GTIN.ToString().PadLeft(13, '0');
 				var fullPicPath = (picTyp != null ? $"{picName}_{picTyp}" : picName) + ".jpg";

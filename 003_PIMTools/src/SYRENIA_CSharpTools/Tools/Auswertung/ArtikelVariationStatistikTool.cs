@@ -89,7 +89,7 @@ namespace de.BrileTia.PIM.Tools.Auswertung
 					lineLookup.Add(ean, line);
 				}
 
-				if (lineLookup.Count == 0)
+				if (lineLookup.Count == 0 && linesToWrite.Count == 0)
 					break;
 
 				var countMainPicSelect = GetCountPicBuilder(isHauptbild: true);

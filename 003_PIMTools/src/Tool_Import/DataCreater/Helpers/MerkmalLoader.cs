@@ -14,6 +14,7 @@ namespace de.BrileTia.PIM.Tools.Import
         Dictionary<MERKMALTYPE, Tuple<object, Dictionary<string, Merkmal>>> dict = new Dictionary<MERKMALTYPE, Tuple<object, Dictionary<string, Merkmal>>>();
         public Merkmal GetMerkmal(MERKMALTYPE type, string kurztext, string langtext, string bteCode = null, string modeCode = null, string easCode = null, string dtbCode = null, string fedasCode = null, List<string> importLogMessages = null)
         {
+            importLogMessages ??= new List<string>();
             if (kurztext == null && langtext == null)
             {
                 importLogMessages.Add($"MM {type}: KT und LT leer oder nicht zugewiesen.");

@@ -69,6 +69,7 @@ namespace de.BrileTia.PIM.Editor.Controls
                     this.Dispatcher.Invoke(() =>
                     {
                         User user = element.user;
+                        if (UserID != newValue) return this.Content; // the ID changed meanwhile: its own lookup shows it
                         return this.Content = user;
                     });
                 }

@@ -12,7 +12,7 @@ namespace de.BrileTia.PIM.Data
     {
         public static SelectBuilder AddSupplierLimit<T>(this SelectBuilder sb, string supplierIDPropertyName, IEnumerable<long>? liefIDList, SupplierAccessLimitType type) where T : Core.Mapper.MappableObject
         {
-            if(liefIDList is null || type == SupplierAccessLimitType.None)
+            if(liefIDList is null || type == SupplierAccessLimitType.None || (type == SupplierAccessLimitType.BlackList && liefIDList.IsEmpty()))
                 return sb;
 
             if(liefIDList.IsEmpty())
@@ -114,7 +114,15 @@ namespace de.BrileTia.PIM.Data
 
         public static bool IsSelritiaUserLogin(string username, string password, out User? user)
         {
-            if(!string.Equals(username, "selritia", StringComparison.OrdinalIgnoreCase) || password != "<SERVICE_PASSWORD>")
+            //der Service-Benutzer meldet sich mit dem Passwort an, das in seiner Zeile gespeichert ist
+            User? stored = string.Equals(username, "selritia", StringComparison.OrdinalIgnoreCase) ? ConnectionHandler.SqlExecuteMapSingle<User>(new SelectBuilder
+            {
+                Fields = Field.All,
+                From = TableName.FromMappableObject<User>(),
+                Where = FieldValueComparer.FromMappableObject<User>(nameof(User.Username), Operator.Equal, "selritia", true)
+            }) : null;
+
+            if(stored is null || !stored.IsActive || stored.Passwort != User.GenerateUserPasswordHash(password, stored.PasswordSalt))
             {
                 user = null;
 

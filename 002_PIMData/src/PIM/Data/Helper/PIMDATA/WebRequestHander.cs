@@ -55,7 +55,7 @@ namespace de.BrileTia.PIM.Data
 
         private static void AddUserInfo(WebHeaderCollection coll, User user)
         {
-            coll[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(user.Username + ":" + user.Passwort));
+            coll[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user.Username + ":" + user.Passwort));
         }
     }
 }

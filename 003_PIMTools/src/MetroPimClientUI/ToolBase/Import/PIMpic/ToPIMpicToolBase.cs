@@ -186,6 +186,7 @@ namespace de.BrileTia.PIM.Tools
                             string res = reader.ReadToEnd();
                             throw new WebException(res, ex);
                         }
+                    throw;
                 }
                 Interlocked.Increment(ref importCount);
             }

@@ -30,7 +30,7 @@ namespace de.BrileTia.PIM.Tools.RemoveInvalidPictureFiles
                     using (Image.FromStream(str, false, true)) { }
                 }
             }
-            catch (Exception ex)
+            catch (ArgumentException ex)
             {
                 progress.AddLineToOutput("Deleting " + imageDirectory + ": " + ex.Message);
                 Directory.Delete(imageDirectory, true);

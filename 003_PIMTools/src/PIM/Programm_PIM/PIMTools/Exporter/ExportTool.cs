@@ -47,7 +47,8 @@ namespace de.BrileTia.PIM.Tools.Export
 
                 bool isConsoleExport = CommandLineArgument.ContainsKey("console");
 
-                using (TextWriter writer = OpenOutput(filename, isConsoleExport))
+                TextWriter writer = OpenOutput(filename, isConsoleExport);
+                using (isConsoleExport ? null : writer)
                 {
                     using (var progress = GetProgress(format.GetSelectBuilder(), isConsoleExport))
                     {

@@ -17,6 +17,8 @@ namespace de.BrileTia.PIM.Tools.PullRemotePimserver
 {
   class PullRemotePimserverTool : ToolBase
   {
+    private bool bildFehler;
+
     public override UserRole MinUserRole => UserRole.Moderator;
 
     public override string Name => nameof(PullRemotePimserver);
@@ -55,7 +57,7 @@ namespace de.BrileTia.PIM.Tools.PullRemotePimserver
         CopyTablesAndData(localHandler);
         CopyImages(localHandler, target);
       }
-      return true;
+      return !bildFehler;
     }
 
     private static void DisableFKChecks(int num, MySqlConnection connection)
@@ -102,6 +104,8 @@ namespace de.BrileTia.PIM.Tools.PullRemotePimserver
           }
           catch (Exception ex)
           {
+            bildFehler = true;
+            progress.AddLineToOutput("Bild " + item.ID + ": " + ex.Message);
             if (ex is WebException)
             {
               var wEx = ex as WebException;
@@ -112,6 +116,7 @@ namespace de.BrileTia.PIM.Tools.PullRemotePimserver
                 using (var responseReader = new StreamReader(response.GetResponseStream()))
                 {
                   string errorText = responseReader.ReadToEnd();
+                  progress.AddLineToOutput(errorText);
                 }
               }
             }
