@@ -191,7 +191,7 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
                        {
                            req.PreAuthenticate = true;
                            req.Timeout = settings.Timeout * 1000;
-                           req.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(settings.Username + ":" + settings.Password));
+                           req.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(settings.Username + ":" + settings.Password));
                            req.ServicePoint.Expect100Continue = false;
                        }, nv, new FileUploadInfo("input.csv", temp.BaseStream));
                         GetServerTaskIDsFromResponse(pimServerTaskIDs, resp);

@@ -169,7 +169,7 @@ namespace de.BrileTia.PIM.Tools.FTPImageReuploader
 			{
 				req.PreAuthenticate = true;
 				req.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(
-					Encoding.ASCII.GetBytes(PimTools.CurrentUser.Username + ":" + PimTools.CurrentUser.Passwort));
+					Encoding.UTF8.GetBytes(PimTools.CurrentUser.Username + ":" + PimTools.CurrentUser.Passwort));
 				req.ServicePoint.Expect100Continue = false;
 			}
 
