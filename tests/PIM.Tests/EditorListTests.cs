@@ -107,7 +107,7 @@ namespace de.BrileTia.PIM.Tests
 
             // Own rows only: other tests' Merkmale may carry this type's ID (the import assigns the settings' type IDs).
             var rows = ConnectionHandler.SqlExecuteMapAll<List<EditorMerkmal>, EditorMerkmal>(new MerkmalListProbe(type.ID, new[] { hidden.ID }).Select())
-                .Where(m => m.NameString.StartsWith(prefix)).ToList();
+                .Where(m => (m.NameString ?? "").StartsWith(prefix)).ToList();
 
             Assert.Equal(new[] { $"{prefix}-alpha 2 1", $"{prefix}-beta 1 0" }, rows.Select(m => $"{m.NameString} {m.UsedInArtikelCount} {m.UsedInVariationCount}"));
             Assert.All(rows, m => Assert.Equal(prefix + "-typ", m.TypeString));
