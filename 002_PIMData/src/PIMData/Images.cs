@@ -67,8 +67,8 @@ namespace de.BrileTia.PIM.Data
 
     public static string GetPath(long id)
     {
-      long a = id / 1000, b = a / 1000;
-      return Path.Combine(b.ToString(), a.ToString(), id.ToString());
+      long thousands = id / 1000, millions = thousands / 1000;
+      return Path.Combine(millions.ToString(), thousands.ToString(), id.ToString());
     }
 
     /// <summary>

@@ -52,15 +52,15 @@ namespace de.BrileTia.PIM.Data
 
     public static System.Collections.Generic.List<long> GetCoreTypeIDs()
     {
-      var l = new System.Collections.Generic.List<long>();
+      var ids = new System.Collections.Generic.List<long>();
       for (int i = 0; i < toID.Length; i++)
       {
         if (toID[i] != 0)
         {
-          l.Add(toID[i]);
+          ids.Add(toID[i]);
         }
       }
-      return l;
+      return ids;
     }
 
     public static MERKMALTYPE GetTypeByID(long id)

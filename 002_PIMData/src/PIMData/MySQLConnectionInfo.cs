@@ -9,21 +9,21 @@ namespace de.BrileTia.PIM.Data
   {
     public MySQLConnectionInfo
     (
-      string mysqhlHost,
+      string mysqlHost,
       string mysqlUserName,
       string mysqlPassword,
       string mysqldatabase,
       uint mysqlPort,
-      bool mysqlUserSSL
+      bool mysqlUseSSL
     )
     : this()
     {
-      Server = mysqhlHost;
+      Server = mysqlHost;
       Usernane = mysqlUserName;
       Password = mysqlPassword;
       Database = mysqldatabase;
       Port = mysqlPort;
-      UseSSL = mysqlUserSSL;
+      UseSSL = mysqlUseSSL;
     }
 
     public MySQLConnectionInfo()

@@ -23,24 +23,24 @@ namespace de.BrileTia.PIM.Data
     (
       string name,
       string pimWebserver,
-      string mysqhlHost,
+      string mysqlHost,
       string mysqlUserName,
       string mysqlPassword,
       string mysqldatabase,
       uint mysqlPort,
-      bool mysqlUserSSL
+      bool mysqlUseSSL
     )
     {
       Name = name;
       PimServerAddress = pimWebserver;
       MySQLSettings = new MySQLConnectionInfo
       (
-        mysqhlHost,
+        mysqlHost,
         mysqlUserName,
         mysqlPassword,
         mysqldatabase,
         mysqlPort,
-        mysqlUserSSL
+        mysqlUseSSL
       );
       IsLiveDB = mysqldatabase == "lspim";
     }
@@ -56,78 +56,78 @@ namespace de.BrileTia.PIM.Data
             (
               name             : DefaultName,
               pimWebserver     : "https://pimserver.example:56443",
-              mysqhlHost       : "pimserver.example",
+              mysqlHost        : "pimserver.example",
               mysqlUserName    : "pim_user",
               mysqlPassword    : "<db-password>",
               mysqldatabase    : "lspim",
               mysqlPort        : 3456,
-              mysqlUserSSL     : true
+              mysqlUseSSL      : true
             ),
              new PimServerConnectionpoints
              (
               name             : "Testdatenbank",
               pimWebserver     : "https://pimserver.example:56443",
-              mysqhlHost       : "pimserver.example",
+              mysqlHost        : "pimserver.example",
               mysqlUserName    : "pim_user",
               mysqlPassword    : "<db-password>",
               mysqldatabase    : "lspim_dev",
               mysqlPort        : 3456,
-              mysqlUserSSL     : true
+              mysqlUseSSL      : true
             ),
             new PimServerConnectionpoints
             (
               name             : DefaultDevName,
               pimWebserver     : "https://192.168.199.209",
-              mysqhlHost       : "192.168.199.207",
+              mysqlHost        : "192.168.199.207",
               mysqlUserName    : "pim_user",
               mysqlPassword    : "<db-password>",
               mysqldatabase    : "lspim_dev",
               mysqlPort        : 3306,
-              mysqlUserSSL     : false
+              mysqlUseSSL      : false
             ),
             new PimServerConnectionpoints
             (
               name             : "Entwicklung Live Datenbank",
               pimWebserver     : "https://192.168.199.209",
-              mysqhlHost       : "192.168.199.207",
+              mysqlHost        : "192.168.199.207",
               mysqlUserName    : "pim_user",
               mysqlPassword    : "<db-password>",
               mysqldatabase    : "lspim",
               mysqlPort        : 3306,
-              mysqlUserSSL     : false
+              mysqlUseSSL      : false
             ),
             new PimServerConnectionpoints
             (
               name             : LocalServerName,
               pimWebserver     : "https://localhost:44399",
-              mysqhlHost       : "192.168.199.207",
+              mysqlHost        : "192.168.199.207",
               mysqlUserName    : "pim_user",
               mysqlPassword    : "<db-password>",
               mysqldatabase    : "lspim_dev",
               mysqlPort        : 3306,
-              mysqlUserSSL     : false
+              mysqlUseSSL      : false
             ),
             new PimServerConnectionpoints
             (
               name             : LocalServerAndDBName,
               pimWebserver     : "https://localhost:44399",
-              mysqhlHost       : "127.0.0.1",
+              mysqlHost        : "127.0.0.1",
               mysqlUserName    : "pim_user",
               mysqlPassword    : "<db-password>",
               mysqldatabase    : "lspim",
               mysqlPort        : 3306,
-              mysqlUserSSL     : false
+              mysqlUseSSL      : false
             ),
             new PimServerConnectionpoints
             (
               name             : BackupServerName,
               pimWebserver     : "https://203.0.113.10:56443",
-              mysqhlHost       : "203.0.113.10",
+              mysqlHost        : "203.0.113.10",
               mysqlUserName    : "pim_user",
               mysqlPassword    : "<db-password>",
               mysqldatabase    : "lspim",
               mysqlPort        : 3306,
-              mysqlUserSSL     : false
+              mysqlUseSSL      : false
             ),
           }.AsReadOnly();
         }

@@ -82,7 +82,7 @@ public class Settings : NotifyBase, ICloneable<Settings>
     [XmlIgnore]
     public PimServerConnectionpoints ConnectionPoint
     {
-        get => _PimServerConnectionpoints ?? (_PimServerConnectionpoints = PimServerConnectionpoints.Endpoints.FindItem(i => i.Name == ServerEndpointName) ?? PimServerConnectionpoints.Endpoints.FindItem(i => i.Name == "Standard"));
+        get => _PimServerConnectionpoints ?? (_PimServerConnectionpoints = PimServerConnectionpoints.Endpoints.FindItem(i => i.Name == ServerEndpointName) ?? PimServerConnectionpoints.Endpoints.FindItem(i => i.Name == PimServerConnectionpoints.DefaultName));
         private set
         {
             _PimServerConnectionpoints = value;
@@ -130,9 +130,9 @@ public class Settings : NotifyBase, ICloneable<Settings>
         {
             foreach(var item in MerkmalZuweisungen)
                 if(item.Type == type) return item;
-            MerkmalZuweisung zz = new MerkmalZuweisung { Type = type };
-            _MerkmalZuweisungen.Add(zz);
-            return zz;
+            MerkmalZuweisung zuweisung = new MerkmalZuweisung { Type = type };
+            _MerkmalZuweisungen.Add(zuweisung);
+            return zuweisung;
         }
     }
     public bool SaveSettings()

@@ -14,14 +14,14 @@ namespace de.BrileTia.PIM.Data
             int splitIndex = str.IndexOfAny(new[] { ' ', '_' });
             if(splitIndex >= 0)
             {
-                var str1 = str.Substring(0, splitIndex);
-                var str2 = str.Substring(splitIndex + 1);
-                if(long.TryParse(str1, out _))
+                var firstPart = str.Substring(0, splitIndex);
+                var secondPart = str.Substring(splitIndex + 1);
+                if(long.TryParse(firstPart, out _))
                 {
-                    number = str1;
-                    if(!string.IsNullOrWhiteSpace(str2))
+                    number = firstPart;
+                    if(!string.IsNullOrWhiteSpace(secondPart))
                     {
-                        name = str2;
+                        name = secondPart;
                         return SupplierColourSplitResult.Both;
                     }
                     else
@@ -30,12 +30,12 @@ namespace de.BrileTia.PIM.Data
                         return SupplierColourSplitResult.Number;
                     }
                 }
-                else if(long.TryParse(str2, out _)) 
+                else if(long.TryParse(secondPart, out _)) 
                 {
-                    number = str2;
-                    if(!string.IsNullOrWhiteSpace(str1))
+                    number = secondPart;
+                    if(!string.IsNullOrWhiteSpace(firstPart))
                     {
-                        name = str1;
+                        name = firstPart;
                         return SupplierColourSplitResult.Both;
                     }
                     else
@@ -46,24 +46,24 @@ namespace de.BrileTia.PIM.Data
                 }
                 else
                 {
-                    var b1 = !string.IsNullOrWhiteSpace(str1);
-                    var b2 = !string.IsNullOrWhiteSpace(str2);
-                    if(b1 && b2)
+                    var hasFirstPart = !string.IsNullOrWhiteSpace(firstPart);
+                    var hasSecondPart = !string.IsNullOrWhiteSpace(secondPart);
+                    if(hasFirstPart && hasSecondPart)
                     {
-                        number = str1;
-                        name = str2;
+                        number = firstPart;
+                        name = secondPart;
                         return SupplierColourSplitResult.Both;
                     }
-                    else if(b1)
+                    else if(hasFirstPart)
                     {
                         number = null;
-                        name = str1;
+                        name = firstPart;
                         return SupplierColourSplitResult.Name;
                     }
-                    else if(b2)
+                    else if(hasSecondPart)
                     {
                         number = null;
-                        name = str2;
+                        name = secondPart;
                         return SupplierColourSplitResult.Name;
                     }
                     else

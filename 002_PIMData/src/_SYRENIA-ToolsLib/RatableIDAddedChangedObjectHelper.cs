@@ -51,7 +51,7 @@ public static class RatableIDAddedChangedObjectHelper
         }
 
         if(filters.Count == 0) return null;
-        else if(filters.Count == 1 && !filters.IsNot) return (IWhereBuilder)filters[0];
+        else if(filters.Count == 1 && !filters.IsNot) return filters[0];
         else return filters;
     }
     private static IWhereBuilder ParseBlock(string str, ref int i, string percentSQLFieldName)
@@ -84,7 +84,7 @@ public static class RatableIDAddedChangedObjectHelper
                     allFilters.Add(new FieldValueComparer(percentSQLFieldName, Operator.EqualsOrHigher, minBound));
                 if(maxBound.HasValue)
                     allFilters.Add(new FieldValueComparer(percentSQLFieldName, Operator.Lower, maxBound));
-                return (allFilters.Count == 1) ? (IWhereBuilder)allFilters[0] : allFilters;
+                return (allFilters.Count == 1) ? allFilters[0] : allFilters;
             }
             else
                 return new FieldValueComparer(percentSQLFieldName, ocomp, percentFilterValue);
