@@ -29,7 +29,7 @@ namespace de.BrileTia.PIM.Tools
             }
             var c = sb.Clone();
             c.Fields = Count.All;
-            return new PimConsoleProgress((long)MySqlHandler.SqlExecuteScalar<int>(c));
+            return new PimConsoleProgress(MySqlHandler.SqlExecuteScalar<int>(c));
         }
 
         protected override void OnDispose()

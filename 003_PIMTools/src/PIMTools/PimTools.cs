@@ -137,16 +137,12 @@ namespace de.BrileTia.PIM.Tools
         static bool InitChecks(bool isExternalCheck)
         {
             {
-                bool s = false;
-                s = PimToolsVersion.IsBetaVersion;
-                if (!ShowAlert("Die Aktuelle Version von PIM ist ein Beta-Release! Diese sollte nicht in einer Produktionsumgebung verwendet werden!", s))
+                if (!ShowAlert("Die Aktuelle Version von PIM ist ein Beta-Release! Diese sollte nicht in einer Produktionsumgebung verwendet werden!", PimToolsVersion.IsBetaVersion))
                     return false;
             }
             if (!isExternalCheck)
             {
-                bool s = false;
-                s = PimToolsVersion.IsForEditor;
-                if (!ShowAlert("Die verwendete Version von PIM Tools wurde für den Editor erstellt! Diese sollte nicht für externe Script verwendet werden!\r\nBitte verwenden Sie das Packet PIM TOOLS. Dieses können Sie über den Updater beziehen.", s))
+                if (!ShowAlert("Die verwendete Version von PIM Tools wurde für den Editor erstellt! Diese sollte nicht für externe Script verwendet werden!\r\nBitte verwenden Sie das Packet PIM TOOLS. Dieses können Sie über den Updater beziehen.", PimToolsVersion.IsForEditor))
                     return false;
             }
             return true;
@@ -210,7 +206,7 @@ namespace de.BrileTia.PIM.Tools
             }
             if (MySqlHandler.CurrentIsValid && MySqlHandler.Current is MySqlHandler mh)
             {
-                infoParts.Add($"Datenbank: {((MySqlHandler)mh).DBSettings.Database} ({mh.ConnectionCount} Verbindungen)");
+                infoParts.Add($"Datenbank: {mh.DBSettings.Database} ({mh.ConnectionCount} Verbindungen)");
             }
             Console.Title = string.Join(" | ", infoParts);
         }
@@ -254,8 +250,8 @@ namespace de.BrileTia.PIM.Tools
         static bool? GetSettingsDefaultUserAndPassword(out string username, out string password)
         {
             int correctCount = 0;
-            if (er(CurrentSettings.ToolSettings.DefaultUsername, out username)) correctCount++;
-            if (er(CurrentSettings.ToolSettings.DefaultPasword, out password)) correctCount++;
+            if (TryGetSetting(CurrentSettings.ToolSettings.DefaultUsername, out username)) correctCount++;
+            if (TryGetSetting(CurrentSettings.ToolSettings.DefaultPasword, out password)) correctCount++;
 
             if (correctCount == 1) return false;
             else if (correctCount == 2) return true;
@@ -270,12 +266,12 @@ namespace de.BrileTia.PIM.Tools
             if (CurrentUser != null) return true;
             CommandLineHelper.WriteSeperator("Login");
 
-            bool? logedInin = CommandLineHelper.TryGetUserParams(out string username, out string password);
-            if(logedInin != true)
+            bool? loggedIn = CommandLineHelper.TryGetUserParams(out string username, out string password);
+            if(loggedIn != true)
             {
-                logedInin = GetSettingsDefaultUserAndPassword(out username, out password);
+                loggedIn = GetSettingsDefaultUserAndPassword(out username, out password);
                 Console.WriteLine();
-                if(logedInin == true)
+                if(loggedIn == true)
                 {
                     Console.WriteLine("Username und Passwort in den Einstellungen gefunden.");
                 }
@@ -287,7 +283,7 @@ namespace de.BrileTia.PIM.Tools
 
             while (true)
             {
-                if (logedInin != true)
+                if (loggedIn != true)
                 {
                     if (string.IsNullOrWhiteSpace(username))
                     {
@@ -312,7 +308,7 @@ namespace de.BrileTia.PIM.Tools
                     Console.WriteLine(res.FailMessage);
                     Console.ResetColor();
                     Console.WriteLine();
-                    logedInin = null;
+                    loggedIn = null;
                     username = null;
                     password = null;
                 }
@@ -345,7 +341,7 @@ namespace de.BrileTia.PIM.Tools
             return res;
         }
 
-        internal static bool er(string setting, out string val)
+        internal static bool TryGetSetting(string setting, out string val)
         {
             if(string.IsNullOrWhiteSpace(setting))
             {
@@ -465,10 +461,10 @@ namespace de.BrileTia.PIM.Tools
             }
 
             {
-                bool prg = CommandLineArgument.ContainsKey("editor");
-                if (prg)
+                bool fromEditor = CommandLineArgument.ContainsKey("editor");
+                if (fromEditor)
                     Console.WriteLine("Gestartet von PIM-Editor");
-                return PrepareAndExecuteTool(tool, !prg, args);
+                return PrepareAndExecuteTool(tool, !fromEditor, args);
             }                        
         }
 

@@ -35,8 +35,8 @@ namespace de.BrileTia.PIM.Tools.Import
 
             public KeyProvider(Lieferant lieferant, string name)
             {
-                this.lieferant = lieferant ?? throw new AssingmentException("LieferantnameKurz");
-                this.name = name ?? throw new AssingmentException("Artikelname");
+                this.lieferant = lieferant ?? throw new AssignmentException("LieferantnameKurz");
+                this.name = name ?? throw new AssignmentException("Artikelname");
             }
 
             public override bool Equals(object obj)

@@ -2,9 +2,9 @@ using System;
 
 namespace de.BrileTia.PIM.Tools.Import
 {
-    internal class AssingmentException : Exception
+    internal class AssignmentException : Exception
     {
-        public AssingmentException(string field) : base($"Feld {field} kann nicht gefunden werden! Zuordnung zu Variation nicht möglich!")
+        public AssignmentException(string field) : base($"Feld {field} kann nicht gefunden werden! Zuordnung zu Variation nicht möglich!")
         {
 
         }

@@ -378,7 +378,7 @@ public class ImportTool : ToolBase
         }
         if (string.IsNullOrWhiteSpace(set.Lieferantenfarbe))
         {
-            throw new AssingmentException("Lieferantenfarbe");
+            throw new AssignmentException("Lieferantenfarbe");
         }
         var av = new ArtikelVariation
         {
@@ -1278,7 +1278,7 @@ public class ImportTool : ToolBase
                     return true;
                 }
             }
-            if (ex is AssingmentException)
+            if (ex is AssignmentException)
             {
                 return true;
             }
@@ -1398,7 +1398,7 @@ public class ImportTool : ToolBase
                     FieldValueComparer.FromMappableObject<Merkmal>(nameof(Objects.Merkmal.ShortCutIM32),
                     Operator.Equals, obj.ShortCutIM32),
                     FieldValueComparer.FromMappableObject<Merkmal>(nameof(Objects.Merkmal.MerkmalTypeID),
-                    Operator.Equals, (long)TypeID),
+                    Operator.Equals, TypeID),
                 },
             };
             var existing = DbHandler.SqlExecuteMapSingle<MerkmalBase>(select);

@@ -140,10 +140,10 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
                             {
                                 if (settings.Format.EANColumn != -1)
                                 {
-                                    if (line.TryGet(settings.Format.EANColumn, out string val) && long.TryParse(val, out long ean))
+                                    if (line.TryGet(settings.Format.EANColumn, out string eanText) && long.TryParse(eanText, out long ean))
                                     {
                                         long gln;
-                                        if (settings.Format.StoreGLN == -1 || !(line.TryGet(settings.Format.StoreGLN, out string val2) && long.TryParse(val2, out gln)))
+                                        if (settings.Format.StoreGLN == -1 || !(line.TryGet(settings.Format.StoreGLN, out string glnText) && long.TryParse(glnText, out gln)))
                                         {
                                             gln = -1;
                                         }
@@ -256,16 +256,16 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
             public long StoreGLN { get; set; }
             public override bool Equals(object obj)
             {
-                ExistingRow er1;
+                ExistingRow other;
                 if (obj is ExistingRow)
                 {
-                    er1 = (ExistingRow)obj;
+                    other = (ExistingRow)obj;
                 }
                 else
                 {
                     return false;
                 }
-                return er1.EAN == EAN && er1.StoreGLN == StoreGLN;
+                return other.EAN == EAN && other.StoreGLN == StoreGLN;
             }
             public override int GetHashCode()
             {

@@ -49,15 +49,15 @@ namespace de.BrileTia.PIM.Tools.Import
             }
         }
 
-        static unsafe long GetKey(long value, long value2)
+        static unsafe long GetKey(long lieferant, long serie)
         {
             long result = 0;
 
             int* pInt = (int*)&result;
             int* pInt2 = pInt + 1;
 
-            *pInt = value.GetHashCode();
-            *pInt2 = value2.GetHashCode();
+            *pInt = lieferant.GetHashCode();
+            *pInt2 = serie.GetHashCode();
 
             return result;
         }

@@ -60,7 +60,7 @@ namespace de.BrileTia.PIM.Tools.PullRemotePimserver
       return !bildFehler;
     }
 
-    private static void DisableFKChecks(int num, MySqlConnection connection)
+    private static void DisableFKChecks(int index, MySqlConnection connection)
     {
       using (var cmd = connection.CreateCommand())
       {
@@ -129,7 +129,7 @@ namespace de.BrileTia.PIM.Tools.PullRemotePimserver
     {
       foreach (var item in tables)
       {
-        using (var progress = new PimConsoleProgress((long)MySqlHandler.SqlExecuteScalar<long>("SELECT COUNT(*) FROM " + QuoteIdentifier(item))))
+        using (var progress = new PimConsoleProgress(MySqlHandler.SqlExecuteScalar<long>("SELECT COUNT(*) FROM " + QuoteIdentifier(item))))
         {
           progress.PrintMessageOn100Percent = true;
           progress.Message = "Kopiere Daten für " + item;
@@ -159,7 +159,7 @@ namespace de.BrileTia.PIM.Tools.PullRemotePimserver
             {
               if (sb.Length > 2000000)
               {
-                doit();
+                ExecuteBatch();
               }
 
               rowIndex++;
@@ -186,9 +186,9 @@ namespace de.BrileTia.PIM.Tools.PullRemotePimserver
               sb.Append(" )");
             }
 
-            doit();
+            ExecuteBatch();
 
-            void doit()
+            void ExecuteBatch()
             {
               if (baseInsert.Length == sb.Length)
               {

@@ -7,9 +7,9 @@ using de.BrileTia.PIM.Objects;
 
 namespace de.BrileTia.PIM.Tools.Export.ExportCommands
 {
-    class ArtikelVariationPictureURLExxport : ExportCommand
+    class ArtikelVariationPictureURLExport : ExportCommand
     {
-        public ArtikelVariationPictureURLExxport() : base("Artikelbilder link export")
+        public ArtikelVariationPictureURLExport() : base("Artikelbilder link export")
         { }
 
         public override void GetDataLine(IDataReader reader, List<string> line)
