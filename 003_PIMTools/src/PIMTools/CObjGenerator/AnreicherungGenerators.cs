@@ -161,7 +161,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 
 				FileFormatInfos.MMInfo fi = null;
 				if (instance != null)
-					fi = (de.BrileTia.PIM.Objects.FileFormatInfos.MMInfo)prop.GetValue(instance);
+					fi = (FileFormatInfos.MMInfo)prop.GetValue(instance);
 
 				WriteBaseStructPropertyField(writer, fieldName + "KT", description + "Kurztext", cppTypeSring, fi?.KurztextColumn ?? -1);
 				WriteBaseStructPropertyField(writer, fieldName + "LT", description + "Langtext", cppTypeSring, fi?.LangtextColumn ?? -1);

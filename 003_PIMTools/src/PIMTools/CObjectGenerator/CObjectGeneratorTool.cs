@@ -16,7 +16,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 
 		public override UserRole MinUserRole => UserRole.None;
 
-		public override string Name => CObjectGeneratorTool.ToolName;
+		public override string Name => ToolName;
 
 		public override bool RequiresDBConnection => false;
 
@@ -118,16 +118,16 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 
 				using (var writer = OpenOutputStream(dir, generator.FileName))
 				{
-					CObjectGeneratorTool.WriteFileStart(writer, generator);
+					WriteFileStart(writer, generator);
 
 					generator.Generate(types, CObjectGeneratorDefinitions.CTypeMap, writer);
 
 					if (generator.RequiersExternalCBlock)
 					{
-						CObjectGeneratorTool.WriteEndOfExternalCBlock(writer);
+						WriteEndOfExternalCBlock(writer);
 					}
 
-					if (!CObjectGeneratorTool.IsCCppFileGenerator(generator))
+					if (!IsCCppFileGenerator(generator))
 					{
 						writer.WriteLine("#endif //!_INCLUDE_GUARD_HTTP_" + Path.GetFileNameWithoutExtension(generator.FileName).ToUpper());
 					}
@@ -199,8 +199,8 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 					continue;
 				}
 
-				var obj = (IGenerator)Activator.CreateInstance(item);
-				if (!act(obj))
+				var generator = (IGenerator)Activator.CreateInstance(item);
+				if (!act(generator))
 				{
 					return;
 				}
@@ -216,7 +216,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 
 		private static void WriteFileStart(StreamWriter writer, IGenerator generator)
 		{
-			var isCOrCppFile = CObjectGeneratorTool.IsCCppFileGenerator(generator);
+			var isCOrCppFile = IsCCppFileGenerator(generator);
 
 			var includeGuardName = "_INCLUDE_GUARD_HTTP_" + Path.GetFileNameWithoutExtension(generator.FileName).ToUpper();
 
@@ -248,7 +248,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 				new BorderCharacters('*', '/', '*', '*', '/'));
 			writer.WriteLine();
 
-			if (CObjectGeneratorTool.IsCHeaderFileGenerator(generator))
+			if (IsCHeaderFileGenerator(generator))
 			{
 				writer.WriteLine("#ifndef LSPIM_H_INCLUDE_CHECK");
 				writer.WriteLine("#pragma message(\"\")");
@@ -283,7 +283,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 			{
 				foreach (var item in includes)
 				{
-					var isLocal = CObjectGeneratorTool.IsLocalIncludeFile(item);
+					var isLocal = IsLocalIncludeFile(item);
 
 					writer.Write("#include ");
 
@@ -313,7 +313,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 
 			if (generator.RequiersExternalCBlock)
 			{
-				CObjectGeneratorTool.WriteStartOfExternalCBlock(writer);
+				WriteStartOfExternalCBlock(writer);
 			}
 		}
 

@@ -14,9 +14,9 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
                 return str;
 
             string temp = String.Copy(str);
-            fixed (char* efh = temp)
+            fixed (char* first = temp)
             {
-                char* ptr = efh;
+                char* ptr = first;
                 do
                 {
                     *ptr = Char.ToLowerInvariant(*ptr);

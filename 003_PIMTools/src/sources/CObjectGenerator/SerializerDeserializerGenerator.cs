@@ -84,13 +84,13 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 
         private static void WriteDeserializerDeclaration(StreamWriter writer, Type type)
         {
-            var propName = GetDeserializerFunctionName(type);
-            var obj = type.GetAsPimTypeName();
+            var functionName = GetDeserializerFunctionName(type);
+            var typeName = type.GetAsPimTypeName();
             writer.WriteIndents(1);
             writer.Write("static void ");
-            writer.Write(propName);
+            writer.Write(functionName);
             writer.Write("(");
-            writer.Write(obj);
+            writer.Write(typeName);
             writer.Write("& obj, pim_json &j)");
         }
         private static void WriteDeserializerProperties(StreamWriter writer, Type type)
@@ -215,12 +215,12 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
         private static void WriteSerializerDeclaration(StreamWriter writer, Type type)
         {
             var name = "Serialize_" + type.GetCleanPimName();
-            var obj = type.GetAsPimTypeName().ToPtrName();
+            var ptrTypeName = type.GetAsPimTypeName().ToPtrName();
             writer.WriteIndents(1);
             writer.Write("static pim_json ");
             writer.Write(name);
             writer.Write("(");
-            writer.Write(obj);
+            writer.Write(ptrTypeName);
             writer.Write(" obj)");
         }
 

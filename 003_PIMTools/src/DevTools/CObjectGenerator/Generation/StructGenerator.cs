@@ -231,26 +231,26 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
             var arrayLength = 0;
             var comments = new List<string>();
 
-            var mappable = (MappableAttribute)Attribute.GetCustomAttribute(prop, typeof(MappableAttribute));
+            var mappable = Attribute.GetCustomAttribute(prop, typeof(MappableAttribute));
             if (mappable is MappableAttribute mapping && mapping.MaxStringLength > 0)
             {
                 arrayLength = mapping.MaxStringLength + 1;
             }
 
-            var arrayLen = (CArrayLengthAttribute)Attribute.GetCustomAttribute(prop, typeof(CArrayLengthAttribute));
+            var arrayLen = Attribute.GetCustomAttribute(prop, typeof(CArrayLengthAttribute));
             if (arrayLen is CArrayLengthAttribute aLen)
             {
                 arrayLength = aLen.Length;
             }
 
-            var relation = (RelationAttribute)Attribute.GetCustomAttribute(prop, typeof(RelationAttribute));
+            var relation = Attribute.GetCustomAttribute(prop, typeof(RelationAttribute));
             if (relation is RelationAttribute r)
             {
                 var relationTypeName = Helpers.GetAsPimTypeName(r.Type);
                 comments.Add("Relation zu: " + relationTypeName + "->" + r.PropertyName);
             }
 
-            var lsAttrib = (LSNameAttribute)Attribute.GetCustomAttribute(prop, typeof(LSNameAttribute));
+            var lsAttrib = Attribute.GetCustomAttribute(prop, typeof(LSNameAttribute));
             if (lsAttrib is LSNameAttribute lsName)
             {
                 comments.Add(lsName.Name);
