@@ -96,7 +96,7 @@ namespace de.BrileTia.PIM.Tools.Import
                     nameof(Artikel.BeschreibungString),
                     LandHelper.Current.Element.ID
                     );
-                art = SqlHandler.SqlExecuteMapSingle<Artikel>((Command)select);
+                art = SqlHandler.SqlExecuteMapSingle<Artikel>(select);
                 if (art != null)
                 {
                     importLogMessages.Add($"Artikel: aus DB abgerufen. {nameof(Artikel.ID)}={art.ID}; {nameof(Artikel.Name)}={art.Name};");
@@ -108,7 +108,7 @@ namespace de.BrileTia.PIM.Tools.Import
 
                 //anlegen
                 var stringSet = new StringSet();
-                stringSet.ID = SqlHandler.SqlExecuteNonQuery((Command)stringSet.ToInsertBuilder());
+                stringSet.ID = SqlHandler.SqlExecuteNonQuery(stringSet.ToInsertBuilder());
 
                 art = new Artikel
                 {
@@ -137,7 +137,7 @@ namespace de.BrileTia.PIM.Tools.Import
                     Materialien = set.Materialien
                 };
                 art.SetAddedInfo();
-                art.ID = SqlHandler.SqlExecuteNonQuery((Command)art.ToInsertBuilder());
+                art.ID = SqlHandler.SqlExecuteNonQuery(art.ToInsertBuilder());
                 stats.IncrementArtikelAddedCounter();
                 this.arts.Add(key, art);
                 importLogMessages.Add($"Artikel: in DB angelegt! {nameof(Artikel.ID)}={art.ID}; {nameof(Artikel.Name)}={art.Name};");
@@ -265,7 +265,7 @@ namespace de.BrileTia.PIM.Tools.Import
             list.Add(KeyValuePair.FromMappableObject<Artikel>(nameof(Artikel.ChangedAt), DateTime.Now));
             list.Add(KeyValuePair.FromMappableObject<Artikel>(nameof(Artikel.ChangedBy), PimTools.CurrentUser.ID));
 
-            SqlHandler.SqlExecuteNonQuery((Command)new UpdateBuilder
+            SqlHandler.SqlExecuteNonQuery(new UpdateBuilder
             {
                 SetList = list,
                 TableName = TableName.FromMappableObject<Artikel>(),
@@ -274,7 +274,7 @@ namespace de.BrileTia.PIM.Tools.Import
 
             if (AddPropertyToUpdateIfValid(list, nameof(Artikel.BeschreibungString), art.BeschreibungString, set.Beschreibung))
             {
-                SqlHandler.SqlExecuteNonQuery((Command)new PIMString
+                SqlHandler.SqlExecuteNonQuery(new PIMString
                 {
                     IDLand = LandHelper.Current.Element.ID,
                     IDStringSet = art.BeschreibungStringID,

@@ -39,8 +39,8 @@ namespace de.BrileTia.PIM.Tools.ImportFormatGenerator
 				int count = DataSet.FieldMap[item].Max(i => i.Key);
 				for (int i = 0; i <= count; i++)
 				{
-					var temp = DataSet.FieldMap[item].Where(e => e.Key == i).FirstOrDefault();
-					order.Add(temp.Value?.Name ?? "XXX");
+					var field = DataSet.FieldMap[item].Where(e => e.Key == i).FirstOrDefault();
+					order.Add(field.Value?.Name ?? "XXX");
 				}
 
 				sb.AppendLine();

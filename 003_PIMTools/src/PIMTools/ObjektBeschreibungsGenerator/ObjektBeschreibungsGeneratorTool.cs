@@ -92,10 +92,10 @@ namespace de.BrileTia.PIM.Tools.ObjektBeschreibungsGenerator
 
 					string[] words = propString.ToString().Split(' ');
 
-					const int max1 = 104;
-					const int max2 = 94;
+					const int maxFirstLine = 104;
+					const int maxNextLines = 94;
 
-					int max = max1;
+					int max = maxFirstLine;
 
 					propString.Clear();
 					for (int j = 0; j < words.Length; j++)
@@ -113,7 +113,7 @@ namespace de.BrileTia.PIM.Tools.ObjektBeschreibungsGenerator
 							paragraph.Inlines.Add(new Run(propString.ToString()));
 							paragraph.Inlines.Add(new LineBreak());
 
-							max = max2;
+							max = maxNextLines;
 
 							propString.Clear();
 							propString.Append("\t\t");

@@ -27,7 +27,7 @@ namespace de.BrileTia.PIM.Tools.GTINSKUPicBackup
 		{
 			var select = ImageBackupHelper.BaseSelectBuilder;
 
-			if (CommandLineHelper.TryGetParam("artvarid", out string str) && long.TryParse(str, out long artvarid))
+			if (CommandLineHelper.TryGetParam("artvarid", out string artvaridString) && long.TryParse(artvaridString, out long artvarid))
 			{
 				select.GetWhereAsAnd().Add(FieldValueComparer.FromMappableObject<ArtikelVariation>("ID", Operator.Equals, artvarid, true));
 			}

@@ -50,21 +50,21 @@ namespace de.BrileTia.PIM.Tools.LiefLogoToDBLogo
 				foreach (var file in picFiles)
 				{
 					progress.Increment();
-					string picExt = Path.GetFileNameWithoutExtension(file);
+					string fileName = Path.GetFileNameWithoutExtension(file);
 					string name = null;
 
-					int split = picExt.IndexOf('_');
+					int split = fileName.IndexOf('_');
 					if (split > 0)
 					{
-						name = picExt.Substring(split + 1);
-						picExt = picExt.Substring(0, split);
+						name = fileName.Substring(split + 1);
+						fileName = fileName.Substring(0, split);
 					}
 
 					var lieferantID = new SelectBuilder()
 					{
 						Fields = Field.FromMappableObject<Lieferant>(nameof(Lieferant.ID), true),
 						From = TableName.FromMappableObject<Lieferant>(),
-						Where = FieldValueComparer.FromMappableObject<Lieferant>(nameof(Lieferant.ShortCutIM32), Operator.Equals, picExt)
+						Where = FieldValueComparer.FromMappableObject<Lieferant>(nameof(Lieferant.ShortCutIM32), Operator.Equals, fileName)
 					}.ExecuteScalar<long?>();
 
 					if (lieferantID != null)

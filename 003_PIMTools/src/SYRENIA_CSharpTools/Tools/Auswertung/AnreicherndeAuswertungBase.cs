@@ -3,8 +3,6 @@ using System.IO;
 using System.Text;
 using de.BrileTia.PIM.Objects;
 
-#nullable disable
-
 namespace de.BrileTia.PIM.Tools.Auswertung
 {
 	abstract class AnreicherndeAuswertungBase : ToolBase

@@ -8,8 +8,6 @@ using de.BrileTia.Data.SQL.Builder;
 using de.BrileTia.PIM.Objects;
 using MySqlConnector;
 
-#nullable disable
-
 namespace de.BrileTia.PIM.Tools.Auswertung
 {
 	class ArtikelVariationStatistikTool : AnreicherndeAuswertungBase
@@ -58,7 +56,7 @@ namespace de.BrileTia.PIM.Tools.Auswertung
 
 		protected override void Execute(StreamReader reader, StreamWriter writer, PimConsoleProgress progress, bool isCommandLineStart, string[] args)
 		{
-			var isFirstLine = false;
+			var headerSkipped = false;
 			var eans = new HashSet<long>();
 			do
 			{
@@ -69,9 +67,9 @@ namespace de.BrileTia.PIM.Tools.Auswertung
 					var line = CSVUtility.ReadNextCSVLine(reader);
 					if (line == null)
 						break;
-					if (!isFirstLine)
+					if (!headerSkipped)
 					{
-						isFirstLine = true;
+						headerSkipped = true;
 						continue;
 					}
 					if (!line.TryGet(ColumnIndexEAN, out var eanStr) || !long.TryParse(eanStr, out var ean))
@@ -210,7 +208,7 @@ namespace de.BrileTia.PIM.Tools.Auswertung
 			};
 			ReadResults(sb, lineLookup, nameof(VariationPicture.GTINBildGTIN), (ean, line, sqlReader) =>
 			{
-				line.TrySet(columnIndex, sqlReader.GetInt32($"count").ToString(), true);
+				line.TrySet(columnIndex, sqlReader.GetInt32("count").ToString(), true);
 			});
 		}
 
