@@ -128,7 +128,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 
 		private static void WriteExcelColIndex(StreamWriter writer, int col)
 		{
-			if (col != -1)
+			if (col != FileFormatInfos.NoColumn)
 				writer.Write(Excel.ExcelColumnFromArrayIndex(col));
 			else
 				writer.Write("Nicht zugewiesen");
@@ -148,7 +148,7 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 
 			if (prop.PropertyType == typeof(int))
 			{
-				int col = -1;
+				int col = FileFormatInfos.NoColumn;
 				if (instance != null)
 					col = (int)prop.GetValue(instance);
 
@@ -163,8 +163,8 @@ namespace de.BrileTia.PIM.Tools.CObjectGenerator
 				if (instance != null)
 					fi = (FileFormatInfos.MMInfo)prop.GetValue(instance);
 
-				WriteBaseStructPropertyField(writer, fieldName + "KT", description + "Kurztext", cppTypeSring, fi?.KurztextColumn ?? -1);
-				WriteBaseStructPropertyField(writer, fieldName + "LT", description + "Langtext", cppTypeSring, fi?.LangtextColumn ?? -1);
+				WriteBaseStructPropertyField(writer, fieldName + "KT", description + "Kurztext", cppTypeSring, fi?.KurztextColumn ?? FileFormatInfos.NoColumn);
+				WriteBaseStructPropertyField(writer, fieldName + "LT", description + "Langtext", cppTypeSring, fi?.LangtextColumn ?? FileFormatInfos.NoColumn);
 			}
 		}
 

@@ -138,12 +138,12 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
                             s.Rows++;
                             if (settings.RemoveDuplicateEANs || settings.RemoveEmptyRows)
                             {
-                                if (settings.Format.EANColumn != -1)
+                                if (settings.Format.EANColumn != FileFormatInfos.NoColumn)
                                 {
                                     if (line.TryGet(settings.Format.EANColumn, out string eanText) && long.TryParse(eanText, out long ean))
                                     {
                                         long gln;
-                                        if (settings.Format.StoreGLN == -1 || !(line.TryGet(settings.Format.StoreGLN, out string glnText) && long.TryParse(glnText, out gln)))
+                                        if (settings.Format.StoreGLN == FileFormatInfos.NoColumn || !(line.TryGet(settings.Format.StoreGLN, out string glnText) && long.TryParse(glnText, out gln)))
                                         {
                                             gln = -1;
                                         }
@@ -304,7 +304,7 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
                 if (pi.PropertyType == typeof(int))
                 {
                     int col = (int)pi.GetValue(format);
-                    if (col != -1)
+                    if (col != FileFormatInfos.NoColumn)
                     {
                         SetHeaderField(line, col, name, skipIfSet);
                     }
@@ -316,18 +316,18 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
                     FileFormatInfos.MMInfo mm = (FileFormatInfos.MMInfo)pi.GetValue(format);
                     if (!mm.IsSharedField)
                     {
-                        if (mm.KurztextColumn != -1)
+                        if (mm.KurztextColumn != FileFormatInfos.NoColumn)
                         {
                             SetHeaderField(line, mm.KurztextColumn, name + " (Kurztext)", skipIfSet);
                         }
-                        if (mm.LangtextColumn != -1)
+                        if (mm.LangtextColumn != FileFormatInfos.NoColumn)
                         {
                             SetHeaderField(line, mm.LangtextColumn, name + " (Langtext)", skipIfSet);
                         }
                     }
                     else
                     {
-                        if (mm.KurztextColumn != -1)
+                        if (mm.KurztextColumn != FileFormatInfos.NoColumn)
                         {
                             SetHeaderField(line, mm.KurztextColumn, name + " (Kurztext + Langtext)", skipIfSet);
                         }
@@ -412,7 +412,7 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
                 return true;
             }
 
-            if (format.PictureLinkColumn == -1)
+            if (format.PictureLinkColumn == FileFormatInfos.NoColumn)
             {
                 return true;
             }
@@ -451,7 +451,7 @@ namespace de.BrileTia.PIM.Tools.Anreicherung
 
         private void ModifyPictureUrls(List<string> line, HashSet<string> picutreUrls, FileFormatInfos info)
         {
-            if (info.PictureLinkColumn == -1)
+            if (info.PictureLinkColumn == FileFormatInfos.NoColumn)
             {
                 return;
             }

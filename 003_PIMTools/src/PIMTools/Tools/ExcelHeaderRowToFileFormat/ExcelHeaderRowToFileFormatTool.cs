@@ -75,7 +75,7 @@ namespace de.BrileTia.PIM.Tools.ExcelHeaderRowToFileFormat
 					}
 				}
 
-				columnsToIgnore.Remove(-1);
+				columnsToIgnore.Remove(FileFormatInfos.NoColumn);
 
 				Console.Write("Ignoriere: ");
 				columnsToIgnore.Join(() => Console.Write(", "), i => Console.Write(Excel.ExcelColumnFromArrayIndex(i)));

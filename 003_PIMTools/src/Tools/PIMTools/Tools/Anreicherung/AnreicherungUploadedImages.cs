@@ -25,7 +25,7 @@ namespace de.BrileTia.PIM.Tools.AnreicherungUploadedImages
             if (format == null)
                 return false;
 
-            if (format.PictureLinkColumn == -1)
+            if (format.PictureLinkColumn == FileFormatInfos.NoColumn)
             {
                 Console.WriteLine($"Das Format hat keine Bilder!");
                 return false;
