@@ -111,7 +111,7 @@ namespace de.BrileTia.PIM.Tools
             Console.Write("): ");
             int leftOffset = Console.CursorLeft;
             int? number = null;
-            void em(int digit)
+            void AppendDigit(int digit)
             {
 
                 if (number == null)
@@ -163,11 +163,11 @@ namespace de.BrileTia.PIM.Tools
                 }
                 else if ((int)key >= (int)ConsoleKey.D0 && (int)key <= (int)ConsoleKey.D9)
                 {
-                    em((int)key - (int)ConsoleKey.D0);
+                    AppendDigit((int)key - (int)ConsoleKey.D0);
                 }
                 else if ((int)key >= (int)ConsoleKey.NumPad0 && (int)key <= (int)ConsoleKey.NumPad9)
                 {
-                    em((int)key - (int)ConsoleKey.NumPad0);
+                    AppendDigit((int)key - (int)ConsoleKey.NumPad0);
                 }
             }
         }

@@ -248,7 +248,7 @@ public class ImportTool : ToolBase
 
     internal static SelectBuilder GetMerkmalSelectBuilderForArtVariationSearch(Merkmal mh)
     {
-        var subselect = new SelectBuilder()
+        return new SelectBuilder()
         {
             Fields = Count.All,
             From = TableName.FromMappableObject<VariationsMerkmal>(),
@@ -258,7 +258,6 @@ public class ImportTool : ToolBase
                     FieldValueComparer.FromMappableObject<VariationsMerkmal>(nameof(VariationsMerkmal.MerkmalID), Operator.Equals, mh.ID)
             }
         };
-        return subselect;
     }
 
     internal static SubqueryField GetMerkmalSelectBuilderForArtVariationSearchSubQuery(Merkmal mh, string alias)
@@ -268,12 +267,11 @@ public class ImportTool : ToolBase
             return null;
         }
 
-        var subselect = new SubqueryField()
+        return new SubqueryField()
         {
             Alias = alias,
             Select = GetMerkmalSelectBuilderForArtVariationSearch(mh)
         };
-        return subselect;
     }
 
     internal static FieldValueComparer GetMerkmalSelectBuilderForArtVariationWhere(string fieldname, Merkmal m)
@@ -289,8 +287,7 @@ public class ImportTool : ToolBase
     internal static LandHelper SelectLand()
     {
         var landkey = CommandLineHelper.TryGetOrEnter("land", "Land Key für Sprache", "DE");
-        var land = new LandHelper(landkey);
-        return land;
+        return new LandHelper(landkey);
     }
 
     private static void ImportMerkamle<T>(IEnumerable<MerkmalBase> mms, long fkID)
@@ -349,8 +346,8 @@ public class ImportTool : ToolBase
                 DbHandler.SqlExecuteNonQuery(deleteStr);
             }
 
-            var obj = new T { ForeignKey = fkID, MerkmalID = mm.ID };
-            DbHandler.SqlExecuteNonQuery(obj.ToReplaceInsertBuilder());
+            var hasMerkmal = new T { ForeignKey = fkID, MerkmalID = mm.ID };
+            DbHandler.SqlExecuteNonQuery(hasMerkmal.ToReplaceInsertBuilder());
         }
     }
 
@@ -701,13 +698,13 @@ public class ImportTool : ToolBase
 
         if (!string.IsNullOrWhiteSpace(set.Beschreibung))
         {
-            var str = new PIMStringBase
+            var pimString = new PIMStringBase
             {
                 IDLand = LandHelper.Current,
                 IDStringSet = art.BeschreibungStringID,
                 Value = set.Beschreibung
             };
-            DbHandler.SqlExecuteNonQuery(str.ToInsertIntoOnDuplicateKeyUpdateBuilder());
+            DbHandler.SqlExecuteNonQuery(pimString.ToInsertIntoOnDuplicateKeyUpdateBuilder());
         }
 
         ImportMerkamle<ArtikelMerkmal>(new[]
@@ -1522,8 +1519,8 @@ public class ImportTool : ToolBase
                 errors.Add(new PImError(ErrorType.Error, $"GTIN nicht zugewiesen!"));
             }
 
-            var b = CheckFieldIsSet(assignedSources, nameof(BeschreibungenImportItem.Beschreibung));
-            if (!b)
+            var beschreibung = CheckFieldIsSet(assignedSources, nameof(BeschreibungenImportItem.Beschreibung));
+            if (!beschreibung)
             {
                 errors.Add(new PImError(ErrorType.Error, $"Beschreibung nicht zugewiesen!"));
             }
