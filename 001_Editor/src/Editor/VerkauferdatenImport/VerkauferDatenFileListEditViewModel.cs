@@ -123,7 +123,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 
 		private VerkauferFileBase GetOrCreateVerkauferFileEntry(string filename)
 		{
-			VerkauferFileBase verkauferFileBase = SqlHandler.SqlExecuteMapSingle<VerkauferFileBase>((Command)new SelectBuilder
+			VerkauferFileBase verkauferFileBase = SqlHandler.SqlExecuteMapSingle<VerkauferFileBase>(new SelectBuilder
 			{
 				Fields = Field.All,
 				From = TableName.FromMappableObject<VerkauferFileBase>(),
@@ -137,7 +137,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 			{
 				FileName = filename
 			};
-			verkauferFileBase.ID = SqlHandler.SqlExecuteNonQuery((Command)verkauferFileBase.ToInsertBuilder(false));
+			verkauferFileBase.ID = SqlHandler.SqlExecuteNonQuery(verkauferFileBase.ToInsertBuilder(false));
 			return verkauferFileBase;
 		}
 
@@ -146,26 +146,26 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 			dlg.CanCancel = true;
 			dlg.IsIndeterminate = true;
 			dlg.Message = AppEx.AppFindString("openingFiles");
-			(List<CSVReader> list, List<IDisposable> disposablesToClose) = OpenCSVFiles(files);
-			VerkauferDatenProgressDialogStepCounter verkauferDatenProgressDialogStepCounter = new VerkauferDatenProgressDialogStepCounter(dlg, list.Count, resourceKeyDescriptionStepXOfYStepNameZ: "sellerDataImportProgressDialogFileXOfYDescriptionZ");
+			(List<CSVReader> readers, List<IDisposable> disposablesToClose) = OpenCSVFiles(files);
+			VerkauferDatenProgressDialogStepCounter stepCounter = new VerkauferDatenProgressDialogStepCounter(dlg, readers.Count, resourceKeyDescriptionStepXOfYStepNameZ: "sellerDataImportProgressDialogFileXOfYDescriptionZ");
 			try
 			{
 				dlg.IsIndeterminate = false;
-				foreach (CSVReader item2 in list)
+				foreach (CSVReader reader in readers)
 				{
 					dlg.IsIndeterminate = true;
-					verkauferDatenProgressDialogStepCounter.BeginStep(item2.DisplayFileName);
-					VerkauferFileBase orCreateVerkauferFileEntry = GetOrCreateVerkauferFileEntry(item2.FileName);
+					stepCounter.BeginStep(reader.DisplayFileName);
+					VerkauferFileBase fileEntry = GetOrCreateVerkauferFileEntry(reader.FileName);
 					dlg.Message = AppEx.AppFindString("deletingPreviousData");
-					RemoveAllDataFromFile(orCreateVerkauferFileEntry, false);
-					List<VerkauferFileRow> list2 = new List<VerkauferFileRow>();
-					list2.Capacity = 10000;
+					RemoveAllDataFromFile(fileEntry, false);
+					List<VerkauferFileRow> rows = new List<VerkauferFileRow>();
+					rows.Capacity = 10000;
 					if (dlg.IsCanceled)
 					{
 						return;
 					}
 					dlg.Message = AppEx.AppFindString("readingFile");
-					item2.Open(out long? length);
+					reader.Open(out long? length);
 					if (length.HasValue)
 					{
 						dlg.IsIndeterminate = false;
@@ -174,8 +174,8 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 					int lineNumber = 0;
 					while (!dlg.IsCanceled)
 					{
-						List<string> list3 = item2.ReadNextLine(out long? position);
-						if (list3 == null)
+						List<string> values = reader.ReadNextLine(out long? position);
+						if (values == null)
 						{
 							break;
 						}
@@ -183,41 +183,41 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 						{
 							dlg.Value = position.Value;
 						}
-						if (list3.TryGet(ColumnIndex.GTIN, out string element) && long.TryParse(element, out long result))
+						if (values.TryGet(ColumnIndex.GTIN, out string gtinText) && long.TryParse(gtinText, out long gtin))
 						{
-							VerkauferFileRow item3 = new VerkauferFileRow
+							VerkauferFileRow row = new VerkauferFileRow
 							{
-								FileID = orCreateVerkauferFileEntry.ID,
+								FileID = fileEntry.ID,
 								LineNumber = lineNumber,
-								GTIN = result,
-								ArtikelName = list3[ColumnIndex.ArtikelName],
-								MM1KT = list3[ColumnIndex.MM1HauptgruppeKT],
-								MM1LT = list3[ColumnIndex.MM1HauptgruppeLT],
-								MM2KT = list3[ColumnIndex.MM2WarengruppeKT],
-								MM2LT = list3[ColumnIndex.MM2WarengruppeLT],
-								MM3KT = list3[ColumnIndex.MM3KT],
-								MM3LT = list3[ColumnIndex.MM3LT],
-								MM4KT = list3[ColumnIndex.MM4KT],
-								MM4LT = list3[ColumnIndex.MM4LT],
-								MM5KT = list3[ColumnIndex.MM5KT],
-								MM5LT = list3[ColumnIndex.MM5LT],
-								MM6KT = list3[ColumnIndex.MM6FarbeKT],
-								MM6LT = list3[ColumnIndex.MM6FarbeLT],
-								MM7KT = list3[ColumnIndex.MM7GroesseKT],
-								MM7LT = list3[ColumnIndex.MM7GroesseLT],
-								MM8KT = list3[ColumnIndex.MM8LieferantKT],
-								MM8LT = list3[ColumnIndex.MM8LieferantLT],
-								MM9KT = list3[ColumnIndex.MM9SaisonKT],
-								MM9LT = list3[ColumnIndex.MM9SaisonLT],
-								Lieferantenfarbe = list3[ColumnIndex.LieferantenFarbe],
-								Zusatztext = list3[ColumnIndex.Zusatztext]
+								GTIN = gtin,
+								ArtikelName = values[ColumnIndex.ArtikelName],
+								MM1KT = values[ColumnIndex.MM1HauptgruppeKT],
+								MM1LT = values[ColumnIndex.MM1HauptgruppeLT],
+								MM2KT = values[ColumnIndex.MM2WarengruppeKT],
+								MM2LT = values[ColumnIndex.MM2WarengruppeLT],
+								MM3KT = values[ColumnIndex.MM3KT],
+								MM3LT = values[ColumnIndex.MM3LT],
+								MM4KT = values[ColumnIndex.MM4KT],
+								MM4LT = values[ColumnIndex.MM4LT],
+								MM5KT = values[ColumnIndex.MM5KT],
+								MM5LT = values[ColumnIndex.MM5LT],
+								MM6KT = values[ColumnIndex.MM6FarbeKT],
+								MM6LT = values[ColumnIndex.MM6FarbeLT],
+								MM7KT = values[ColumnIndex.MM7GroesseKT],
+								MM7LT = values[ColumnIndex.MM7GroesseLT],
+								MM8KT = values[ColumnIndex.MM8LieferantKT],
+								MM8LT = values[ColumnIndex.MM8LieferantLT],
+								MM9KT = values[ColumnIndex.MM9SaisonKT],
+								MM9LT = values[ColumnIndex.MM9SaisonLT],
+								Lieferantenfarbe = values[ColumnIndex.LieferantenFarbe],
+								Zusatztext = values[ColumnIndex.Zusatztext]
 							};
-							list2.Add(item3);
-							if (list2.Count >= 10000)
+							rows.Add(row);
+							if (rows.Count >= 10000)
 							{
-								dlg.Message = AppEx.AppFindString("insertingXRows", list2.Count);
-								SqlHandler.SqlExecuteNonQuery((Command)list2.ToInsertBuilder(isMultipleInsert: true));
-								list2.Clear();
+								dlg.Message = AppEx.AppFindString("insertingXRows", rows.Count);
+								SqlHandler.SqlExecuteNonQuery(rows.ToInsertBuilder(isMultipleInsert: true));
+								rows.Clear();
 								dlg.Message = AppEx.AppFindString("readingFile");
 							}
 							lineNumber++;
@@ -227,10 +227,10 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 					{
 						return;
 					}
-					if (list2.Count > 0)
+					if (rows.Count > 0)
 					{
-						dlg.Message = AppEx.AppFindString("insertingXRows", list2.Count);
-						SqlHandler.SqlExecuteNonQuery((Command)list2.ToInsertBuilder(isMultipleInsert: true));
+						dlg.Message = AppEx.AppFindString("insertingXRows", rows.Count);
+						SqlHandler.SqlExecuteNonQuery(rows.ToInsertBuilder(isMultipleInsert: true));
 					}
 					if (!dlg.IsIndeterminate)
 					{
@@ -240,7 +240,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 			}
 			finally
 			{
-				DisposeEnumeralbeItems(list);
+				DisposeEnumeralbeItems(readers);
 				DisposeEnumeralbeItems(disposablesToClose);
 				Items = null;
 				RaiseFileAddedOrRemoved();
@@ -257,25 +257,25 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 
 		private (List<CSVReader>, List<IDisposable>) OpenCSVFiles(IEnumerable<string> files)
 		{
-			List<CSVReader> list = new List<CSVReader>();
-			List<IDisposable> list2 = new List<IDisposable>();
+			List<CSVReader> readers = new List<CSVReader>();
+			List<IDisposable> disposablesToClose = new List<IDisposable>();
 			try
 			{
 				foreach (string file in files)
 				{
 					if (file.EndsWith(".csv", StringComparison.OrdinalIgnoreCase))
 					{
-						list.Add(new CSVStreamReader(File.OpenRead(file), file));
+						readers.Add(new CSVStreamReader(File.OpenRead(file), file));
 					}
 					if (file.EndsWith(".zip", StringComparison.OrdinalIgnoreCase))
 					{
 						ZipArchive zip = ZipFile.OpenRead(file);
-						list2.Add(zip);
+						disposablesToClose.Add(zip);
 						foreach (ZipArchiveEntry zipEntry in zip.Entries)
 						{
 							if (zipEntry.FullName.EndsWith(".csv", StringComparison.OrdinalIgnoreCase))
 							{
-								list.Add(new CSVZipEntryReader(zipEntry, file));
+								readers.Add(new CSVZipEntryReader(zipEntry, file));
 							}
 						}
 					}
@@ -283,21 +283,21 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 			}
 			catch
 			{
-				DisposeEnumeralbeItems(list);
-				DisposeEnumeralbeItems(list2);
+				DisposeEnumeralbeItems(readers);
+				DisposeEnumeralbeItems(disposablesToClose);
 				throw;
 			}
-			return (list, list2);
+			return (readers, disposablesToClose);
 		}
 
 		private void RemoveAllDataFromFile(VerkauferFileBase file, bool deleteVerkauferFileEntry)
 		{
 			if (deleteVerkauferFileEntry)
 			{
-				SqlHandler.SqlExecuteNonQuery((Command)file.ToDeleteBuilder());
+				SqlHandler.SqlExecuteNonQuery(file.ToDeleteBuilder());
 				return;
 			}
-			SqlHandler.SqlExecuteNonQuery((Command)new DeleteBuilder
+			SqlHandler.SqlExecuteNonQuery(new DeleteBuilder
 			{
 				TableName = TableName.FromMappableObject<VerkauferFileRow>(),
 				Where = FieldValueComparer.FromMappableObject<VerkauferFileRow>("FileID", Operator.EqualTo, file.ID, true)
