@@ -6,9 +6,9 @@ using de.BrileTia.PIM.Objects;
 namespace de.BrileTia.PIM.Editor {
     class SupplierLimitToBoolConverter : IValueConverter {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-            if (!(value is SupplierAccessLimitType value1) || value1 == SupplierAccessLimitType.Nothing)
+            if (!(value is SupplierAccessLimitType limit) || limit == SupplierAccessLimitType.Nothing)
                 return null;
-            return value1 == SupplierAccessLimitType.Write;
+            return limit == SupplierAccessLimitType.Write;
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             if (!(value is bool v))

@@ -31,8 +31,8 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                 if (_ImportCommand == null)
                     _ImportCommand = new RelayICommand((p) => 
                         {
-                            GLNCSVImportDialog gLNCSVImportDialog = new GLNCSVImportDialog(Lieferant.ID);
-                            gLNCSVImportDialog.ShowDialog();
+                            GLNCSVImportDialog dlg = new GLNCSVImportDialog(Lieferant.ID);
+                            dlg.ShowDialog();
                             Items = null;
                         });
                 return _ImportCommand;

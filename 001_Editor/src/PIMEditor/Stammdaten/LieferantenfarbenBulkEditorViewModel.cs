@@ -193,9 +193,9 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 													FieldValueComparer.FromMappableObject<MerkmalBase>(nameof(MerkmalBase.MerkmalTypeID), Operator.equal, typeID, true)
 												}
 								};
-								foreach (var item2 in ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteMapAll<List<VariationsMerkmal>, VariationsMerkmal>(vmgsb))
+								foreach (var oldMerkmal in ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteMapAll<List<VariationsMerkmal>, VariationsMerkmal>(vmgsb))
 								{
-									ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteNonQuery(item2.ToDeleteBuilder());
+									ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteNonQuery(oldMerkmal.ToDeleteBuilder());
 								}
 								var vmerkmal = new VariationsMerkmal();
 								vmerkmal.ForeignKey = variation.ID;
@@ -277,7 +277,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 
 		protected override SelectBuilder PrepareCommandForCounting(SelectBuilder sb)
 		{
-			var countQuery = new SelectBuilder
+			return new SelectBuilder
 			{
 				Fields = Count.All,
 				From = new SubqueryField
@@ -286,7 +286,6 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 					Alias = "tab"
 				}
 			};
-			return countQuery;
 		}
 
 		void ChooseNameAndChangeItems(List<LieferanenfarbenBulkGruppe> items)
