@@ -26,15 +26,15 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport {
         static readonly DependencyPropertyKey RecommendedValuesIsUsedInMultipleFilesPropertyKey;
         Button PART_ImportDetailsButton;
         static ImportDialogFileValuesCell() {
-            FileValuesProperty = DependencyProperty.Register("FileValues", typeof(VariationField), typeof(ImportDialogFileValuesCell), new PropertyMetadata((object)null, FileValues_Changed));
-            SelectedFileValueProperty = DependencyProperty.Register("SelectedFileValue", typeof(string), typeof(ImportDialogFileValuesCell), new FrameworkPropertyMetadata((object)null, SelectedFileValue_Changed));
+            FileValuesProperty = DependencyProperty.Register("FileValues", typeof(VariationField), typeof(ImportDialogFileValuesCell), new PropertyMetadata(null, FileValues_Changed));
+            SelectedFileValueProperty = DependencyProperty.Register("SelectedFileValue", typeof(string), typeof(ImportDialogFileValuesCell), new FrameworkPropertyMetadata(null, SelectedFileValue_Changed));
 
-            CurrentPimValueIsRecommendedValuePropertyKey = DependencyProperty.RegisterReadOnly("CurrentPimValueIsRecommendedValue", typeof(bool), typeof(ImportDialogFileValuesCell), new PropertyMetadata((object)false));
-            CurrentPimValuePropertyKey = DependencyProperty.RegisterReadOnly("CurrentPimValue", typeof(string), typeof(ImportDialogFileValuesCell), new PropertyMetadata((object)null, CurrentPimValue_Changed));
-            HasRecommendedValuePropertyKey = DependencyProperty.RegisterReadOnly("HasRecommendedValue", typeof(bool), typeof(ImportDialogFileValuesCell), new PropertyMetadata((object)false));
-            RecommendedValuePropertyKey = DependencyProperty.RegisterReadOnly("RecommendedValue", typeof(string), typeof(ImportDialogFileValuesCell), new PropertyMetadata((object)null, RecommendedValue_Changed));
-            RecommendedValuesInFilePropertyKey = DependencyProperty.RegisterReadOnly("RecommendedValuesInFile", typeof(VariationFieldValue), typeof(ImportDialogFileValuesCell), new PropertyMetadata((object)null, RecommendedValuesInFile_Changed));
-            RecommendedValuesIsUsedInMultipleFilesPropertyKey = DependencyProperty.RegisterReadOnly("RecommendedValuesIsUsedInMultipleFiles", typeof(bool), typeof(ImportDialogFileValuesCell), new PropertyMetadata((object)false));
+            CurrentPimValueIsRecommendedValuePropertyKey = DependencyProperty.RegisterReadOnly("CurrentPimValueIsRecommendedValue", typeof(bool), typeof(ImportDialogFileValuesCell), new PropertyMetadata(false));
+            CurrentPimValuePropertyKey = DependencyProperty.RegisterReadOnly("CurrentPimValue", typeof(string), typeof(ImportDialogFileValuesCell), new PropertyMetadata(null, CurrentPimValue_Changed));
+            HasRecommendedValuePropertyKey = DependencyProperty.RegisterReadOnly("HasRecommendedValue", typeof(bool), typeof(ImportDialogFileValuesCell), new PropertyMetadata(false));
+            RecommendedValuePropertyKey = DependencyProperty.RegisterReadOnly("RecommendedValue", typeof(string), typeof(ImportDialogFileValuesCell), new PropertyMetadata(null, RecommendedValue_Changed));
+            RecommendedValuesInFilePropertyKey = DependencyProperty.RegisterReadOnly("RecommendedValuesInFile", typeof(VariationFieldValue), typeof(ImportDialogFileValuesCell), new PropertyMetadata(null, RecommendedValuesInFile_Changed));
+            RecommendedValuesIsUsedInMultipleFilesPropertyKey = DependencyProperty.RegisterReadOnly("RecommendedValuesIsUsedInMultipleFiles", typeof(bool), typeof(ImportDialogFileValuesCell), new PropertyMetadata(false));
             RecommendedValuesInFileProperty = RecommendedValuesInFilePropertyKey.DependencyProperty;
             RecommendedValueProperty = RecommendedValuePropertyKey.DependencyProperty;
             CurrentPimValueIsRecommendedValueProperty = CurrentPimValueIsRecommendedValuePropertyKey.DependencyProperty;

@@ -136,7 +136,7 @@ public class EditorMerkmal : Merkmal, ISelectableIDObject, IIDObject, ISelectabl
           GroupBy.FromMappableObject<SupplierCount>(nameof(Lieferant.Description)),
         };
         qb.OrderBy = OrderBy.FromMappableObject<SupplierCount>(nameof(SupplierCount.UsedCount), SortDirection.Descending);
-        return ConnectionHandler.SqlExecuteMapAll<List<SupplierCount>, SupplierCount>((Command)qb);
+        return ConnectionHandler.SqlExecuteMapAll<List<SupplierCount>, SupplierCount>(qb);
       });
     }
   }

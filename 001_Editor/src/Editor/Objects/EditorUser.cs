@@ -18,7 +18,7 @@ internal class EditorUser : User
     {
       return this._AnzahlAnfragen ??= new AsyncLazy<int?>(() =>
       {
-        return ConnectionHandler.SqlExecuteScalar<int?>((Command)new SelectBuilder()
+        return ConnectionHandler.SqlExecuteScalar<int?>(new SelectBuilder()
         {
           Fields = new IfNull(Sum.FromMappableObject<CalcTransfer>(nameof(CalcTransfer.Count)), 0),
           From = TableName.FromMappableObject<CalcTransfer>(),
@@ -34,7 +34,7 @@ internal class EditorUser : User
     {
       return this._LetzteAnfrage ??= new AsyncLazy<DateTime?>(() =>
       {
-        return ConnectionHandler.SqlExecuteScalar<DateTime?>((Command)new SelectBuilder()
+        return ConnectionHandler.SqlExecuteScalar<DateTime?>(new SelectBuilder()
         {
           Fields = Max.FromMappableObject<CalcTransfer>(nameof(CalcTransfer.Date)),
           From = TableName.FromMappableObject<CalcTransfer>(),

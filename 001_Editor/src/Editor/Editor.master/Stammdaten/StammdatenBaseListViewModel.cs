@@ -487,8 +487,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 		protected override void InsertItem(Container newItem, ITransactionCommandExecutor<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction> ctpair)
 		{
 			newItem.Picture.TrySetAddedInfo(App.User);
-			var update = newItem.Picture.ToInsertBuilder();
-			newItem.Picture.ID = ctpair.ExecuteNonQuery(update);
+			newItem.Picture.ID = ctpair.ExecuteNonQuery(newItem.Picture.ToInsertBuilder());
 		}
 
 		protected override bool ModifyItem(Container copy)

@@ -149,7 +149,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
             var map = MappableObject.GetMap(typeof(DocumentBase));
             foreach (var field in map.Fields)
             {
-                if (((int)field.Direction & 1) == 1)
+                if ((field.Direction & MapDirection.Select) == MapDirection.Select)
                     fieldCollection.Add(new Field(field.Name));
             }
 

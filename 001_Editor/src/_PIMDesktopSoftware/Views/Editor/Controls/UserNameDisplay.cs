@@ -60,9 +60,9 @@ namespace de.BrileTia.PIM.Editor.Controls
                             SelectBuilder select = new SelectBuilder();
                             select.Fields = Field.All;
                             select.From = TableName.FromMappableObject<User>();
-                            select.Where = FieldValueComparer.FromMappableObject<PIM.Objects.User>($"ID", Operator.Equals, newValue, true);
+                            select.Where = FieldValueComparer.FromMappableObject<PIM.Objects.User>("ID", Operator.Equals, newValue, true);
                             element.user =
-                            ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteMapSingle<User>((Command)(QueryBuilder)select) ?? new User();
+                            ConnectionHandler<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction, MySqlConnectionStringBuilder>.SqlExecuteMapSingle<User>(select) ?? new User();
                         }
                         catch (Exception) { }//da zu Zeit der Ausführung die Verbindung nicht mehr offen sein sollte
                     }
