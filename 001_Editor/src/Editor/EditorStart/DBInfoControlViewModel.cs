@@ -212,11 +212,10 @@ namespace de.BrileTia.PIM.Editor
 
             protected override SelectBuilder GetCountSelectBuilder()
             {
-                var builder = new SelectBuilder()
+                return new SelectBuilder()
                 {
                     From = TableName.FromMappableObject<T>(),
                 };
-                return builder;
             }
 
             #endregion Protected Methods
@@ -253,12 +252,11 @@ namespace de.BrileTia.PIM.Editor
             protected override SelectBuilder GetCountSelectBuilder()
             {
                 var cz = App.CurrentSettings.GetMerkmalZuweisung(Type);
-                var builder = new SelectBuilder()
+                return new SelectBuilder()
                 {
                     From = TableName.FromMappableObject<Merkmal>(),
                     Where = FieldValueComparer.FromMappableObject<Merkmal>(nameof(Merkmal.MerkmalTypeID), Operator.EqualTo, cz.TypeID)
                 };
-                return builder;
             }
 
             protected override void OnLoad()

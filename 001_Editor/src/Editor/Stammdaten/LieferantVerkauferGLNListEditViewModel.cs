@@ -110,13 +110,12 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
             }
             else throw new InvalidOperationException("No Lieferant or Verkaufer!");
 
-            SelectBuilder sb = new SelectBuilder()
+            return new SelectBuilder()
             {
                 Fields = TableName.FromMappableObject<GLN>(),
                 From = TableName.FromMappableObject<GLN>(),
                 Where = where
             };
-            return sb;
         }
 
         protected override void InsertItem(GLN newItem, ITransactionCommandExecutor<MySqlConnector.MySqlConnection, MySqlConnector.MySqlCommand, MySqlConnector.MySqlDataReader, MySqlConnector.MySqlTransaction> ctpair)

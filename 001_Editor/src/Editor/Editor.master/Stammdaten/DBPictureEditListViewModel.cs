@@ -568,16 +568,14 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
 
 		private ObservableCollection<Container> ClearItemsList()
 		{
-			ObservableCollection<Container> ret = null;
 			Items = null;
-			return ret;
+			return null;
 		}
 
 		protected override void UpdateItem(Container original, Container copy, ITransactionCommandExecutor<MySqlConnection, MySqlCommand, MySqlDataReader, MySqlTransaction> ctpair)
 		{
 			copy.Picture.TrySetChangedInfo(App.User);
-			var update = copy.Picture.ToUpdateBuilder();
-			ctpair.ExecuteNonQuery(update);
+			ctpair.ExecuteNonQuery(copy.Picture.ToUpdateBuilder());
 		}
 	}
 }

@@ -248,7 +248,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                 idWhere = FieldValueComparer.FromMappableObject<FTPImageTracker>(nameof(FTPImageTracker.VariationPictureID), Operator.Equal, sqlID);
             } // if
 
-            OrWhere searchWhere = new OrWhere()
+            return new OrWhere()
             {
                 idWhere,
                 base.GetAdditionalWhere(),
@@ -258,8 +258,6 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                 LikeWhereFrontBackWhitespaceBuilder.FromMappableObject<LieferantBase>(nameof(LieferantBase.Description), SearchText),
                 LikeWhereFrontBackWhitespaceBuilder.FromMappableObject<User>(nameof(User.Username), SearchText)
             };
-
-            return searchWhere;
         }
 
         /// <summary>
@@ -304,7 +302,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                 whereBuilder.Add(IsNull.FromMappableObject<FTPImageTracker>(nameof(FTPImageTracker.LastErrorMessage), true));
             } // if
 
-            SelectBuilder selectBuilder = new SelectBuilder()
+            return new SelectBuilder()
             {
                 Fields = new FieldCollection()
                 {
@@ -345,8 +343,6 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
                 },
                 Where = whereBuilder
             };
-
-            return selectBuilder;
         }
 
         protected override bool ModifyItem(EditorFTPImageTracker copy)
