@@ -54,109 +54,109 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport.DB
         [Mappable("LineNumber")]
         [PrimaryKey]
         public int LineNumber { get; set; }
-        [Mappable("MM1KT", MaxStringLength = 8)]
+        [Mappable("MM1KT", MaxStringLength = MaxKTLength)]
         public string MM1KT
         {
             get { return _MM1KT; }
             set { _MM1KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM1LT", MaxStringLength = 32)]
+        [Mappable("MM1LT", MaxStringLength = MaxLTLength)]
         public string MM1LT
         {
             get { return _MM1LT; }
             set { _MM1LT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM2KT", MaxStringLength = 8)]
+        [Mappable("MM2KT", MaxStringLength = MaxKTLength)]
         public string MM2KT
         {
             get { return _MM2KT; }
             set { _MM2KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM2LT", MaxStringLength = 32)]
+        [Mappable("MM2LT", MaxStringLength = MaxLTLength)]
         public string MM2LT
         {
             get { return _MM2LT; }
             set { _MM2LT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM3KT", MaxStringLength = 8)]
+        [Mappable("MM3KT", MaxStringLength = MaxKTLength)]
         public string MM3KT
         {
             get { return _MM3KT; }
             set { _MM3KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM3LT", MaxStringLength = 32)]
+        [Mappable("MM3LT", MaxStringLength = MaxLTLength)]
         public string MM3LT
         {
             get { return _MM3LT; }
             set { _MM3LT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM4KT", MaxStringLength = 8)]
+        [Mappable("MM4KT", MaxStringLength = MaxKTLength)]
         public string MM4KT
         {
             get { return _MM4KT; }
             set { _MM4KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM4LT", MaxStringLength = 32)]
+        [Mappable("MM4LT", MaxStringLength = MaxLTLength)]
         public string MM4LT
         {
             get { return _MM4LT; }
             set { _MM4LT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM5KT", MaxStringLength = 8)]
+        [Mappable("MM5KT", MaxStringLength = MaxKTLength)]
         public string MM5KT
         {
             get { return _MM5KT; }
             set { _MM5KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM5LT", MaxStringLength = 32)]
+        [Mappable("MM5LT", MaxStringLength = MaxLTLength)]
         public string MM5LT
         {
             get { return _MM5LT; }
             set { _MM5LT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM6KT", MaxStringLength = 8)]
+        [Mappable("MM6KT", MaxStringLength = MaxKTLength)]
         public string MM6KT
         {
             get { return _MM6KT; }
             set { _MM6KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM6LT", MaxStringLength = 32)]
+        [Mappable("MM6LT", MaxStringLength = MaxLTLength)]
         public string MM6LT
         {
             get { return _MM6LT; }
             set { _MM6LT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM7KT", MaxStringLength = 8)]
+        [Mappable("MM7KT", MaxStringLength = MaxKTLength)]
         public string MM7KT
         {
             get { return _MM7KT; }
             set { _MM7KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM7LT", MaxStringLength = 32)]
+        [Mappable("MM7LT", MaxStringLength = MaxLTLength)]
         public string MM7LT
         {
             get { return _MM7LT; }
             set { _MM7LT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM8KT", MaxStringLength = 8)]
+        [Mappable("MM8KT", MaxStringLength = MaxKTLength)]
         public string MM8KT
         {
             get { return _MM8KT; }
             set { _MM8KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM8LT", MaxStringLength = 32)]
+        [Mappable("MM8LT", MaxStringLength = MaxLTLength)]
         public string MM8LT
         {
             get { return _MM8LT; }
             set { _MM8LT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM9KT", MaxStringLength = 8)]
+        [Mappable("MM9KT", MaxStringLength = MaxKTLength)]
         public string MM9KT
         {
             get { return _MM9KT; }
             set { _MM9KT = value.ClampStringLengthToMappableMaxLength(this); }
         }
-        [Mappable("MM9LT", MaxStringLength = 32)]
+        [Mappable("MM9LT", MaxStringLength = MaxLTLength)]
         public string MM9LT
         {
             get { return _MM9LT; }
