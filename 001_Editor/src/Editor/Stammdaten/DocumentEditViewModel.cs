@@ -67,7 +67,7 @@ namespace de.BrileTia.PIM.Editor.Stammdaten
             }
         }
 
-        private void Document_PropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
+        private void Document_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             this.OkIsEnabled = !string.IsNullOrEmpty(this.Document.Bezeichnung);
         }

@@ -31,7 +31,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 		{
 			get
 			{
-				if (object.ReferenceEquals(_LoadDirectoryCommand, null))
+				if (_LoadDirectoryCommand == null)
 				{
 					_LoadDirectoryCommand = new RelayICommand(delegate(object p)
 					{
@@ -50,7 +50,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 		{
 			get
 			{
-				if (object.ReferenceEquals(_LoadFilesCommand, null))
+				if (_LoadFilesCommand == null)
 				{
 					_LoadFilesCommand = new RelayICommand(delegate(object p)
 					{
@@ -93,7 +93,7 @@ namespace de.BrileTia.PIM.Editor.VerkauferdatenImport
 					}
 				},
 				From = TableName.FromMappableObject<VerkauferFileBase>(),
-				OrderBy = global::de.BrileTia.Data.SQL.Builder.OrderBy.FromMappableObject<VerkauferFileBase>("FileName", SortDirection.Ascending, appendIfAlreadyExists: true)
+				OrderBy = OrderBy.FromMappableObject<VerkauferFileBase>("FileName", SortDirection.Ascending, appendIfAlreadyExists: true)
 			};
 		}
 
