@@ -46,8 +46,7 @@ namespace de.BrileTia.PIM.Editor.Anreicherung
 
         private void AddErrorFormResourceKey(List<string> errors, string key, params object[] parameters)
         {
-            string text = AppFindString(key, parameters);
-            errors.Add(text);
+            errors.Add(AppFindString(key, parameters));
         }
 
         #region Window handling
